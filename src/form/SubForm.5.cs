@@ -1,0 +1,870 @@
+using bririlin.sound;
+using bririlin.unity.ex;
+using bririlin.unity.surface;
+using bririlin.unity.ui;
+using bririlin.unity.util;
+
+using data;
+
+using game;
+
+using java.lang;
+using java.util;
+
+using main;
+
+using surface;
+
+using _0_Master;
+
+namespace form
+{
+	public partial class SubForm : MyFormBase
+	{
+		private void _draw2(Graphics g)
+		{
+			if (this.type_ == 17 || (this.type_ == SubForm.TYPE_DIPLOMATIC_RELATIONS || this.type_ == SubForm.TYPE_NEW_DANCE))
+			{
+				if (!this.apdat_.IsTopForm(this))
+				{
+					return;
+				}
+				string text = string.Empty;
+				if (this.type_ == 17)
+				{
+					if (this.arg1_ == 0)
+					{
+						text = "新しい施設";
+					}
+					else
+					{
+						text = "施設の入手";
+					}
+				}
+				if (this.type_ == SubForm.TYPE_DIPLOMATIC_RELATIONS)
+				{
+					text = "新しい国の紹介";
+					if (this.arg2_ == 1)
+					{
+						text = "航路が開通";
+					}
+				}
+				if (this.type_ == SubForm.TYPE_NEW_DANCE)
+				{
+					text = "新しい演目";
+				}
+				this.apdat_.DrawWindow(g, 200, 170, 0, text);
+				this.apdat_.DrawBox(g, 26, 113, 212, 199);
+				int num = this.eventIds_[(int)this.page_];
+				int num2 = 56;
+				this.resEvents_[num].seb[0].DrawFrame(g, 29f, (float)(num2 + 2), this.resEvents_[num].img, 0, -1);
+				if (this.type_ == 17 || (this.type_ == SubForm.TYPE_DIPLOMATIC_RELATIONS || this.type_ == SubForm.TYPE_NEW_DANCE))
+				{
+					this.resEvents_[num].seb[2].DrawFrame(g, 29f, (float)(num2 + 2), this.resEvents_[num].img, this.frame2_, -1);
+					this.frame2_ = (this.frame2_ + 1) % this.resEvents_[num].seb[2].GetMaxFrame();
+				}
+				this.frame_++;
+				int num3 = this.frame_ * 3;
+				if (num3 >= 255)
+				{
+					num3 = 255;
+				}
+				if (this.type_ == 17)
+				{
+					this.resEvents_[num].DrawSeb(g, 120f, (float)(num2 + 40), 1);
+					g.SetClip(84f, (float)(num2 + 40 - 10), 72f, 64f);
+					int num4 = 98;
+					int num5 = num2 + 70 - 21;
+					if (this.chipModel_.sizeWidth_ * this.chipModel_.sizeHeight_ == 9)
+					{
+						num5 += 21;
+					}
+					else if (this.chipModel_.sizeWidth_ * this.chipModel_.sizeHeight_ >= 6)
+					{
+						num5 += 11;
+					}
+					if (this.chipModel_.sizeWidth_ != this.chipModel_.sizeHeight_)
+					{
+						if (this.chipModel_.sizeWidth_ < this.chipModel_.sizeHeight_)
+						{
+							num4 -= 11;
+						}
+						else
+						{
+							num4 += 11;
+						}
+					}
+					if (this.chipModel_.id_ == 142)
+					{
+						num5 -= 11;
+					}
+					this.apdat_.DrawChipModel(g, this.chipModel_, num4, num5, false, AppData.ClampMin(this.chipModel_.frame_, 0), true);
+					g.ClearClip();
+				}
+				else if (this.type_ == SubForm.TYPE_DIPLOMATIC_RELATIONS)
+				{
+					this.resEvents_[num].DrawSeb(g, 120f, (float)(num2 + 40), 1);
+					int num6 = 84;
+					int num7 = num2 + 40 - 10;
+					int num8 = 72;
+					int num9 = 64;
+					g.SetClip(num6, num7, num8, num9);
+					int num10 = 0;
+					int num11 = 0;
+					num11 = -(this.loopCounter_ / 2 % 120);
+					this.apdat_.resChart_.DrawSeb(g, (float)num6, (float)num7, 1, 0);
+					this.apdat_.resChart_.DrawSeb(g, (float)(num6 + 36), (float)(num7 + 8), 6, 0);
+					this.apdat_.resChart_.DrawSeb(g, (float)(num6 + 120), (float)(num7 + 4), 6, 1);
+					this.apdat_.resChart_.DrawSeb(g, (float)(num6 + 170), (float)(num7 + 10), 6, 2);
+					num10 = this.apdat_.RotaryMotion(this.loopCounter_ * 12 % 360, 2);
+					this.apdat_.resChart_.DrawSeb(g, 120f, (float)(num7 + num9 - 6 + num10), 4, this.apdat_.countryData_[this.arg1_].island_);
+					num11 = this.loopCounter_ % 11;
+					num10 = -1;
+					this.apdat_.resChart_.DrawSeb(g, (float)(num6 - 11 + num11), (float)(num7 + num10 + num9), 2, 0);
+					num11 = -(this.loopCounter_ % 11);
+					num10 = -1;
+					this.apdat_.resChart_.DrawSeb(g, (float)(num6 + num11), (float)(num7 + num10 + num9 + 7), 2, 1);
+					g.ClearClip();
+				}
+				else if (this.type_ == SubForm.TYPE_NEW_DANCE)
+				{
+					this.resEvents_[num].DrawSeb(g, 120f, (float)(num2 + 40), 1);
+					g.SetClip(84f, (float)(num2 + 40 - 10), 72f, 64f);
+					this.apdat_.DrawTheater(g, 108, num2 + 70 - 21 + 15, false, 0, true, this.item_.id_, this.loopCounter_);
+					g.ClearClip();
+				}
+				g.SetClip(28f, (float)(num2 + 90), 182f, (float)num3);
+				string text2 = null;
+				if (this.type_ == 17)
+				{
+					if (this.arg1_ == 0)
+					{
+						text2 = ((!this.chipModel_.Check(128)) ? MyFormBase.LT("新たに") : string.Empty) + MyFormBase.LT("<co=3c64c8><0></co>が\n建築出来るようになりました!!", new object[]
+						{
+							this.chipModel_.name_
+						});
+					}
+					else
+					{
+						text2 = MyFormBase.LT("<co=3c64c8><0></co>を\n貰いました!!", new object[]
+						{
+							this.chipModel_.name_
+						});
+					}
+				}
+				if (this.type_ == SubForm.TYPE_DIPLOMATIC_RELATIONS)
+				{
+					if (this.arg2_ == 1)
+					{
+						text2 = MyFormBase.LT("新しい島\n<co=3c64c8><0></co>への\n航路が開通しました!!", new object[]
+						{
+							this.apdat_.countryData_[this.arg1_].name_
+						});
+					}
+					else
+					{
+						text2 = MyFormBase.LT("新しい国\n<co=3c64c8><0></co>を\n紹介してもらいました!!", new object[]
+						{
+							this.apdat_.countryData_[this.arg1_].name_
+						});
+					}
+				}
+				if (this.type_ == SubForm.TYPE_NEW_DANCE)
+				{
+					text2 = MyFormBase.LT("新たに<co=3c64c8><0></co>が\nｼｱﾀｰに設定出来るように\nなりました!!", new object[]
+					{
+						this.item_.name_
+					});
+				}
+				TextLayout.Draw(g, text2, 28f, (float)(num2 + 90), 182f, 44f, Graphics.GetColorOfRGB(30, 30, 30), 4, 14);
+				g.ClearClip();
+				if (this.frame_ >= 17)
+				{
+					this.apdat_.resCom_.seb[8].Draw(g, 203f, (float)(num2 + 145), this.apdat_.resCom_.img, -1);
+					GameView.AddTouch(2);
+				}
+			}
+			else if (this.type_ == 29)
+			{
+				if (!this.apdat_.IsTopForm(this))
+				{
+					return;
+				}
+				Character character = this.apdat_.characters_[this.list1_[0]];
+				int wndFlag_BOX = MyFormBase.WNDFLAG_BOX;
+				int[] array = this.DrawWindow(g, 203, 154, "新しいお客様", 8, 8, 8, 80, wndFlag_BOX);
+				int num12 = array[MyFormBase.WNDRET_BOX_LEFT] + 10;
+				int num13 = array[MyFormBase.WNDRET_BOX_TOP] + 1;
+				int num14 = this.eventIds_[(int)this.page_];
+				ResourceManager resourceManager2 = this.resEvents_[num14];
+				int num15 = 31;
+				int num16 = num13 + 4;
+				int num17 = 178;
+				int num18 = 79;
+				resourceManager2.seb[0].DrawFrame(g, (float)num15, (float)num16, resourceManager2.img, this.frame2_, -1);
+				this.frame2_ = (this.frame2_ + 1) % resourceManager2.seb[0].GetMaxFrame();
+				g.SetClip(num15 + 1, num16 + 1, num17 - 1, num18 - 1);
+				int num19 = this.frame_ % resourceManager2.seb[4].GetMaxFrame();
+				resourceManager2.DrawSeb(g, (float)(num15 + num17 / 2 - 67), (float)(num16 + num18 - 24), 4, num19);
+				resourceManager2.DrawSeb(g, (float)(num15 + num17 / 2 + 9), (float)(num16 + num18 - 13), 5, num19);
+				resourceManager2.DrawSeb(g, (float)(num15 + num17 / 2 + 25), (float)(num16 + num18 - 13), 6, num19);
+				resourceManager2.DrawSeb(g, (float)(num15 + num17 / 2), (float)(num16 + num18), 2, 0);
+				resourceManager2.DrawSeb(g, (float)num15, (float)(num16 + num18), 1, 0);
+				num13 = num16 + num18 - 1;
+				this.apdat_.DrawHuman(g, 100, num13, 22, this.loopCounter_ / main.AppData.BODY_PARAMS[22][1] % this.apdat_.resBody_.seb[22].GetMaxFrame(), 1, character);
+				this.apdat_.DrawFukidashi(g, 100, num13 - 30, 0, this.loopCounter_);
+				g.ClearClip();
+				num13 = array[MyFormBase.WNDRET_BOX_BOTTOM] - 14;
+				string text3 = string.Empty;
+				if (this.list1_.Length == 1)
+				{
+					text3 = MyFormBase.LT("新たに<co=3c64c8><0></co>さんが\nお客様になりました!!", new object[]
+					{
+						this.apdat_.characters_[this.list1_[0]].name_
+					});
+				}
+				else
+				{
+					text3 = MyFormBase.LT("新たに <0>人のお客様が\n客層に追加されました!!", new object[]
+					{
+						(long)this.list1_.Length
+					});
+				}
+				TextLayout.Draw(g, text3, 28f, (float)num13, 182f, 28f, Graphics.GetColorOfRGB(30, 30, 30), 4, 14);
+				this.apdat_.resCom_.seb[8].Draw(g, (float)(array[MyFormBase.WNDRET_BOX_RIGHT] - 5), (float)(array[MyFormBase.WNDRET_BOX_BOTTOM] + 4), this.apdat_.resCom_.img, -1);
+				GameView.AddTouch(2);
+				this.frame_++;
+			}
+			else if (this.type_ == 18)
+			{
+				int flags_BOX_LEFT_ARW_RIGHT_ARW = MyFormBase.WNDFLAG_BOX | MyFormBase.WNDFLAG_LEFT_ARW | MyFormBase.WNDFLAG_RIGHT_ARW;
+				int[] array2 = this.DrawWindow(g, 218, 202, "客船情報 ", 8, 24, 21, 80, flags_BOX_LEFT_ARW_RIGHT_ARW, (int)this.page_, 2);
+				int num20 = array2[MyFormBase.WNDRET_BOX_LEFT] + 10;
+				int num21 = this.GetBoxHeaderY(array2[MyFormBase.WNDRET_BOX_TOP]);
+				if (this.page_ == 0)
+				{
+					g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
+					g.DrawString(this.apdat_.save_.strs[0], 120f, (float)num21, 2);
+					num21 = array2[MyFormBase.WNDRET_BOX_TOP] + 7 + 2;
+					g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
+					g.DrawString("最高魅力", (float)num20, (float)num21);
+					int num23 = 90;
+					int num24 = 122;
+					if (!MyFormBase.Jp())
+					{
+						num23 += 10;
+						num24 -= 10;
+					}
+					if (this.select_ == 0)
+					{
+						g.SetColor(AppData.COLOR_SELECT_BG);
+						g.FillRect((float)num23, (float)(num21 - 1), (float)num24, 14f);
+					}
+					GameView.AddTouch(g, 3, num23, num21 - 1, num24, 14, 131072);
+					int num25 = 0;
+					for (int i = 0; i < this.apdat_.maps_[0].buildings_.Size(); i++)
+					{
+						Building building = (Building)this.apdat_.maps_[0].buildings_.ElementAt(i);
+						if (building.Check(65536))
+						{
+							if (building.Check(16384))
+							{
+								if (num25 < building.attraction_)
+								{
+									num25 = building.attraction_;
+								}
+							}
+						}
+					}
+					if (num25 == 0)
+					{
+						g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
+						g.DrawString("--", 150f, (float)num21, 2);
+					}
+					else
+					{
+						this.apdat_.DrawNumImage(g, 74, string.Empty, (long)num25, string.Empty, 150, num21, 0, 2);
+					}
+					if (this.select_ == 0)
+					{
+						this.apdat_.resCom_.seb[0].Draw(g, 220f, (float)(num21 + 6), this.apdat_.resCom_.img, -1);
+					}
+					num21 += 16;
+					int num26 = 0;
+					for (int j = 0; j < this.apdat_.maps_[0].allHumans_.Size(); j++)
+					{
+						Human human = (Human)this.apdat_.maps_[0].allHumans_.ElementAt(j);
+						if (human.type_ == 1 && human.home_ != null)
+						{
+							num26++;
+						}
+					}
+					g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
+					g.DrawString("乗船客", (float)num20, (float)num21);
+					if (this.select_ == 1)
+					{
+						g.SetColor(AppData.COLOR_SELECT_BG);
+						g.FillRect((float)num23, (float)(num21 - 1), (float)num24, 14f);
+					}
+					GameView.AddTouch(g, 3, num23, num21 - 1, num24, 14, 131073);
+					g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
+					g.DrawString(MyFormBase.LT("<0>", new object[]
+					{
+						(long)num26
+					}), 150f, (float)num21, 2);
+					if (this.select_ == 1)
+					{
+						this.apdat_.resCom_.seb[0].Draw(g, 220f, (float)(num21 + 6), this.apdat_.resCom_.img, -1);
+					}
+					num21 += 16;
+					g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
+					g.DrawString("維持費", (float)num20, (float)num21);
+					if (this.select_ == 2)
+					{
+						g.SetColor(AppData.COLOR_SELECT_BG);
+						g.FillRect((float)num23, (float)(num21 - 1), (float)num24, 14f);
+					}
+					GameView.AddTouch(g, 3, num23, num21 - 1, num24, 14, 131074);
+					g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
+					g.DrawString(MyFormBase.LT("<0>/月", new object[]
+					{
+						MyFormBase.YEN((long)this.apdat_.GetTotalUpkeep())
+					}), 150f, (float)num21, 2);
+					if (this.select_ == 2)
+					{
+						this.apdat_.resCom_.seb[0].Draw(g, 220f, (float)(num21 + 6), this.apdat_.resCom_.img, -1);
+					}
+					num21 += 16;
+					g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
+					g.DrawString("来客", (float)num20, (float)num21);
+					g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
+					g.DrawString(MyFormBase.LT("<0>人", new object[]
+					{
+						JString.ValueOf(this.apdat_.save_.ints[21])
+					}), 115f, (float)num21, 4);
+					g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
+					g.DrawString("適用相性", 125f, (float)num21);
+					g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
+					g.DrawString(MyFormBase.LT("<0>個", new object[]
+					{
+						(long)this.apdat_.maps_[0].GetBonusNum()
+					}), (float)(array2[MyFormBase.WNDRET_BOX_RIGHT] - 10), (float)num21, 4);
+					num21 += 16;
+					num21 += 2;
+					for (int k = 0; k < 4; k++)
+					{
+						this.apdat_.resCom_.DrawSeb(g, (float)(num20 + 80 - 2), (float)num21, 112, 4 + k);
+						int num27 = num20 + 85;
+						int num28 = num21 - 1;
+						for (int l = 0; l < 5; l++)
+						{
+							int num29 = num27 + l * 18 + 2;
+							this.apdat_.resCom_.DrawSeb(g, (float)num29, (float)num28, 116, 0);
+						}
+						int[] array3 = AppData.EXAM_RANK_PARAM[this.apdat_.greatestExamRank_[k]];
+						int num30 = array3[0];
+						int num31 = array3[1];
+						for (int m = 0; m < 6; m++)
+						{
+							int num32 = num27 + m * 18 + 2;
+							if (m < num30)
+							{
+								this.apdat_.resCom_.DrawSeb(g, (float)num32, (float)num28, 116, 1);
+								int[] sprite = this.apdat_.resCom_.seb[116].GetSprite(1, 0);
+								int num33 = -15 + this.loopCounter_ % 15 * 2;
+								int val = AppData.Clamp(num33 + 2, 0, sprite[4] - 1);
+								if (num33 < 0)
+								{
+									num33 = 0;
+								}
+								int num34 = val - num33;
+								if (num34 > 0)
+								{
+									g.SetRenderMode(1, 255, 255);
+									g.DrawImage(this.apdat_.resCom_.img[sprite[1]], (float)(num32 + sprite[6] + num33), (float)(num28 + sprite[7]), sprite[2] + num33, sprite[3], num34, sprite[5]);
+									g.SetRenderMode(0, 255, 0);
+								}
+							}
+							if (m == num30)
+							{
+								if (num31 == 1)
+								{
+									if (num30 == 5)
+									{
+										num32 -= 2;
+										num28++;
+									}
+									this.apdat_.resCom_.DrawSeb(g, (float)num32, (float)num28, 110, 0);
+									int[] sprite2 = this.apdat_.resCom_.seb[110].GetSprite(0, 0);
+									int num35 = -15 + this.loopCounter_ % 15 * 2;
+									int val2 = AppData.Clamp(num35 + 2, 0, sprite2[4] - 1);
+									if (num35 < 0)
+									{
+										num35 = 0;
+									}
+									int num36 = val2 - num35;
+									if (num36 > 0)
+									{
+										g.SetRenderMode(1, 255, 255);
+										g.DrawImage(this.apdat_.resCom_.img[sprite2[1]], (float)(num32 + sprite2[6] + num35), (float)(num28 + sprite2[7]), sprite2[2] + num35, sprite2[3], num36, sprite2[5]);
+										g.SetRenderMode(0, 255, 0);
+									}
+								}
+							}
+						}
+						num21 += 16;
+					}
+					num21 = this.GetBoxFooterY(array2[MyFormBase.WNDRET_BOX_BOTTOM]);
+					g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
+					string text4 = string.Empty;
+					if (this.select_ == 0)
+					{
+						text4 = "船内で最も魅力的な施設です";
+					}
+					if (this.select_ == 1)
+					{
+						text4 = "現在乗船している人数です";
+					}
+					if (this.select_ == 2)
+					{
+						text4 = "毎月引かれる維持費の合計です";
+					}
+					g.DrawString(text4, 120f, (float)num21, 2);
+				}
+				else if (this.page_ == 1)
+				{
+					num20 -= 10;
+					string[] array4 = new string[]
+					{
+						"年間収支",
+						"月間収支"
+					};
+					g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
+					g.DrawString(array4[(int)this.select_], (float)(num20 + 10), (float)num21);
+					g.DrawString("収入", (float)(num20 + 88), (float)num21);
+					g.DrawString("支出", (float)(num20 + 166), (float)num21);
+					this.DrawScroll(g, array2, 2, 1, 0, 131072);
+					num20 = array2[MyFormBase.WNDRET_BOX_LEFT] + 10;
+					num21 = array2[MyFormBase.WNDRET_BOX_TOP];
+					long num37 = 0L;
+					long num38 = 0L;
+					long[][] recordReport = this.apdat_.recordReports_[((int)this.select_ + 1) % 2];
+					for (int n = 0; n <= 7; n++)
+					{
+						int num39 = num21 + 9 + n * 16;
+						string text5 = string.Empty;
+						long num40 = 0L;
+						long num41 = 0L;
+						if (n == 7)
+						{
+							text5 = "合計";
+							num40 = num37;
+							num41 = num38;
+						}
+						else
+						{
+							text5 = AppData.REPORTTEXT[n];
+							num40 = recordReport[0][n];
+							num41 = recordReport[1][n];
+							num37 += num40;
+							num38 += num41;
+						}
+						int num42 = 0;
+						if (!MyFormBase.Jp())
+						{
+							num42 = 20;
+						}
+						g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
+						g.DrawString(MyFormBase.LF("10,,+1"), text5, (float)(num20 + 64 + num42), (float)num39, 4);
+						int[] evenlyDivisionArea = this.apdat_.GetEvenlyDivisionArea(num20 + 69 + num42, array2[MyFormBase.WNDRET_BOX_RIGHT] - 10, 5, 0, 2);
+						if (BitUtil.Check(AppData.REPORTFLAGS[n], 1))
+						{
+							g.SetColor(Graphics.GetColorOfRGB(30, 30, 200));
+							g.DrawString(MyFormBase.LF("10,,+1"), MyFormBase.YEN("\\", num40), (float)evenlyDivisionArea[1], (float)num39, 4);
+						}
+						evenlyDivisionArea = this.apdat_.GetEvenlyDivisionArea(num20 + 148, array2[MyFormBase.WNDRET_BOX_RIGHT] - 10, 5, 1, 2);
+						if (BitUtil.Check(AppData.REPORTFLAGS[n], 2))
+						{
+							g.SetColor(Graphics.GetColorOfRGB(200, 30, 30));
+							g.DrawString(MyFormBase.LF("10,,+1"), MyFormBase.YEN("\\", num41), (float)evenlyDivisionArea[1], (float)num39, 4);
+						}
+						g.SetColor(Graphics.GetColorOfRGB(240, 240, 255));
+						g.DrawLine((float)(num20 + 24), (float)(num39 + 12), (float)(array2[MyFormBase.WNDRET_BOX_RIGHT] - 6), (float)(num39 + 12), 1f);
+					}
+					num21 = this.GetBoxFooterY(array2[MyFormBase.WNDRET_BOX_BOTTOM]);
+					g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
+					g.DrawString("来客", (float)(num20 + 100), (float)num21);
+					g.DrawString("人", (float)(array2[MyFormBase.WNDRET_BOX_RIGHT] - 10), (float)num21, 4);
+					g.SetColor(Graphics.GetColorOfRGB(30, 30, 200));
+					g.DrawString(JString.ValueOf(recordReport[0][7]), (float)(array2[MyFormBase.WNDRET_BOX_RIGHT] - 10 - 14), (float)num21, 4);
+				}
+			}
+			else if (this.type_ == 20)
+			{
+				int num43 = MyFormBase.WNDFLAG_BOX;
+				if (this.human_ != null)
+				{
+					num43 |= (MyFormBase.WNDFLAG_LEFT_ARW | MyFormBase.WNDFLAG_RIGHT_ARW);
+				}
+				int[] array5 = this.DrawWindow(g, 218, 186, "乗船客の情報", 8, 24, 21, 80, num43, (int)this.page_, 2);
+				this.apdat_.DrawBox(g, array5[MyFormBase.WNDRET_BOX_LEFT], array5[MyFormBase.WNDRET_BOX_TOP], array5[MyFormBase.WNDRET_BOX_RIGHT], array5[MyFormBase.WNDRET_BOX_BOTTOM]);
+				Character character2 = this.chara_;
+				int num44 = array5[MyFormBase.WNDRET_BOX_LEFT] + 10;
+				int num45 = this.GetBoxHeaderY(array5[MyFormBase.WNDRET_BOX_TOP]);
+				if (this.page_ == 0)
+				{
+					g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
+					g.DrawString(character2.name_, 115f, (float)num45, 2);
+					string text6 = string.Empty;
+					if (this.human_.inviteInvest_ != -1 || character2.Check(256))
+					{
+						text6 = "特別客";
+					}
+					else if (this.human_.customerType_ == 0)
+					{
+						text6 = "旅行客";
+					}
+					else
+					{
+						text6 = "移動客";
+					}
+					g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
+					g.DrawString(text6, (float)(array5[MyFormBase.WNDRET_BOX_RIGHT] - 10), (float)num45, 4);
+					this.apdat_.resCom_.DrawSeb(g, (float)num44, (float)(num45 - 4), 101, this.apdat_.countryData_[character2.hometown_].island_);
+					num45 = array5[MyFormBase.WNDRET_BOX_TOP] + 7 + 4;
+					int num46 = num44 + 30;
+					this.apdat_.DrawHuman(g, num46, num45 + 29, 7, this.loopCounter_ / 5 * 3 % this.apdat_.resBody_.seb[7].GetMaxFrame(), 1, character2);
+					num46 += 30;
+					num45 += 2;
+					g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
+					g.DrawString(MyFormBase.LF("10,,+1"), "出身地", 100f, (float)num45);
+					g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
+					g.DrawString(MyFormBase.LF("10,,+1"), this.apdat_.countryData_[character2.hometown_].name_, (float)(array5[MyFormBase.WNDRET_BOX_RIGHT] - 10), (float)num45, 4);
+					num45 += 16;
+					g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
+					g.DrawString(MyFormBase.LF("10,-12,+1"), "海域", 112f, (float)num45);
+					AreaData areaData = this.apdat_.areaData_[this.apdat_.countryData_[character2.hometown_].area_];
+					this.apdat_.DrawIcon(g, array5[MyFormBase.WNDRET_BOX_RIGHT] - 5 - 16, num45 - 2, areaData.icon_);
+					g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
+					g.DrawString(MyFormBase.LF("10,,+1"), areaData.name_, (float)(array5[MyFormBase.WNDRET_BOX_RIGHT] - 5 - 16 - 5), (float)num45, 4);
+					num45 += 18;
+					g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
+					g.DrawString(MyFormBase.LF("10,,+1"), "所持金", 100f, (float)num45);
+					int num47 = character2.GetMoney();
+					if (this.human_ != null)
+					{
+						num47 = this.human_.money_;
+					}
+					g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
+					g.DrawString(MyFormBase.LF("10,,+1"), MyFormBase.YEN((long)num47), (float)(array5[MyFormBase.WNDRET_BOX_RIGHT] - 5), (float)num45, 4);
+					num45 += 24;
+					if (!character2.Check(256))
+					{
+						g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
+						g.DrawString(MyFormBase.LF("10,,+1"), "ﾌｧﾝ数", (float)num44, (float)num45);
+						this.apdat_.DrawNumImage(g, 71, string.Empty, (long)character2.fan_, string.Empty, 95, num45 + 1, 0, 4);
+						g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
+						g.DrawString(MyFormBase.LF("10,,+1"), "期待感", 100f, (float)num45);
+						int num48 = 1;
+						if (character2.Check(512))
+						{
+							if (character2.hope_ >= 9)
+							{
+								num48 = 5;
+							}
+							else if (character2.hope_ >= 6)
+							{
+								num48 = 4;
+							}
+							else if (character2.hope_ >= 3)
+							{
+								num48 = 3;
+							}
+							else if (character2.hope_ >= 1)
+							{
+								num48 = 2;
+							}
+						}
+						else if (character2.hope_ >= 15)
+						{
+							num48 = 5;
+						}
+						else if (character2.hope_ >= 10)
+						{
+							num48 = 4;
+						}
+						else if (character2.hope_ >= 6)
+						{
+							num48 = 3;
+						}
+						else if (character2.hope_ >= 3)
+						{
+							num48 = 2;
+						}
+						for (int num49 = 0; num49 < 5; num49++)
+						{
+							int num50 = 0;
+							if (num49 < num48)
+							{
+								num50 = 1;
+							}
+							this.apdat_.resCom_.DrawSeb(g, (float)(array5[MyFormBase.WNDRET_BOX_RIGHT] - 10 - (5 - num49) * 13), (float)(num45 - 1), 104, num50);
+						}
+					}
+					num45 += 18;
+					g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
+					g.DrawString(MyFormBase.LF("10,,+1"), "ﾃﾝｼｮﾝ", 100f, (float)num45);
+					int num51 = 13;
+					int num52 = 50;
+					int num53 = array5[MyFormBase.WNDRET_BOX_RIGHT] - 10 - num52;
+					g.SetColor(Graphics.GetColorOfRGB(128, 128, 128));
+					g.FillRect((float)num53, (float)(num45 + 9), (float)(num52 - 1), 3f);
+					g.SetColor(Graphics.GetColorOfRGB(0, 0, 0));
+					g.FillRect((float)(num53 + 1), (float)(num45 + 9 + 1), (float)(num52 - 3), 1f);
+					int num54 = this.human_.exchangeDeciaml_ * (num52 - 3) / this.human_.GetExchangeDeciamlMax();
+					if (num54 > 0)
+					{
+						g.SetColor(Graphics.GetColorOfRGB(0, 255, 0));
+						g.FillRect((float)(num53 + 1), (float)(num45 + 9 + 1), (float)num54, 1f);
+					}
+					num53 = array5[MyFormBase.WNDRET_BOX_RIGHT] - 10 - (num51 * 2 - 1);
+					for (int num55 = 0; num55 < 2; num55++)
+					{
+						int num56 = 0;
+						if (this.human_ != null && num55 < this.human_.exchange_)
+						{
+							num56 = 1;
+						}
+						this.apdat_.resCom_.DrawSeb(g, (float)num53, (float)(num45 - 1), 92, num56);
+						num53 += num51;
+					}
+					num45 = array5[MyFormBase.WNDRET_BOX_BOTTOM] - 12 - 8;
+					if (character2.Check(256))
+					{
+						string text7 = MyFormBase.LT("審査中");
+						g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
+						g.DrawString(MyFormBase.LF("10,,+1"), text7, (float)num44, (float)num45);
+						int num57 = num44 + 55;
+						int num58 = 12;
+						int num59 = array5[MyFormBase.WNDRET_BOX_RIGHT] - 10 - num58 - num57 + 11;
+						if (!MyFormBase.Jp())
+						{
+							Font font = new Font(g.GetFont(null));
+							font.SetSize(10, true);
+							num57 += font.StringWidth(text7);
+							num58 = font.StringWidth("・");
+							num59 = array5[MyFormBase.WNDRET_BOX_RIGHT] - 10 - num58 - num57 + 11;
+						}
+						int num60 = num59 / num58 + 1;
+						for (int num61 = 0; num61 < this.loopCounter_ / 2 % num60; num61++)
+						{
+							g.DrawString(MyFormBase.LF("10,,+1"), "・", (float)(num57 + num61 * num58), (float)num45);
+						}
+					}
+					else
+					{
+						g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
+						g.DrawString(MyFormBase.LF("10,,+1"), "評価", (float)num44, (float)num45);
+						num53 = num44 + 30;
+						num51 = array5[MyFormBase.WNDRET_BOX_RIGHT] - 10 - 40 - num53;
+						int num62 = character2.GetEstimationMax();
+						if (character2.Check(16))
+						{
+							num62 = character2.GetSatisfactionMax();
+						}
+						this.apdat_.DrawSeb(g, num53, num45, this.apdat_.resCom_.seb[66], this.apdat_.resCom_.img, 0, 1000, 1000, num51, -1);
+						this.apdat_.resCom_.DrawSeb(g, (float)(num53 + num51), (float)num45, 66, 1);
+						if (character2 != null)
+						{
+							num54 = AppData.ClampMax(character2.estimation_ * (num51 - 6) / (num62 - 1), num51 - 6);
+							if (num54 > 0)
+							{
+								this.apdat_.DrawSeb(g, num53 + 3, num45 + 3, this.apdat_.resCom_.seb[67], this.apdat_.resCom_.img, 0, 1000, 1000, num54, -1);
+							}
+						}
+						g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
+						g.DrawString(MyFormBase.LF("10,,+1"), character2.estimation_ + "/" + num62, (float)(array5[MyFormBase.WNDRET_BOX_RIGHT] - 10), (float)num45, 4);
+					}
+					num45 += 16;
+					num45 = this.GetBoxFooterY(array5[MyFormBase.WNDRET_BOX_BOTTOM]);
+					g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
+					g.DrawString("乗船客の情報です", 120f, (float)num45, 2);
+				}
+				else if (this.page_ == 1)
+				{
+					Vector vector = this.human_.actionRecord_;
+					int num63 = vector.Size() + 1;
+					g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
+					g.DrawString("施設", (float)num44, (float)num45);
+					g.DrawString("料金", (float)(array5[MyFormBase.WNDRET_BOX_RIGHT] - 10), (float)num45, 4);
+					g.DrawString("満足", (float)(array5[MyFormBase.WNDRET_BOX_RIGHT] - 80), (float)num45, 4);
+					this.DrawScroll(g, array5, num63, 7, 0, -1);
+					num45 = array5[MyFormBase.WNDRET_BOX_TOP] + 7;
+					for (int num64 = this.scrollValue_; num64 < this.scrollValue_ + 7; num64++)
+					{
+						if (num64 >= num63)
+						{
+							break;
+						}
+						if (num64 == vector.Size())
+						{
+							g.SetColor(Graphics.GetColorOfRGB(133, 207, 242));
+							g.DrawLine((float)(array5[MyFormBase.WNDRET_BOX_LEFT] + 2), (float)num45, (float)(array5[MyFormBase.WNDRET_BOX_RIGHT] - 3), (float)num45, 1f);
+							num45 += 4;
+							g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
+							g.DrawString(MyFormBase.LF("10,,+1"), "合計", (float)num44, (float)num45);
+							int num65 = 0;
+							int num66 = 0;
+							for (int num67 = 0; num67 < vector.Size(); num67++)
+							{
+								object[] array6 = (object[])vector.ElementAt(num67);
+								int[] array7 = (int[])array6[1];
+								if (array7[1] != -1)
+								{
+									num65 += array7[1];
+								}
+								if (array7[2] != -1)
+								{
+									num66 += array7[2];
+								}
+							}
+							g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
+							g.DrawString(MyFormBase.LF("10,,+1"), MyFormBase.YEN((long)num65), (float)(array5[MyFormBase.WNDRET_BOX_RIGHT] - 10), (float)num45, 4);
+							g.DrawString(MyFormBase.LF("10,,+1"), MyFormBase.LT("<0>", new object[]
+							{
+								(long)num66
+							}), (float)(array5[MyFormBase.WNDRET_BOX_RIGHT] - 80), (float)num45, 4);
+						}
+						else
+						{
+							object[] array8 = (object[])vector.ElementAt(num64);
+							int[] array9 = (int[])array8[1];
+							g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
+							g.DrawString(MyFormBase.LF("10,,+1"), (string)array8[0], (float)num44, (float)num45);
+							g.DrawString(MyFormBase.LF("10,,+1"), (array9[1] != -1) ? MyFormBase.YEN((long)array9[1]) : string.Empty, (float)(array5[MyFormBase.WNDRET_BOX_RIGHT] - 10), (float)num45, 4);
+							g.DrawString(MyFormBase.LF("10,,+1"), (array9[2] != -1) ? MyFormBase.LT("<0>P", new object[]
+							{
+								(long)array9[2]
+							}) : string.Empty, (float)(array5[MyFormBase.WNDRET_BOX_RIGHT] - 80), (float)num45, 4);
+						}
+						num45 += 16;
+					}
+					num45 = this.GetBoxFooterY(array5[MyFormBase.WNDRET_BOX_BOTTOM]);
+					g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
+					g.DrawString("利用した施設の履歴です", 120f, (float)num45, 2);
+				}
+			}
+			else if (this.type_ == 21)
+			{
+				int wndFlag_BOX2 = MyFormBase.WNDFLAG_BOX;
+				int[] array10 = this.DrawWindow(g, 218, 186, "アイテムの購入", 8, 24, 21, 80, wndFlag_BOX2);
+				int num68 = array10[MyFormBase.WNDRET_BOX_LEFT] + 10;
+				int num69 = this.GetBoxHeaderY(array10[MyFormBase.WNDRET_BOX_TOP]);
+				this.DrawScroll(g, array10, this.ary1_.Size(), 5, 0, 131072);
+				g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
+				g.DrawString("価格", (float)(array10[MyFormBase.WNDRET_BOX_RIGHT] - 10), (float)num69, 4);
+				g.DrawString("在庫", (float)(array10[MyFormBase.WNDRET_BOX_RIGHT] - 80 + 9), (float)num69, 4);
+				g.DrawString("合計", (float)num68, (float)num69);
+				g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
+				g.DrawString(MyFormBase.LT("<0>種類", new object[]
+				{
+					(long)this.ary1_.Size()
+				}), (float)(num68 + 65), (float)num69, 4);
+				num69 = array10[MyFormBase.WNDRET_BOX_TOP] + 7;
+				for (int num70 = this.scrollValue_; num70 < this.scrollValue_ + 5; num70++)
+				{
+					if (num70 >= this.ary1_.Size())
+					{
+						break;
+					}
+					int num71 = ((JInteger)this.ary1_.ElementAt(num70)).IntValue();
+					ItemData itemData = this.apdat_.itemData_[num71];
+					if ((int)this.select_ == num70)
+					{
+						g.SetColor(AppData.COLOR_SELECT_BG);
+						g.FillRect((float)(num68 - 1), (float)(num69 - 1), (float)(array10[MyFormBase.WNDRET_BOX_RIGHT] - 10 - num68 + 1), 14f);
+					}
+					GameView.AddTouch(g, 11, num68 - 1, num69 - 1, array10[MyFormBase.WNDRET_BOX_RIGHT] - 10 - num68 + 2, 14, 131072 | num70, TouchOption.Create(16));
+					g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
+					g.DrawString(MyFormBase.LF("10,,+1"), itemData.name_, (float)(num68 + 20), (float)num69);
+					int purchaseCost = itemData.GetPurchaseCost();
+					g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
+					if (this.apdat_.save_.lngs[0] < (long)purchaseCost)
+					{
+						g.SetColor(Graphics.GetColorOfRGB(200, 0, 0));
+					}
+					g.DrawString(MyFormBase.LF("10,,+1"), MyFormBase.YEN((long)purchaseCost), (float)(array10[MyFormBase.WNDRET_BOX_RIGHT] - 10), (float)num69, 4);
+					this.apdat_.DrawIcon(g, num68, num69 - 3, itemData.icon_);
+					if (itemData.new_)
+					{
+						this.apdat_.resCom_.DrawSeb(g, (float)(num68 - 6), (float)(num69 - 2), 108);
+					}
+					if (itemData.saleNum_ != -1)
+					{
+						if (!itemData.Check(2))
+						{
+							this.apdat_.DrawNumImage(g, 31, string.Empty, (long)itemData.saleNum_, string.Empty, array10[MyFormBase.WNDRET_BOX_RIGHT] - 80, num69 + 2, 0, 4);
+						}
+					}
+					if ((int)this.select_ == num70)
+					{
+						this.apdat_.resCom_.seb[1].Draw(g, (float)(num68 - 10), (float)(num69 + 6), this.apdat_.resCom_.img, -1);
+					}
+					num69 += 16;
+					if (itemData.new_)
+					{
+						this.list2_[itemData.id_]++;
+					}
+				}
+				if (this.ary1_.Size() == 0)
+				{
+					g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
+					g.DrawString("在庫切れです", 120f, (float)num69, 2);
+				}
+				num69 = array10[MyFormBase.WNDRET_BOX_BOTTOM] - 21 - 16;
+				g.SetColor(Graphics.GetColorOfRGB(133, 207, 242));
+				g.DrawLine((float)(array10[MyFormBase.WNDRET_BOX_LEFT] + 2), (float)num69, (float)(array10[MyFormBase.WNDRET_BOX_RIGHT] - 3), (float)num69, 1f);
+				num69 += 4;
+				ItemData itemData2 = null;
+				if ((int)this.select_ < this.ary1_.Size())
+				{
+					itemData2 = this.apdat_.itemData_[((JInteger)this.ary1_.ElementAt((int)this.select_)).IntValue()];
+				}
+				if (itemData2 != null)
+				{
+					if (itemData2.Check(16))
+					{
+						TextLayout.Draw(MyFormBase.LF("10,,+1"), g, itemData2.explain_, (float)(array10[MyFormBase.WNDRET_BOX_LEFT] + 10), (float)num69, (float)(array10[MyFormBase.WNDRET_BOX_RIGHT] - array10[MyFormBase.WNDRET_BOX_LEFT] - 20), 32f, Graphics.GetColorOfRGB(30, 30, 30), 4, 0);
+					}
+					else
+					{
+						TextLayout.Draw(MyFormBase.LF("10,,+1"), g, itemData2.explain_, (float)(array10[MyFormBase.WNDRET_BOX_LEFT] + 10), (float)num69, (float)(array10[MyFormBase.WNDRET_BOX_RIGHT] - array10[MyFormBase.WNDRET_BOX_LEFT] - 20), 32f, Graphics.GetColorOfRGB(30, 30, 30), 4, 0);
+					}
+					if (!itemData2.Check(2))
+					{
+						g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
+						g.DrawString(MyFormBase.LF(",+22"), "所有数", 130f, (float)(num69 + 16));
+						int num72 = itemData2.stock_;
+						if (itemData2.category_ == 2)
+						{
+							num72 = this.apdat_.haveChipModels_[itemData2.purchaseScript_[0][1]];
+						}
+						g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
+						g.DrawString(MyFormBase.LT("<0>", new object[]
+						{
+							(long)num72
+						}), (float)(array10[MyFormBase.WNDRET_BOX_RIGHT] - 10), (float)(num69 + 16), 4);
+					}
+				}
+				num68 = array10[MyFormBase.WNDRET_BOX_LEFT] + 5;
+				num69 = this.GetBoxFooterY(array10[MyFormBase.WNDRET_BOX_BOTTOM]);
+				g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
+				g.DrawString("決定キーで購入します", 120f, (float)num69, 2);
+			}
+			else
+			{
+				this._draw2_2(g);
+			}
+		}
+	}
+}
