@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
 using main;
-using bririlin;
 using bririlin.unity.ui;
 using form;
 

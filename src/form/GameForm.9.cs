@@ -9,7 +9,6 @@ using main;
 using data;
 using game;
 using surface;
-using sub;
 using java.lang;
 namespace form
 {

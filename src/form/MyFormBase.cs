@@ -524,7 +524,7 @@ namespace form
 			return Replace(Language.TranslateText(text, true), JString.ValueOf(arg));
 		}
 
-		public TextFormat LF(string format)
+		public static TextFormat LF(string format)
 		{
 			return TextFormat.Create(format);
 		}

@@ -1,8 +1,7 @@
 using bririlin.common.cfg;
 using bririlin.unity.ui;
 using bririlin.unity.util;
-using dalviren;
-using dalviren.panel;
+using panel;
 using main;
 using data;
 using game;

@@ -4,13 +4,11 @@ using UnityEngine;
 
 using main;
 using surface;
-using surface.widget;
 using java.lang;
 using java.io;
-using Boolean = System.Boolean; using Byte = System.Byte; using Character = System.Char; using Double = System.Double; using Exception = System.Exception; using Float = System.Single; using Integer = System.Int32; using Long = System.Int64; using Math = lib.Math; using NoSuchElementException = System.Exception; using Object = System.Object; using ObjectStreamConstants = lib.ObjectStreamConstants; using RuntimeException = System.Exception; using Short = System.Int16; using StringBuffer = System.Text.StringBuilder; using String = System.String; using StringIndexOutOfBoundsException = System.IndexOutOfRangeException; using Thread = System.Threading.Thread;
+using Boolean = System.Boolean; using Byte = System.Byte; using Character = System.Char; using Double = System.Double; using Exception = System.Exception; using Float = System.Single; using Integer = System.Int32; using Long = System.Int64; using NoSuchElementException = System.Exception; using Object = System.Object; using RuntimeException = System.Exception; using Short = System.Int16; using StringBuffer = System.Text.StringBuilder; using String = System.String; using StringIndexOutOfBoundsException = System.IndexOutOfRangeException; using Thread = System.Threading.Thread;
 using bririlin.unity.form;
 using bririlin.unity.ui;
-using bririlin.androidtool;
 
 
 namespace form

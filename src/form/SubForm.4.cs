@@ -157,7 +157,7 @@ namespace form
 				if ( b.humans_.Size()>0 ){
 					game.Human human=(game.Human)b.humans_.FirstElement();
 					int[] node=chipModel_.nodes_[0];
-					apdat_.DrawHuman( g,cxx+node[2]+node[5],cxy+node[3]+node[6],node[8], 0,1.0f, human.GetCharacter() );
+					apdat_.DrawHuman( g,cxx+node[2]+node[5],cxy+node[3]+node[6],node[8], 0,1, human.GetCharacter() );
 				}
 			}
 		}
@@ -498,7 +498,7 @@ namespace form
 			g.DrawString( LF("10,,+1"), LT("<0>月",human[0]+1), x+6,y );
 		} else {
 			int motion=0;
-			apdat_.DrawHuman( g,x+6,y+12, 0,0,1.0f, apdat_.characters_[ human[0] ], motion );
+			apdat_.DrawHuman( g,x+6,y+12, 0,0,1, apdat_.characters_[ human[0] ], motion );
 			g.SetColor( Graphics.GetColorOfRGB( 30,30,30 ) );
 			g.DrawString( LF("10,,+1"), apdat_.characters_[ human[0] ].name_, x+15,y );
 			if ( human[2]!=-1 ){

@@ -1,5 +1,3 @@
-using bririlin.sound;
-using bririlin.unity.ex;
 using bririlin.unity.surface;
 using bririlin.unity.ui;
 using bririlin.unity.util;
@@ -15,7 +13,6 @@ using main;
 
 using surface;
 
-using _0_Master;
 
 namespace form
 {
@@ -240,7 +237,7 @@ namespace form
 				int flags_BOX_LEFT_ARW_RIGHT_ARW = MyFormBase.WNDFLAG_BOX | MyFormBase.WNDFLAG_LEFT_ARW | MyFormBase.WNDFLAG_RIGHT_ARW;
 				int[] array2 = this.DrawWindow(g, 218, 202, "客船情報 ", 8, 24, 21, 80, flags_BOX_LEFT_ARW_RIGHT_ARW, (int)this.page_, 2);
 				int num20 = array2[MyFormBase.WNDRET_BOX_LEFT] + 10;
-				int num21 = this.GetBoxHeaderY(array2[MyFormBase.WNDRET_BOX_TOP]);
+				int num21 = GetBoxHeaderY(array2[MyFormBase.WNDRET_BOX_TOP]);
 				if (this.page_ == 0)
 				{
 					g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
@@ -414,7 +411,7 @@ namespace form
 						}
 						num21 += 16;
 					}
-					num21 = this.GetBoxFooterY(array2[MyFormBase.WNDRET_BOX_BOTTOM]);
+					num21 = GetBoxFooterY(array2[MyFormBase.WNDRET_BOX_BOTTOM]);
 					g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
 					string text4 = string.Empty;
 					if (this.select_ == 0)
@@ -491,7 +488,7 @@ namespace form
 						g.SetColor(Graphics.GetColorOfRGB(240, 240, 255));
 						g.DrawLine((float)(num20 + 24), (float)(num39 + 12), (float)(array2[MyFormBase.WNDRET_BOX_RIGHT] - 6), (float)(num39 + 12), 1f);
 					}
-					num21 = this.GetBoxFooterY(array2[MyFormBase.WNDRET_BOX_BOTTOM]);
+					num21 = GetBoxFooterY(array2[MyFormBase.WNDRET_BOX_BOTTOM]);
 					g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
 					g.DrawString("来客", (float)(num20 + 100), (float)num21);
 					g.DrawString("人", (float)(array2[MyFormBase.WNDRET_BOX_RIGHT] - 10), (float)num21, 4);
@@ -510,7 +507,7 @@ namespace form
 				this.apdat_.DrawBox(g, array5[MyFormBase.WNDRET_BOX_LEFT], array5[MyFormBase.WNDRET_BOX_TOP], array5[MyFormBase.WNDRET_BOX_RIGHT], array5[MyFormBase.WNDRET_BOX_BOTTOM]);
 				Character character2 = this.chara_;
 				int num44 = array5[MyFormBase.WNDRET_BOX_LEFT] + 10;
-				int num45 = this.GetBoxHeaderY(array5[MyFormBase.WNDRET_BOX_TOP]);
+				int num45 = GetBoxHeaderY(array5[MyFormBase.WNDRET_BOX_TOP]);
 				if (this.page_ == 0)
 				{
 					g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
@@ -686,7 +683,7 @@ namespace form
 						g.DrawString(MyFormBase.LF("10,,+1"), character2.estimation_ + "/" + num62, (float)(array5[MyFormBase.WNDRET_BOX_RIGHT] - 10), (float)num45, 4);
 					}
 					num45 += 16;
-					num45 = this.GetBoxFooterY(array5[MyFormBase.WNDRET_BOX_BOTTOM]);
+					num45 = GetBoxFooterY(array5[MyFormBase.WNDRET_BOX_BOTTOM]);
 					g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
 					g.DrawString("乗船客の情報です", 120f, (float)num45, 2);
 				}
@@ -749,7 +746,7 @@ namespace form
 						}
 						num45 += 16;
 					}
-					num45 = this.GetBoxFooterY(array5[MyFormBase.WNDRET_BOX_BOTTOM]);
+					num45 = GetBoxFooterY(array5[MyFormBase.WNDRET_BOX_BOTTOM]);
 					g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
 					g.DrawString("利用した施設の履歴です", 120f, (float)num45, 2);
 				}
@@ -759,7 +756,7 @@ namespace form
 				int wndFlag_BOX2 = MyFormBase.WNDFLAG_BOX;
 				int[] array10 = this.DrawWindow(g, 218, 186, "アイテムの購入", 8, 24, 21, 80, wndFlag_BOX2);
 				int num68 = array10[MyFormBase.WNDRET_BOX_LEFT] + 10;
-				int num69 = this.GetBoxHeaderY(array10[MyFormBase.WNDRET_BOX_TOP]);
+				int num69 = GetBoxHeaderY(array10[MyFormBase.WNDRET_BOX_TOP]);
 				this.DrawScroll(g, array10, this.ary1_.Size(), 5, 0, 131072);
 				g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
 				g.DrawString("価格", (float)(array10[MyFormBase.WNDRET_BOX_RIGHT] - 10), (float)num69, 4);
@@ -857,7 +854,7 @@ namespace form
 					}
 				}
 				num68 = array10[MyFormBase.WNDRET_BOX_LEFT] + 5;
-				num69 = this.GetBoxFooterY(array10[MyFormBase.WNDRET_BOX_BOTTOM]);
+				num69 = GetBoxFooterY(array10[MyFormBase.WNDRET_BOX_BOTTOM]);
 				g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
 				g.DrawString("決定キーで購入します", 120f, (float)num69, 2);
 			}

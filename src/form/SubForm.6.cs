@@ -1,8 +1,6 @@
 using System;
-using bririlin.lang;
 using bririlin.unity.ui;
 using bririlin.unity.surface;
-using bririlin.util;
 using java.lang;
 using data;
 using game;

@@ -1,30 +1,11 @@
 using UnityEngine;
 
 using main;
-using sound;
-using system;
-using tools;
-using device;
-using bririlin;
 using bririlin.unity.ui;
 using surface;
-using surface.ui;
-using MyModel;
 
 namespace form {
-	public class SubForm : MyFormBase { // 2014/06/10
-		public const		int		TYPE_LODGING_GROUP_LIST	= 32;
-        public const		int		TYPE_CRUISE_PLAN	= 37;
-        public const		int		TYPE_CRUISE_PLAN_CHANGE	= 38;
-        public const		int		TYPE_OPEN_COUNTRY_SELECT	= 48;
-        public const		int		TYPE_NEW_DANCE	= 52;
-//---------------------------------------------------------
-//	members
-//---------------------------------------------------------
-		private		AppData		apdat_;
-				public	int		type_;
-		private		int		select_;
-        private     int     loopCounter_;
+	public partial class SubForm : MyFormBase { // 2014/06/10
         /// <summary>
         /// Draws the cruise plan window for both the view and change variants; any other type_
         /// falls through to _draw3. Every stop index in cruisePlan_ must be -1 or a valid
@@ -45,7 +26,7 @@ namespace form {
                 }
                 int[] box = this.DrawWindow(g, 218, 202, caption, 8, 8, 21, 80, flag);
                 int		x = box[WNDRET_BOX_LEFT] + 10;
-                int		y = this.GetBoxHeaderY(box[WNDRET_BOX_TOP]);
+                int		y = GetBoxHeaderY(box[WNDRET_BOX_TOP]);
 
                 int l = box[WNDRET_BOX_LEFT] + 2;
                 int r = box[WNDRET_BOX_RIGHT] - 3;
@@ -231,7 +212,7 @@ namespace form {
                 TextLayout.Draw(g, text0, box[WNDRET_BOX_LEFT] + 10, y, box[WNDRET_BOX_RIGHT] - box[WNDRET_BOX_LEFT] - 20, 32, Graphics.GetColorOfRGB(30, 30, 30), 6, 0);
 
 
-                y = this.GetBoxFooterY(box[WNDRET_BOX_BOTTOM]);
+                y = GetBoxFooterY(box[WNDRET_BOX_BOTTOM]);
                 if (this.type_ == TYPE_CRUISE_PLAN) {
                     g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
                     g.DrawString("4月と10月に変更出来ます", 120, y, 2);

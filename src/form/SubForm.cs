@@ -6,7 +6,6 @@ using bririlin.unity.ui;
 using bririlin.unity.util;
 using data;
 using main;
-using MyModel;
 namespace form
 {
 	public partial class SubForm:MyFormBase

@@ -1,6 +1,5 @@
 namespace form {
 using System;
-using framework;
 using java.lang;
 using java.util;
 using data;

@@ -7,7 +7,6 @@ using bririlin.unity.surface;
 using bririlin.common.cfg;
 using bririlin.unity.form;
 using panel;
-using system.form;
 using main;
 using data;
 using java.lang;

@@ -1,8 +1,8 @@
 using System;
 using bririlin.common.cfg;
 using bririlin.unity.util;
-using game.main;
-using game.data;
+using main;
+using data;
 using java.util;
 using UnityEngine;
 using Random = System.Random;

@@ -1,6 +1,6 @@
 using UnityEngine;
 using main;
-using game.data;
+using data;
 using bririlin.unity.map;
 using bririlin.unity.util;
 using bririlin.unity.math;

@@ -172,7 +172,7 @@ public partial class Human
 			{
 				data.Character c = GetCharacter();
 				if (c.Check(FLAG_TRUNK))
-					apdat_.examLog_[0].Init(stayTmp_, this, 0, (ChipModel)null, -1, false);
+					apdat_.examLog_[0].Init(stayTmp_, this, 0, (int[])null, -1, false);
 				int charge = PayVisitCharge(stayTmp_);
 				AddCommandWait(20);
 				AddCommandPayVisitSatisfaction();

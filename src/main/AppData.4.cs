@@ -936,14 +936,14 @@ namespace main
 		    // on odd rows, and 2 at each turn.
 		    if(human.queueType_ == 5) {
 			    index += 1;
-			    int[] cell = mapChips[yi][xi].GetCenter();
+			    int[] center = mapChips[yi][xi].GetCenter();
 			    int div = index / 4;
 			    int mod = index % 4;
 			    if((div % 2) == 1) {
 				    mod = 3 - (index % 4);
 			    }
-			    this.getOrderPosition_tmp[0] = cell[0] -  6 + mod * 7 * 2 + div * 7 * 2;
-			    this.getOrderPosition_tmp[1] = cell[1] +  3 + mod * 7 - div * 7;
+			    this.getOrderPosition_tmp[0] = center[0] -  6 + mod * 7 * 2 + div * 7 * 2;
+			    this.getOrderPosition_tmp[1] = center[1] +  3 + mod * 7 - div * 7;
 			    this.getOrderPosition_tmp[2] = -1;
 			    if(index > 0) {
 				    if((div % 2) == 0) {
@@ -1015,7 +1015,7 @@ namespace main
 		    int[] cell = mapChips[yi + DIRECT1[dir][1]][xi + DIRECT1[dir][0]].GetCenter();
 		
 		    // Indices past the table all share its last point.
-		    int[] point = tmp[this.ClampMax(index, tmp.Length - 1)];
+		    int[] point = tmp[AppData.ClampMax(index, tmp.Length - 1)];
 		    int offsetX, offsetY;
 		    // Same quarter-turn rule as RotatePoint.
 		    if(dir == 0) {

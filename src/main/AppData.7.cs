@@ -343,14 +343,14 @@ public partial class AppData
 					// A random 40–59% of the booked passengers are placed directly on the pier. On
 					// the first port call, or when re-entering the same port, the share is a
 					// third. It is raised to at least 5, but never above the booking count.
-					int num = reserveNum * (40 + this.Random(20)) / 100;
+					int num = reserveNum * (40 + AppData.Random(20)) / 100;
 					if (this.save_.ints[58] == 0 || lastVisitPortId == id)
 					{
 						num = reserveNum / 3;
 					}
 					if (num < 5)
 					{
-						num = this.ClampMax(5, reserveNum);
+						num = AppData.ClampMax(5, reserveNum);
 					}
 					if (num > 0)
 					{
@@ -415,10 +415,10 @@ public partial class AppData
 						// Never tries to place more people than there are free tiles. This matters
 						// because the first placement loop below retries until it finds a free
 						// tile.
-						num = this.ClampMax(num, walkCount);
+						num = AppData.ClampMax(num, walkCount);
 						while (num > 0)
 						{
-							int index = this.Random(cs.Size());
+							int index = AppData.Random(cs.Size());
 							data.Character c = (data.Character)cs.ElementAt(index);
 							game.MapChip wpt = null;
 							if (lastVisitPortId == id || this.save_.ints[58] == 0)
@@ -427,8 +427,8 @@ public partial class AppData
 								int wy = gwCm.yi_ - 10;
 								while (true)
 								{
-									int k = this.Random(usesCustomerWalk[0].Length);
-									int j = this.Random(usesCustomerWalk.Length);
+									int k = AppData.Random(usesCustomerWalk[0].Length);
+									int j = AppData.Random(usesCustomerWalk.Length);
 									if (usesCustomerWalk[j][k])
 									{
 										continue;
@@ -444,8 +444,8 @@ public partial class AppData
 								// up after 100 tries, and a null wpt then ends all placement.
 								for (int i = 0; i < 100; i++)
 								{
-									int wi = this.Clamp(si + this.Random(4) - 2, map1.portRect_[0], map1.portRect_[2]);
-									int wj = this.Clamp(sj + this.Random(3) - 1, map1.portRect_[1], sy);
+									int wi = AppData.Clamp(si + AppData.Random(4) - 2, map1.portRect_[0], map1.portRect_[2]);
+									int wj = AppData.Clamp(sj + AppData.Random(3) - 1, map1.portRect_[1], sy);
 									int x = wi - map1.portRect_[0];
 									int y = wj - map1.portRect_[1];
 									if (usesCustomerWalk[y][x])
@@ -507,7 +507,7 @@ public partial class AppData
 			// here, so the times are 0, 10, 20 and so on, in draw order.
 			while (cs.Size() > 0)
 			{
-				int index = this.Random(cs.Size());
+				int index = AppData.Random(cs.Size());
 				data.Character c = (data.Character)cs.ElementAt(index);
 				int time = customerTaskCount;
 				time = time + customerTaskTime * 10;
@@ -575,11 +575,11 @@ public partial class AppData
 			for (int j = 0; j < bs.Size(); j++)
 			{
 				// Each building of model 24 gets a staff member with 50% chance.
-				if (this.Random(2) == 0)
+				if (AppData.Random(2) == 0)
 				{
 					continue;
 				}
-				data.Character c = this.characters_[staff[this.Random(staff.Length)]];
+				data.Character c = this.characters_[staff[AppData.Random(staff.Length)]];
 				game.Human h = this.CreateHuman(map1, 2, c.id_);
 				game.MapChip b = ((game.Building)bs.ElementAt(j)).mapchip_;
 				int[] m = b.GetCenter();
@@ -676,7 +676,7 @@ public partial class AppData
 				// Lower score means nearer and richer. Deck difference counts like 12 tiles. The
 				// money factor runs from 300% with no money down to 100% at twice the ticket price
 				// or more. With money equal to the price it is 200%.
-				int random_pt = 300 - this.Clamp(h.money_ * 100 / ticketPrice, 0, 200);
+				int random_pt = 300 - AppData.Clamp(h.money_ * 100 / ticketPrice, 0, 200);
 				hmd[1] = hmd[1] * random_pt / 100;
 				if (hmd[1] <= 0)
 				{
@@ -719,7 +719,7 @@ public partial class AppData
 				int[] visitData = (int[])visitable_humans.ElementAt(j);
 				rand_max += visitData[1];
 			}
-			int rand = this.Random(rand_max);
+			int rand = AppData.Random(rand_max);
 			rand_max = 0;
 			for (int j = 0; j < visitable_humans.Size(); j++)
 			{
@@ -768,7 +768,7 @@ public partial class AppData
 					data.Character c = this.characters_[cd.people_[i]];
 					if (c.Check(1) && c.state_ == 1)
 					{
-						c.reserve_ = this.ClampMax(1, totalReserve);
+						c.reserve_ = AppData.ClampMax(1, totalReserve);
 						totalReserve -= c.reserve_;
 						if (totalReserve <= 0)
 						{
@@ -800,7 +800,7 @@ public partial class AppData
 						decideNum++;
 					}
 				}
-				if (this.Random(100) < decidePt)
+				if (AppData.Random(100) < decidePt)
 				{
 					decideNum++;
 				}
@@ -813,7 +813,7 @@ public partial class AppData
 					{
 						continue;
 					}
-					addRes += this.ClampMin(this.countryData_[this.cruisePlan_[i]].resort_ - 10, 0);
+					addRes += AppData.ClampMin(this.countryData_[this.cruisePlan_[i]].resort_ - 10, 0);
 					cpCount++;
 				}
 				if (cpCount >= 2)
@@ -824,7 +824,7 @@ public partial class AppData
 					addRes = addRes * 150 / 200;
 				}
 				decideNum += addRes / 10;
-				if (addRes > 0 && this.Random(10) < addRes % 10)
+				if (addRes > 0 && AppData.Random(10) < addRes % 10)
 				{
 					decideNum++;
 				}
@@ -861,7 +861,7 @@ public partial class AppData
 					int rand = this.RandomChoice(p, p_total);
 					this.characters_[ids[rand]].reserve_++;
 					int tmp = p[rand];
-					p[rand] = this.ClampMin(p[rand] / 2, 1);
+					p[rand] = AppData.ClampMin(p[rand] / 2, 1);
 					if (this.characters_[ids[rand]].Check(16))
 					{
 						p[rand] = 0;
@@ -892,10 +892,10 @@ public partial class AppData
 					{
 						break;
 					}
-					int index = this.Random(notOneCharacters.Size());
+					int index = AppData.Random(notOneCharacters.Size());
 					data.Character c = (data.Character)notOneCharacters.ElementAt(index);
 					c.reserve_--;
-					index = this.Random(usableid.Size());
+					index = AppData.Random(usableid.Size());
 					c = this.characters_[((java.lang.JInteger)usableid.ElementAt(index)).IntValue()];
 					c.reserve_++;
 					usableid.RemoveElementAt(index);
@@ -925,7 +925,7 @@ public partial class AppData
 						{
 							pt = 90;
 						}
-						if (this.Random(100) < pt)
+						if (AppData.Random(100) < pt)
 						{
 							c.reserve_ = 1;
 						}
@@ -959,7 +959,7 @@ public partial class AppData
 					num++;
 				}
 			}
-			if (this.Random(100) < point)
+			if (AppData.Random(100) < point)
 			{
 				num++;
 			}
@@ -993,7 +993,7 @@ public partial class AppData
 				int rand = this.RandomChoice(p, p_total);
 				this.characters_[ids[rand]].reserve_++;
 				int tmp = p[rand];
-				p[rand] = this.ClampMin(p[rand] / 2, 1);
+				p[rand] = AppData.ClampMin(p[rand] / 2, 1);
 				p_total -= tmp - p[rand];
 			}
 			for (int i = 0; i < this.characters_.Length; i++)
@@ -1019,7 +1019,7 @@ public partial class AppData
 					{
 						pt = 40;
 					}
-					if (this.Random(100) < pt)
+					if (AppData.Random(100) < pt)
 					{
 						c.reserve_ = 1;
 					}

@@ -503,7 +503,7 @@ namespace main
                 // exceeds it. Example: weights {1,3} give index 0 for roll 0 and index 1 for rolls
                 // 1..3. Zero-weight slots are never chosen. With a total of zero, or a null or
                 // empty array, -1 is returned.
-                int num = this.Random(ratioTotal);
+                int num = AppData.Random(ratioTotal);
                 int num2 = 0;
                 for (int j = 0; j < ratio.Length; j++)
                 {
@@ -629,7 +629,7 @@ namespace main
                 }
                 while ((vector2.Size() > 0) && (vector.Size() < 2))
                 {
-                    int index = this.Random(vector2.Size());
+                    int index = AppData.Random(vector2.Size());
                     int num3 = ((JInteger) vector2.ElementAt(index)).IntValue();
                     this.countryData_[num3].ChangeState(1);
                     vector.AddElement(new JInteger(num3));
@@ -877,8 +877,8 @@ namespace main
             // combination can match, this loop never ends.
             while (true)
             {
-                character.gender_ = this.Random(2);
-                character.age_ = this.Random(3);
+                character.gender_ = AppData.Random(2);
+                character.age_ = AppData.Random(3);
                 Vector vector = new Vector();
                 for (int index = 0; index < this.characters_.Length; index++)
                 {
@@ -950,11 +950,11 @@ namespace main
                     continue;
                 }
                 int index5 = -1;
-                index5 = this.Random(vector.Size());
+                index5 = AppData.Random(vector.Size());
                 index5 = ((JInteger) vector.ElementAt(index5)).IntValue();
                 character.head_ = this.characters_[index5].head_;
                 character.sunglasses_ = this.characters_[index5].sunglasses_;
-                index5 = this.Random(vector2.Size());
+                index5 = AppData.Random(vector2.Size());
                 index5 = ((JInteger) vector2.ElementAt(index5)).IntValue();
                 for (int m = 0; m < character.body_.Length; m++)
                 {
