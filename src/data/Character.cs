@@ -16,6 +16,8 @@ namespace data{
 		
 		public const int STATE_UNFINDED = 0 ;
 		public const int STATE_FINDED = 1 ;
+		public const int ID_SCHAIR = 3 ;
+		public const int ID_CRUTCH = 8 ;
 		
 		
 		/// <summary>

@@ -125,6 +125,14 @@ namespace data {
 		public const int TYPE_BOW_DECK = 17;
 		/** タイプ: エレベーター */
 		public const int TYPE_ELEVETOR = 18;
+		public const int TYPE_STAIR = TYPE_STAIRWAY;
+		public const int TYPE_GROUND = TYPE_CARPET;
+		public const int TYPE_WALLPAPER = TYPE_PICTURE;
+		public const int MASK_FLAG_WALLPAPER = FLAG_CONTINUE;
+		public const int STATE_NEW = STATE_UNFINDED;
+		public const int STATUS_ALIVE = FLAG_EXPOSURE;
+		public const int ID_GANGWAY_IN = 137;
+		public const int ID_DINING = 138;
 
 		/** データID: 番台の性別 */
 		public const int DATA_BATH_GENDER = 0;

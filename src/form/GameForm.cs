@@ -445,6 +445,7 @@ namespace form
 
 		public void InitOffscreen()
 		{
+			this.ResetOffscreen();
 		}
 
 		public void GameScreenLayout(out int width, out int height, out Image.Format format, out Image.Filter filterMode)

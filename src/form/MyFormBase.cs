@@ -524,6 +524,20 @@ namespace form
 			return Replace(Language.TranslateText(text, true), JString.ValueOf(arg));
 		}
 
+		public static string LT(string text, params object[] args)
+		{
+			string arg = string.Empty;
+			for (int i = 0; i < args.Length; i++)
+			{
+				if (i > 0)
+				{
+					arg += "\t";
+				}
+				arg += JString.ValueOf(args[i]);
+			}
+			return Replace(Language.TranslateText(text, true), arg);
+		}
+
 		public static TextFormat LF(string format)
 		{
 			return TextFormat.Create(format);

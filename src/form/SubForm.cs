@@ -733,5 +733,330 @@ namespace form
 			form.pagesNum_ = ((form.textLay_.GetHeight() + 6) / (6 + 12) + (6 - 1)) / 6;
 			return form;
 		}
+		
+		/// <summary>
+		/// Tab labels of the build catalogue, indexed by BCATEGORY_.
+		/// </summary>
+		private static readonly System.String[] BCATEGORY_STR = new System.String[]{"環境", "工房", "観光"};
+		
+		/// <summary>
+		/// Head of the draw chain: draws types 0 to 15 (and the menus), then hands the rest to
+		/// _draw_2. A form is hidden until its first Update.
+		/// </summary>
+		private void _draw(Graphics g)
+		{
+			if (untilActiveHide_)
+			{
+				return;
+			}
+			if (IsMenu())
+			{
+				//メニュー
+				DrawMenu(g, type_ == TYPE_MAIN_MENU ? 0 : (type_ == TYPE_SORT_MENU ? 2 : 1));
+			}
+			else if (type_ == TYPE_TALK)
+			{
+				//会話
+				Character chara = apdat_.characters_[humanCharaIndex_];
+				int top = 120 - 96 / 2 + 60;
+				apdat_.DrawWindow(g, 218, 96, 60, chara.name_);
+				apdat_.DrawBox(g, 19, top + 22, 221, top + 90);
+				apdat_.DrawHuman(g, 32, top + 82, 0, 0, 1, chara);
+				textLay_.Draw(g, 45, top + 26);
+				if (textLay_.IsEnd())
+				{
+					apdat_.resCom_.seb[8].Draw(g, 216, top + 86, apdat_.resCom_.img, -1);
+				}
+				surface.GameView.AddTouch(2);
+			}
+			else if (type_ == TYPE_DIALOG || type_ == TYPE_NO_MYMENU || type_ == TYPE_SAVE)
+			{
+				//ダイアログ
+				int lines = StringUtil.Split(text_, "\n").Length;
+				if (type_ == TYPE_SAVE)
+				{
+					lines = 3;
+				}
+				int h = lines * 16 + 12;
+				if (type_ != TYPE_SAVE)
+				{
+					h += 24;
+				}
+				int top = 120 - h / 2;
+				apdat_.DrawBox(g, 16, top, 224, top + h);
+				TextLayout.Draw(g, text_, 24, top + 8, 192, lines * 16 - 4, Graphics.GetColorOfRGB(30, 30, 30), 4, 2);
+				if (type_ == TYPE_SAVE)
+				{
+					if (saveState_ == 2)
+					{
+						apdat_.resCom_.seb[8].Draw(g, 224 - 5, top + h - 5, apdat_.resCom_.img, -1);
+						surface.GameView.AddTouch(2);
+					}
+				}
+				else
+				{
+					int y = top + h - 20;
+					for (int i = 0; i < selectButtons_.Length; i++)
+					{
+						int x = 20 + 200 * (2 * i + 1) / (2 * selectButtons_.Length);
+						g.SetColor(Graphics.GetColorOfRGB(0, 0, 0));
+						int[] command = DrawCommand(g, selectButtons_[i], x, y, 2, select_ == i, 6, select_ == i);
+						surface.GameView.AddTouch(g, 2, command[0], command[1], command[2], command[3], 0x20000 | i);
+					}
+				}
+			}
+			else if (type_ == TYPE_EVENT)
+			{
+				//イベント
+				if (!apdat_.IsTopForm(this))
+				{
+					return;
+				}
+				int id = eventIds_[page_];
+				ResourceManager res = resEvents_[id];
+				int wy = 56;
+				apdat_.DrawWindow(g, 200, 170, 0, "イベント");
+				apdat_.DrawBox(g, 26, 113, 212, 199);
+				int anim = eventAnim_[id]++;
+				if (id == EVENT_SHIP)
+				{
+					int ax = 30;
+					int ay = wy + 2;
+					int aw = 178;
+					int ah = 79;
+					res.seb[RESSHIP_SEB_BG].DrawFrame(g, 29, ay, res.img, anim % res.seb[RESSHIP_SEB_BG].GetMaxFrame(), -1);
+					g.SetClip(ax, ay, aw, ah);
+					int idx = anim % res.seb[RESSHIP_SEB_SHIP_CHARA0].GetMaxFrame();
+					res.DrawSeb(g, ax + aw / 2 - 67, ay + ah - 24, RESSHIP_SEB_SHIP_CHARA0, idx);
+					res.DrawSeb(g, ax + aw / 2 + 9, ay + ah - 13, RESSHIP_SEB_SHIP_CHARA1, idx);
+					res.DrawSeb(g, ax + aw / 2 + 25, ay + ah - 13, RESSHIP_SEB_SHIP_CHARA2, idx);
+					res.DrawSeb(g, ax + aw / 2, ay + ah, RESSHIP_SEB_SHIP);
+					res.DrawSeb(g, ax, ay + ah, RESSHIP_SEB_PORT);
+					g.ClearClip();
+				}
+				else
+				{
+					res.seb[RESHAPPY_SEB_BG].DrawFrame(g, 29, wy + 2, res.img, 0, -1);
+					if (id == EVENT_SPECIAL)
+					{
+						res.seb[RESSPECIAL_SEB_MINIHAPPY].DrawFrame(g, 29, wy + 2, res.img, anim % res.seb[RESSPECIAL_SEB_MINIHAPPY].GetMaxFrame(), -1);
+						res.DrawSeb(g, 120, wy + 40, RESSPECIAL_SEB_BOX);
+					}
+					else
+					{
+						res.DrawSeb(g, 120, wy + 2 + 79, RESHAPPY_SEB_CHARA, anim % res.seb[RESHAPPY_SEB_CHARA].GetMaxFrame());
+					}
+				}
+				frame_++;
+				g.SetClip(28, wy + 90, 182, AppData.ClampMax(frame_ * 3, 255));
+				TextLayout.Draw(g, eventTexts_[page_], 28, wy + 90, 182, 44, Graphics.GetColorOfRGB(30, 30, 30), 4, 14);
+				g.ClearClip();
+				if (frame_ >= 17)
+				{
+					apdat_.resCom_.seb[8].Draw(g, 203, wy + 145, apdat_.resCom_.img, -1);
+					surface.GameView.AddTouch(2);
+				}
+			}
+			else if (type_ == TYPE_CONFIG)
+			{
+				//設定変更
+				int[] wnd = DrawWindow(g, 218, 232, MENU_STR[MENU_CONFIG], 8, 8, 21, WNDFLAG_BOX);
+				int x = wnd[WNDRET_BOX_LEFT] + 10;
+				int right = wnd[WNDRET_BOX_RIGHT] - 10;
+				int vx = right - 40;
+				int y = wnd[WNDRET_BOX_TOP] + 7;
+				for (int i = 0; i < CONFIG_NAMES.Length; i++)
+				{
+					// Update skips the currency row outside ja-JP and en-US, so it is not shown.
+					if (i == CONFIG_CURRENCY && Language.GetLanguageCode() != "ja-JP" && Language.GetLanguageCode() != "en-US")
+					{
+						continue;
+					}
+					int value = GetTouchValue(CONFIG_VALUES[i], 0);
+					if (CONFIG_VALUE_REVERSE[i])
+					{
+						value = (value + 1) % 2;
+					}
+					if (i == CONFIG_ORIENTATION)
+					{
+						value = value == -1 ? 0 : 1;
+					}
+					bool locked = i == CONFIG_SPEED && apdat_.sysSave_.ints[11] == 0;
+					if (select_ == i)
+					{
+						g.SetColor(AppData.COLOR_SELECT_BG);
+						g.FillRect(x - 1, y - 1, right - x + 2, 14);
+						apdat_.resCom_.seb[1].Draw(g, x - 10, y + 6, apdat_.resCom_.img, -1);
+					}
+					surface.GameView.AddTouch(g, 3, x - 1, y - 1, right - x + 2, 14, 0x20000 | i);
+					g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
+					g.DrawString(CONFIG_NAMES[i], x, y);
+					g.SetColor(locked ? Graphics.GetColorOfRGB(128, 128, 128) : Graphics.GetColorOfRGB(30, 30, 30));
+					if (CONFIG_VALUE_NAMES[i].Length > 0)
+					{
+						g.DrawString(CONFIG_VALUE_NAMES[i][value], vx, y, 2);
+					}
+					else
+					{
+						DrawMeter(g, vx - 20, y + 2, value, CONFIG_VALUE_MAX[i] - 1, CONFIG_VALUE_MAX[i] - 1);
+						g.DrawString("" + value, vx + 12, y, 2);
+					}
+					// The arrows click LEFT and RIGHT, which Update turns into the value change.
+					if (select_ == i && !locked && apdat_.IsTopForm(this))
+					{
+						surface.GameView.AddTouch(g, 1, vx - 36, y + 6, apdat_.resCom_.seb[9], 3, 16);
+						surface.GameView.AddTouch(g, 1, vx + 33, y + 6, apdat_.resCom_.seb[9], 1, 18);
+					}
+					y += 26;
+				}
+			}
+			else if (type_ == TYPE_MANUAL)
+			{
+				//遊び方
+				int[] wnd = DrawWindow(g, 218, 186, MENU_STR[MENU_TUTORIAL], 8, 8, 21, WNDFLAG_BOX, page_, apdat_.manualTexts_.Length);
+				textLay_.Draw(g, wnd[WNDRET_BOX_LEFT] + 8, wnd[WNDRET_BOX_TOP] + 7);
+			}
+			else if (type_ == TYPE_NEWS)
+			{
+				//ニュース
+				int[] wnd = DrawWindow(g, 178, 168, "ニュース", 8, 8, 24, WNDFLAG_BOX, page_, pagesNum_);
+				// Each page scrolls the layout by NEWS_LINES lines of 18 pixels, as MakeNews counts
+				// them.
+				textLay_.Draw(g, wnd[WNDRET_BOX_LEFT] + 8, wnd[WNDRET_BOX_TOP] + 7, NEWS_LINES * (6 + 12) * page_);
+				apdat_.resCom_.seb[8].Draw(g, wnd[WNDRET_BOX_RIGHT] - 5, wnd[WNDRET_BOTTOM] - 5, apdat_.resCom_.img, -1);
+				surface.GameView.AddTouch(2);
+			}
+			else if (type_ == TYPE_CLEARPOINT)
+			{
+				//クリアポイント
+				int page = AppData.ClampMax(page_, POINT_PAGE.Length - 1);
+				int[] wnd = DrawWindow(g, 218, 228, LT("クリアポイント") + " " + (page + 1) + "/" + POINT_PAGE.Length, 8, 8, 21, WNDFLAG_BOX);
+				int x = wnd[WNDRET_BOX_LEFT] + 10;
+				int right = wnd[WNDRET_BOX_RIGHT] - 10;
+				int y = wnd[WNDRET_BOX_TOP] + 5;
+				// Rows appear one by one: select_ is the row still counting up.
+				for (int i = page == 0 ? 0 : POINT_PAGE[page - 1]; i < POINT_PAGE[page] && i <= select_; i++)
+				{
+					int py = y + (POINT_LINES[i] > 1 ? 16 : 0);
+					if (i == POINT_TOTAL1 || i == POINT_TOTAL2)
+					{
+						g.SetColor(Graphics.GetColorOfRGB(133, 207, 242));
+						g.DrawLine(wnd[WNDRET_BOX_LEFT] + 2, y - 3, wnd[WNDRET_BOX_RIGHT] - 3, y - 3, 1);
+						g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
+						g.DrawString(edItems_[i], right, y, 4);
+					}
+					else
+					{
+						g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
+						g.DrawString(edItems_[i], x, y);
+						g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
+						g.DrawString(UNI("P", edEffectPoints_[i]), right, py, 4);
+					}
+					y += POINT_LINES[i] * 16;
+				}
+				if (select_ >= POINT_PAGE[page])
+				{
+					apdat_.resCom_.seb[8].Draw(g, wnd[WNDRET_BOX_RIGHT] - 5, wnd[WNDRET_BOTTOM] - 5, apdat_.resCom_.img, -1);
+				}
+				surface.GameView.AddTouch(2);
+			}
+			else if (type_ == TYPE_BUILD)
+			{
+				//建築
+				// The catalogue grows in over three frames; Update waits for frame_ 3.
+				if (frame_ < 3)
+				{
+					frame_++;
+				}
+				int[] wnd = DrawWindow(g, 218, 202, MENU_STR[MENU_BUILD], 8, 24, 21, WNDFLAG_BOX);
+				int y = GetBoxHeaderY(wnd[WNDRET_BOX_TOP]);
+				int tabW = (wnd[WNDRET_BOX_WIDTH] - 20) / BCATEGORY_END;
+				for (int c = 0; c < BCATEGORY_END; c++)
+				{
+					int tx = wnd[WNDRET_BOX_LEFT] + 10 + tabW * c;
+					if (c == buildCategory_)
+					{
+						g.SetColor(AppData.COLOR_SELECT_BG);
+						g.FillRect(tx, y - 1, tabW - 2, 14);
+					}
+					surface.GameView.AddTouch(g, 3, tx, y - 1, tabW - 2, 14, 327680 | c);
+					g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
+					g.DrawString(BCATEGORY_STR[c], tx + tabW / 2 - 1, y, 2);
+				}
+				// Category arrows on the title bar, answered by OnTouchEvent (id 18).
+				if (apdat_.IsTopForm(this))
+				{
+					surface.GameView.AddTouch(g, 18, 120 - 80 - 6, 7 + (240 - 202) / 2, apdat_.resCom_.seb[9], 3, 16);
+					surface.GameView.AddTouch(g, 18, 120 + 80 + 3, 7 + (240 - 202) / 2, apdat_.resCom_.seb[9], 1, 18);
+				}
+				int[][] list = buildList_[buildCategory_];
+				int cw = (wnd[WNDRET_BOX_WIDTH] - 12) / 2;
+				int ch = (wnd[WNDRET_BOX_HEIGHT] - 8) / 3;
+				for (int r = 0; r < 3; r++)
+				{
+					for (int c = 0; c < 2; c++)
+					{
+						int i = (scrollValue_ + r) * 2 + c;
+						int cx = wnd[WNDRET_BOX_LEFT] + 4 + c * (cw + 4);
+						int cy = wnd[WNDRET_BOX_TOP] + 4 + r * ch;
+						if (i == select_)
+						{
+							g.SetColor(AppData.COLOR_SELECT_BG);
+							g.FillRect(cx, cy, cw, ch - 2);
+						}
+						surface.GameView.AddTouch(g, 3, cx, cy, cw, ch - 2, 0x20000 | i);
+						if (i < list.Length)
+						{
+							int[] data = list[i];
+							g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
+							if (data[0] == -1)
+							{
+								g.DrawString("撤去", cx + cw / 2, cy + 14, 2);
+							}
+							else if (data[0] == -2)
+							{
+								g.DrawString("取り替え", cx + cw / 2, cy + 14, 2);
+							}
+							else
+							{
+								ChipModel model = apdat_.chipModels_[data[1]];
+								g.SetClip(cx, cy, cw, ch - 2);
+								apdat_.DrawChipModel(g, model, cx + 24, cy + ch - 12, false, AppData.ClampMin(model.frame_, 0), true);
+								g.ClearClip();
+								if (model.new_)
+								{
+									apdat_.resCom_.DrawSeb(g, cx + 2, cy + 2, 108);
+								}
+								g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
+								g.DrawString(LF("10,,+1"), model.name_, cx + cw - 2, cy + 2, 4);
+								if (model.price_ > 0 && model.price_ > apdat_.save_.lngs[0])
+								{
+									g.SetColor(Graphics.GetColorOfRGB(200, 0, 0));
+								}
+								g.DrawString(LF("10,,+1"), YEN(model.price_), cx + cw - 2, cy + 16, 4);
+								if (model.Check(TYPE_LODGING_GROUP_LIST))
+								{
+									g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
+									g.DrawString(LF("10,,+1"), LT("<0>個", apdat_.haveChipModels_[model.id_]), cx + cw - 2, cy + 30, 4);
+								}
+							}
+						}
+						if (i == select_ && apdat_.IsTopForm(this))
+						{
+							apdat_.resCom_.seb[1].Draw(g, cx - 1, cy + ch / 2, apdat_.resCom_.img, -1);
+						}
+					}
+				}
+				y = GetBoxFooterY(wnd[WNDRET_BOX_BOTTOM]);
+				g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
+				g.DrawString("資金", wnd[WNDRET_BOX_LEFT] + 10, y);
+				g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
+				g.DrawString(YEN(apdat_.save_.lngs[0]), wnd[WNDRET_BOX_RIGHT] - 10, y, 4);
+			}
+			else
+			{
+				_draw_2(g);
+			}
+		}
 	}
 }

@@ -75,6 +75,8 @@ namespace game
 
 		public const int STAIRWAY_STAIRWELL_OFSX = -1;
 		public const int STAIRWAY_STAIRWELL_OFSY = -1;
+		public const int STAIRWELL_FLAME = 3;
+		public const int SPEC_SIMPLE = -1;
 
 		public const int AROUND_BUILDING = 0;
 		public const int AROUND_DISTANCE = 1;

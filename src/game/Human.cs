@@ -14,6 +14,7 @@ namespace game {
 		public const int TYPE_VEHICLE = 2;				// 車両
 		public const int TYPE_SPECIAL = 3;				// 特殊
 		public const int TYPE_END = 4;
+		public const int TYPE_PASSENGER = TYPE_CUSTOMER;
 		// 基準時間
 		public static readonly float ONESTEP_MOVE_FRAMES = FastMath.Sqrt(22f * 22f + 11f * 11f) / 2.23f;
 		// フラグ
@@ -36,6 +37,9 @@ namespace game {
 		public const int FLAG_POKER 		= 0x0800;		// ポーカー出席している
 		public const int FLAG_NEED_SLEEP	= 0x1000;		// 寝る必要がある（寝る前）
 		public const int FLAG_CLIP	= 0x2000;		// 描画クリッピング用
+		public const int FLAG_OVER_LODGING	= 0x4000;
+		public const int FLAG_CHECKED_IN	= FLAG_ALREADY_ROOM;
+		public const int FLAG_REMOVE		= FLAG_EXIT;
 		// 追跡用インデックス
 		public const int TRACE_MAP = 0;					// 現在地
 		public const int TRACE_DECK = 1;
@@ -82,6 +86,14 @@ namespace game {
 		public const int STATE_HELI_WAIT = 17;			// ヘリ離陸待ち
 		public const int STATE_BUS_RETURN_READY = 18;		// バスが帰宅する準備中
 		public const int STATE_ROOM_SEARCH = 19;			// 部屋割り決定前
+		public const int STATE_DEFAULT = STATE_NORMAL;
+		public const int STATE_STAY = STATE_HOME;
+		public const int STATE_LEAVING = STATE_SLEEP;
+		public const int STATE_DOWNLOADING = STATE_ROOM_SEARCH;
+		public const int STATE_VEHICLE = STATE_RIDE;
+		public const int STATE_GONE = STATE_HIDE;
+		public const int STATE_ZEUS = STATE_HIDE;
+		public const int STATE_NERGAL = STATE_HIDE;
 
 		// 吹き出し高さ
 		public const int FUKIDASHI_HEIGHT = 0x2;
@@ -90,6 +102,10 @@ namespace game {
 		public const int DIR_RIGHT	= 1;
 		public const int DIR_DOWN		= 2;
 		public const int DIR_LEFT		= 3;
+		public const int DIR_NW		= DIR_UP;
+		public const int DIR_NE		= DIR_RIGHT;
+		public const int DIR_SE		= DIR_DOWN;
+		public const int DIR_SW		= DIR_LEFT;
 
 		// スクリプト用
 		// 前半8bitがスクリプト、後半8bitがパラメータ
@@ -158,6 +174,7 @@ namespace game {
 		public const int SCR_EXCHANGE_CALL		= 0x3e;		// アクセサリー所持チェック
 		public const int SCR_EXCHANGE_CALL_RECV	= 0x3f;		// アクセサリー受領
 		public const int SCR_EXCURSION_GAUGE		= 0x40;		// 現地モードゲージ表示
+		public const int SCR_EXCURSION			= SCR_EXCURSION_GAUGE;
 		public const int SCR_COME_INVITE			= 0x41;		// 客同士の部屋で、行われている招待を受ける場所へ行く
 		public const int SCR_INVITE_FINISH		= 0x42;		// 客同士の部屋で、行われている招待の完了を告げ、最初の位置へ戻る
 		public const int SCR_ASCEND_DESCENT		= 0x43;		// 二階へ上がる・二階から降りる
@@ -540,6 +557,11 @@ namespace game {
 			if (dy <= -0.5f) y--;
 			drawX_ = (int)x;
 			drawY_ = (int)y;
+		}
+
+		public void AddCommandMove(int x, int y)
+		{
+			AddCommandMove(x, y, 0);
 		}
 	}
 }

@@ -28,6 +28,7 @@ namespace game{
 		public const int SIZE_H=STEP_Y*2-1;
 		public const int TYPE_SHIP=0;
 		public const int TYPE_PORT=1;
+		public const int TYPE_BOAT=TYPE_PORT;
 		public const int DECK_HEIGHT=30;
 		public const int GANGWAYLINK_DECK=0;
 		public const int GANGWAYLINK_X=1;
@@ -1564,7 +1565,7 @@ namespace game{
 		}
 
 		public int GetStructVisitorNum(int deck, int xi, int yi){
-			return GetStructVisitorNum(xi, yi, deck, null);
+			return GetStructVisitorNum(deck, xi, yi, null);
 		}
 		/// <summary>
 		/// Always 0 here. The four-argument overload above passes its arguments in a different
@@ -2309,6 +2310,10 @@ namespace game{
 			}
 		}
 		public void InvalidateLinkBuildings(int deck){
+			Building[] links=deck_[deck].GetMapChips(8388608);
+			for(int ii=0;ii<links.Length;ii++){
+				links[ii].invalidLinkInfo_=true;
+			}
 		}
 
 		public void CreateBspList() {

@@ -1,0 +1,7 @@
+namespace Beltelio {
+	// ポップアップメッセージの表示フレーム
+	public class PopupMessage {
+		public const int DEFAULT_MAX_FRAME = 10;	// 開始
+		public const int CONSTANT_FRAME = 88;		// 表示時間
+	}
+}
