@@ -13,7 +13,6 @@ using java.lang;
 namespace form
 {
 	using Image = bririlin.unity.ui.Image;
-	using PngFile = bririlin.unity.backend.PngFile;
 	using Canvas = bririlin.unity.ui.Canvas;
 	using Graphics = bririlin.unity.ui.Graphics;
 	using Vector3D = bririlin.unity.m3d4.util3d.Vector3D;

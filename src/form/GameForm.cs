@@ -1,6 +1,5 @@
 using bririlin.unity.graphics;
 using bririlin.unity.m3d4.util3d;
-using bririlin.unity.sound;
 using bririlin.unity.ui;
 using bririlin.unity.util;
 

@@ -2,7 +2,6 @@ using System;
 using bririlin.unity.ui;
 using bririlin.unity.form;
 using bririlin.unity.surface;
-using bririlin.unity.backend;
 using bririlin.unity.util;
 using main;
 using surface;
@@ -11,10 +10,8 @@ using java.lang;
 namespace form
 {
 	using Canvas = bririlin.unity.ui.Canvas;
-	using Font = bririlin.unity.backend.Font;
 	using Graphics = bririlin.unity.ui.Graphics;
 	using Image = bririlin.unity.ui.Image;
-	using PngFile = bririlin.unity.backend.PngFile;
 	using SoundPlayer = bririlin.unity.ui.SoundPlayer;
 	using TextFormat = bririlin.unity.ui.TextFormat;
 

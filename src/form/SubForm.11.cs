@@ -62,7 +62,7 @@ namespace form
 				scrollValue_--;
 			}
 		}
-		private void  DrawScroll(bririlin.unity.ui.Graphics  g, int[]  wnd, int  num, int  showMax, int  expand, int  selectValueType) 
+		private void  DrawScroll(bririlin.unity.ui.Graphics  g, int[]  wnd, int  num, int  showMax, int  expand = 0, int  selectValueType = 131072) 
 		{
 			// Adds a touch strip 3 pixels wide just right of the box. Its tag 262144 matches the
 			// scroll case in GetTouchValue and SetTouchValue, and the option carries the row
@@ -619,7 +619,7 @@ namespace form
 			}
 			catch(Exception ex)
 			{
-				Debug.LogWarning(ex);
+				UnityEngine.Debug.LogWarning(ex);
 			}
 		}
 		public override bool  OnTouchEvent(bririlin.unity.surface.TouchEvent  e) 

@@ -80,7 +80,7 @@ namespace form {
                             int textY = rowY + 0x11;
                             if (this.apdat_.examMaxScore_[row] == 0) {
                                 g.SetColor(Graphics.GetColorOfRGB(0x80, 0x80, 0x80));
-                                g.DrawString(this.LF("10,,+1"), "審査の対象外でした", (float) (window[MyFormBase.WNDRET_BOX_RIGHT] - 10), (float) textY, 4);
+                                g.DrawString(LF("10,,+1"), "審査の対象外でした", (float) (window[MyFormBase.WNDRET_BOX_RIGHT] - 10), (float) textY, 4);
                             } else {
                                 int scoreX = window[MyFormBase.WNDRET_BOX_LEFT] + 0x2d;
                                 if ((this.apdat_.sectionCount_[this.apdat_.examSection_] > 0) && (this.list2_[row] > 0)) {
@@ -91,11 +91,11 @@ namespace form {
                                     }
                                 }
                                 g.SetColor(Graphics.GetColorOfRGB(0x1e, 0x1e, 30));
-                                g.DrawString(this.LF("10,+6,+1"), (this.list1_[row] == -1) ? string.Empty : MyFormBase.LT("<0>点", (long) this.list1_[row]), (float) (scoreX + 60), (float) textY, 4);
+                                g.DrawString(LF("10,+6,+1"), (this.list1_[row] == -1) ? string.Empty : MyFormBase.LT("<0>点", (long) this.list1_[row]), (float) (scoreX + 60), (float) textY, 4);
                                 g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
-                                g.DrawString(this.LF("10,,+1"), "前回", (float) ((window[MyFormBase.WNDRET_BOX_RIGHT] - 10) - 0x2a), (float) textY, 4);
+                                g.DrawString(LF("10,,+1"), "前回", (float) ((window[MyFormBase.WNDRET_BOX_RIGHT] - 10) - 0x2a), (float) textY, 4);
                                 g.SetColor(Graphics.GetColorOfRGB(60, 60, 60));
-                                g.DrawString(this.LF("10,,+1"), (this.apdat_.sectionCount_[this.apdat_.examSection_] > 0) ? MyFormBase.LT("<0>点", (long) this.apdat_.sectionLatestExam_[this.apdat_.examSection_][row]) : MyFormBase.LT(" - 点"), (float) (window[MyFormBase.WNDRET_BOX_RIGHT] - 10), (float) textY, 4);
+                                g.DrawString(LF("10,,+1"), (this.apdat_.sectionCount_[this.apdat_.examSection_] > 0) ? MyFormBase.LT("<0>点", (long) this.apdat_.sectionLatestExam_[this.apdat_.examSection_][row]) : MyFormBase.LT(" - 点"), (float) (window[MyFormBase.WNDRET_BOX_RIGHT] - 10), (float) textY, 4);
                             }
                         }
                     } else if (this.page_ == 1) {
@@ -184,7 +184,7 @@ namespace form {
                             }
                             y += 20;
                             g.SetColor(Graphics.GetColorOfRGB(0x1e, 0x1e, 30));
-                            g.DrawString(this.LF("10,,+1"), AppData.EXAM_RANK_TEXT[this.value3_], 120f, (float) y, 2);
+                            g.DrawString(LF("10,,+1"), AppData.EXAM_RANK_TEXT[this.value3_], 120f, (float) y, 2);
                         }
                         int badgeFrame = 0;
                         if (this.list2_[last] >= 1) {
@@ -265,12 +265,12 @@ namespace form {
                     y += 6;
                     this.apdat_.resCom_.DrawSeb(g, (float) (textX + 0x56 + (MyFormBase.Jp() ? 0 : -5)), (float) y, 0x70, 4 + judge);
                     g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
-                    g.DrawString(this.LF("10,-15,+1"), "出身", 135f, (float) y);
+                    g.DrawString(LF("10,-15,+1"), "出身", 135f, (float) y);
                     g.SetColor(Graphics.GetColorOfRGB(0x1e, 0x1e, 30));
-                    g.DrawString(this.LF("10,,+1"), this.apdat_.countryData_[selected.hometown_].name_, (float) (window[MyFormBase.WNDRET_BOX_RIGHT] - 10), (float) y, 4);
+                    g.DrawString(LF("10,,+1"), this.apdat_.countryData_[selected.hometown_].name_, (float) (window[MyFormBase.WNDRET_BOX_RIGHT] - 10), (float) y, 4);
                     y += 20;
                     g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
-                    g.DrawString(this.LF("10,+5,+2"), "最高評価", (float) textX, (float) y);
+                    g.DrawString(LF("10,+5,+2"), "最高評価", (float) textX, (float) y);
                     int starLeft = textX + 0x55;
                     int starY = y - 4;
                     for (int i = 0; i < 5; i++) {

@@ -566,8 +566,8 @@ namespace form
 			int height = view_.GetGameHeight();
 
 			apdat_.resCom_.seb[1].Frame();
-			int[] body = resTitle_.seb[RESTITLE_SEB_BG].GetBoundingRect(0);
-			int[] header = resTitle_.seb[RESTITLE_SEB_BG].GetBoundingRect(1);
+			short[] body = resTitle_.seb[RESTITLE_SEB_BG].GetBoundingRect(0);
+			short[] header = resTitle_.seb[RESTITLE_SEB_BG].GetBoundingRect(1);
 			int[] rect = resTitle_.seb[RESTITLE_SEB_BG].GetSprite(1, 0);
 			g.DrawScaledImage(resTitle_.img[rect[1]], 0, view_.GetGameHeight() - header[3], view_.GetGameWidth(), rect[5], rect[2], rect[3], rect[4], rect[5]);
 			rect = resTitle_.seb[RESTITLE_SEB_BG].GetSprite(0, 0);

@@ -1,7 +1,6 @@
 using UnityEngine;
 using main;
 using data;
-using bririlin.unity.map;
 using bririlin.unity.util;
 using bririlin.unity.math;
 using bririlin.unity.ui;
@@ -338,7 +337,7 @@ namespace game {
 											continue;
 										}
 										if (route == null) {
-											route = map_.GetRouteMapDFS (deck_, ci [0], ci [1], 8);
+											route = map_.GetRouteMapDFS (deck_, ci [0], ci [1], 8, null);
 										}
 										MapChip chip = apdat_.GetLowestMapChip (map_, route, 
 											otherMapChip.deck_, otherMapChip.xi_, otherMapChip.yi_);

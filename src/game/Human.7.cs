@@ -1,7 +1,5 @@
 using UnityEngine;
 using data;
-using bririlin.unity.m3d4.skeleton;
-using bririlin.unity.j3d.loader;
 using main;
 using java.lang;
 using java.util;

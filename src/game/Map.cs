@@ -1568,8 +1568,7 @@ namespace game{
 			return GetStructVisitorNum(deck, xi, yi, null);
 		}
 		/// <summary>
-		/// Always 0 here. The four-argument overload above passes its arguments in a different
-		/// order.
+		/// Always 0 here.
 		/// </summary>
 		public int GetStructVisitorNum(int deck, int xi, int yi, Human exclude){
 			return 0;

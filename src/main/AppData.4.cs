@@ -3,7 +3,6 @@ using data;
 using java.lang;
 using java.util;
 using java.io;
-using java.math;
 using bririlin.unity.form;
 using form;
 using bririlin.unity.util;
