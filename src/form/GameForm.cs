@@ -445,6 +445,19 @@ namespace form
 		public void InitOffscreen()
 		{
 			this.ResetOffscreen();
+			for (int mi = 0; mi < this.apdat_.maps_.Length; mi++)
+			{
+				game.Map map = this.apdat_.maps_[mi];
+				if (map != null && map.invalidViewInfo_)
+				{
+					map.UpdateViewMapChip();
+					map.CreateBspList();
+				}
+			}
+			if (this.apdat_.imgSeaPattern_ == null)
+			{
+				this.apdat_.CreateSeaImagePattern();
+			}
 		}
 
 		public void GameScreenLayout(out int width, out int height, out Image.Format format, out Image.Filter filterMode)

@@ -234,7 +234,7 @@ namespace surface
 		/// <summary>
 		/// 部品を離したときの既定の動作。値の上位16bitがフォームの値の種類（SetTouchValue）、下位16bitがその値。
 		/// 1, 4, 5, 18: 値がキー番号のキー。0: タイトルのメニュー行（種類 0x30000）。
-		/// 2: 決定ボタン（種類があれば先にその値を設定する）。種類の無い部品は、オプション 2 のとき決定。
+		/// 2 と、8, 9 のメニュー行: 決定ボタン（種類があれば先にその値を設定する）。種類の無い部品は、オプション 2 のとき決定。
 		/// そのほかの種類のある部品は、選択中の値なら決定、違えばその値を選ぶ。12 のスクロールバーは押している間に動かす。
 		/// </summary>
 		private void Click(TouchComponent c)
@@ -251,7 +251,7 @@ namespace surface
 			}
 			int type = c.id == 0 ? 0x30000 : (int)(c.value & 0xffff0000);
 			int value = c.value & 0xffff;
-			if (c.id == 2)
+			if (c.id == 2 || c.id == 8 || c.id == 9)
 			{
 				if (type != 0)
 				{

@@ -2,7 +2,8 @@
 // the game reads back (colour, origin, clip, font, matrices, render and flip modes, mesh managers)
 // and, per frame, records every string drawn (text and position after the origin) and counts the
 // other draw calls. The host reads the last complete frame with GetFrameStrings/GetFrameDrawCalls
-// and starts the next one with NewFrame.
+// and starts the next one with NewFrame. Glyphs of placeholder art (RecordGlyph, from Seb) are
+// joined at the frame's end: those that touch on one line make one string.
 using System.Collections.Generic;
 using bririlin.unity.graphics;
 
@@ -12,6 +13,7 @@ namespace bririlin.unity.ui
 	{
 		private static List<(string text, int x, int y)> strings_ = new List<(string text, int x, int y)>();
 		private static List<(string text, int x, int y)> lastStrings_ = new List<(string text, int x, int y)>();
+		private static List<(string text, int x, int y, int w)> glyphs_ = new List<(string text, int x, int y, int w)>();
 		private static int drawCalls_;
 		private static int lastDrawCalls_;
 		private static bool autoTextLayout_;
@@ -49,6 +51,20 @@ namespace bririlin.unity.ui
 		// Host side: ends the current frame (it becomes the last complete one) and starts the next.
 		public static void NewFrame()
 		{
+			glyphs_.Sort((a, b) => a.y != b.y ? a.y.CompareTo(b.y) : a.x.CompareTo(b.x));
+			for (int i = 0; i < glyphs_.Count; i++)
+			{
+				var first = glyphs_[i];
+				string text = first.text;
+				int end = first.x + first.w;
+				for (; i + 1 < glyphs_.Count && glyphs_[i + 1].y == first.y && glyphs_[i + 1].x <= end + 4; i++)
+				{
+					text += glyphs_[i + 1].text;
+					end = System.Math.Max(end, glyphs_[i + 1].x + glyphs_[i + 1].w);
+				}
+				strings_.Add((text, first.x, first.y));
+			}
+			glyphs_.Clear();
 			lastStrings_ = strings_;
 			lastDrawCalls_ = drawCalls_;
 			strings_ = new List<(string text, int x, int y)>();
@@ -409,6 +425,17 @@ namespace bririlin.unity.ui
 			color_ = color;
 			Record(format, text, x, y, anchor, autoTextLayout_);
 			color_ = old;
+		}
+
+		// Records a glyph w wide at its place after the origin, unless it lies wholly outside the clip.
+		public void RecordGlyph(string text, float x, float y, int w)
+		{
+			x += originX_;
+			y += originY_;
+			if (clip_ == null || (x < clip_[0] + clip_[2] && x + w > clip_[0] && y < clip_[1] + clip_[3] && y >= clip_[1]))
+			{
+				glyphs_.Add((text, (int)x, (int)y, w));
+			}
 		}
 
 		// Records each line of the text at its place after the format offset, anchor and origin,

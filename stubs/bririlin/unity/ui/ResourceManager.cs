@@ -4,6 +4,8 @@
 //   seb COUNT FRAMES LAYERS   COUNT sprite sets of FRAMES frames with LAYERS layers each
 //   img COUNT WIDTH HEIGHT    COUNT blank images of that size
 //   snd COUNT FRAMES          COUNT sounds that last FRAMES frames when not looping
+//   txt INDEX GLYPHS          sprite set INDEX shows frame n as glyph n of GLYPHS (its characters,
+//                             or its comma-separated words when it has a comma), see Seb
 // The entry names given to the constructor select parts of the real packs; a descriptor has no
 // parts, so they are not used.
 using System.Collections.Generic;
@@ -37,6 +39,11 @@ namespace bririlin.unity.ui
 				string[] f = line.Trim().Split((char[])null, System.StringSplitOptions.RemoveEmptyEntries);
 				if (f.Length == 0 || f[0].StartsWith("#"))
 				{
+					continue;
+				}
+				if (f[0] == "txt")
+				{
+					sebs[int.Parse(f[1])].glyphs_ = f[2].Contains(',') ? f[2].Split(',') : System.Array.ConvertAll(f[2].ToCharArray(), c => c.ToString());
 					continue;
 				}
 				int count = int.Parse(f[1]);

@@ -1,6 +1,8 @@
 // Stand-in for the framework's sprite set (bririlin.unity.ui): blank placeholder art. Each frame
 // has a row per layer, as the callers index it: [0] 0, [1] image index, [2] sx, [3] sy, [4] w,
-// [5] h, [6] dx, [7] dy, [8] flip h, [9] flip v. Drawing goes through Graphics.DrawImage.
+// [5] h, [6] dx, [7] dy, [8] flip h, [9] flip v. Drawing goes through Graphics.DrawImage. A set
+// the descriptor gives glyphs (placeholder "art" whose frame n is glyph n, e.g. a number font)
+// also records drawing such a frame as that text through Graphics.RecordGlyph.
 using System;
 
 namespace bririlin.unity.ui
@@ -12,6 +14,7 @@ namespace bririlin.unity.ui
 		private ResourceManager manager_;
 		private int[][][] frames_;
 		private int frame_;
+		internal string[] glyphs_;
 
 		public Seb(ResourceManager manager, int frames, int layers)
 		{
@@ -123,6 +126,10 @@ namespace bririlin.unity.ui
 		public void DrawFrame(Graphics g, float x, float y, Image[] imgs, int frame, int layer)
 		{
 			int[][] sprites = frames_[frame];
+			if (glyphs_ != null && frame < glyphs_.Length)
+			{
+				g.RecordGlyph(glyphs_[frame], x, y, sprites[0][4]);
+			}
 			for (int l = 0; l < sprites.Length; l++)
 			{
 				int[] s = sprites[l];

@@ -1,0 +1,43 @@
+using Xunit;
+
+namespace tests
+{
+	public class EventsTest
+	{
+		/// <summary>A new game, through its intro talk back to the play screen.</summary>
+		static GameRun NewGame()
+		{
+			GameRun game = new GameRun();
+			game.Run("key ok\ntype テスト\nkey ok");
+			game.Until("ようこそ", 100);
+			game.Run("key ok\nwait 20\nkey ok\nwait 20\nkey ok\nwait 5");
+			return game;
+		}
+
+		[Fact]
+		public void EndOfYear15StoresTheClearInTheSystemSave()
+		{
+			GameRun game = NewGame();
+			// The last day of year 15, just before midnight; the game's own clock rolls on.
+			dynamic save = game.AppData.save_;
+			save.ints[0] = 15;
+			save.ints[1] = 2;
+			save.ints[2] = 3;
+			save.ints[3] = 86400 - 300;
+			game.Until("15年の", 20);
+			game.Run("wait 20\nkey ok\nwait 20\nkey ok");
+			game.Until("小計", 200);
+			game.Run("wait 5\nkey ok");
+			game.Until("P !!", 200);
+			game.Run("wait 5\nkey ok");
+			game.Until("ハイスコア更新", 20);
+
+			// The next start reads the clear back from the system save.
+			dynamic app = new GameRun(game.SaveDir).AppData;
+			Assert.Equal(1, (int)app.sysSave_.ints[11]);
+			Assert.True((long)app.sysSave_.lngs[0] > 0);
+			Assert.Equal((long)app.sysSave_.lngs[0], (long)app.clearPoints_[0]);
+			Assert.NotEmpty((byte[])app.sysSave_.bins[2]);
+		}
+	}
+}
