@@ -1344,8 +1344,8 @@ public partial class SubForm : MyFormBase
 					}
 				}
 			}
-			//ネームは情報に関わらず編集できる
-			if (apdat_.IsPushSoftLabel(14))
+			//ネームは情報に関わらず編集できる(名前があるのは建物だけ)
+			if (building != null && apdat_.IsPushSoftLabel(14))
 			{
 				MainPanel mainPanel=new MainPanel("施設の名前変更", building.name_,10);
 				mainPanel.Show(canvas_,delegate(string name) { 

@@ -125,6 +125,11 @@ namespace bririlin.unity.ui
 
 		public void DrawFrame(Graphics g, float x, float y, Image[] imgs, int frame, int layer)
 		{
+			// A negative frame is "no picture" (e.g. a facility's location rank -1): nothing is drawn.
+			if (frame < 0)
+			{
+				return;
+			}
 			int[][] sprites = frames_[frame];
 			if (glyphs_ != null && frame < glyphs_.Length)
 			{

@@ -1,0 +1,77 @@
+using Xunit;
+
+namespace tests
+{
+	/// <summary>The ship: building, demolishing and relocating facilities, the facility window, the voyage (issues 15, 16, 20).</summary>
+	public class WorldTest
+	{
+		/// <summary>A new game through the intro talk, back on the play screen.</summary>
+		static GameRun NewGame()
+		{
+			GameRun game = new GameRun();
+			game.Run("key ok\ntype テスト\nkey ok");
+			game.Until("ようこそ");
+			game.Run("key ok\nwait 20\nkey ok\nwait 20\nkey ok\nwait 5");
+			return game;
+		}
+
+		/// <summary>Menu -> 建築 -> keys to the entry -> OK: place mode, through the first-use hint.</summary>
+		static void EnterBuildMode(GameRun game, string keys)
+		{
+			game.Run("key soft2\nwait 5\nkey ok\nwait 5\n" + keys + "key ok");
+			game.Until("もできます。", 200);
+			game.Run("key ok\nwait 5");
+		}
+
+		[Fact]
+		public void BuildingAFacilityPaysItsPriceAndItStandsWhenConstructionEnds()
+		{
+			GameRun game = NewGame();
+			dynamic app = game.AppData;
+			long money = app.save_.lngs[0];
+			// 花壇 is the third entry of category 0 (below じゅうたん); the cursor starts on cell (12,10) of deck 3.
+			EnterBuildMode(game, "key down\n");
+			game.Run("key ok\nwait 5");
+			dynamic model = app.chipModels_[76];
+			Assert.Equal(money - (int)model.price_, (long)app.save_.lngs[0]);
+			dynamic chip = app.maps_[0].deck_[3].mapchips_[10][12];
+			Assert.True((bool)chip.IsConstructing());
+			game.Run("key soft2\nwait " + ((int)model.buildWait_ + 5));
+			dynamic building = chip.GetBuilding();
+			Assert.Equal(76, (int)building.model_.id_);
+			Assert.False((bool)chip.IsConstructing());
+		}
+
+		[Fact]
+		public void RenamingAFacilityThroughItsWindowChangesItsName()
+		{
+			GameRun game = NewGame();
+			EnterBuildMode(game, "key down\n");
+			game.Run("key ok\nwait 5\nkey soft2\nwait 40");
+			// OK on the finished 花壇 opens its window; the left soft key (名前) opens the text panel.
+			game.Run("key ok\nwait 5\ntype 花畑\nkey soft1\nwait 5");
+			Assert.True(game.Host.OnScreen("花畑"));
+			Assert.Equal("花畑", (string)game.AppData.maps_[0].deck_[3].mapchips_[10][12].GetBuilding().name_);
+		}
+
+		[Fact]
+		public void AfterAPortCallWithBoardingAPassengerIsAboardAndAFacilityHasEarned()
+		{
+			GameRun game = NewGame();
+			dynamic app = game.AppData;
+			// A cabin (客室, first of category 1) on the cursor's cell, then a 喫茶店 (second) four cells further along.
+			EnterBuildMode(game, "key right\nkey right\n");
+			game.Run("key ok\nwait 5\nkey soft2\nwait 5");
+			game.Run("key soft2\nwait 5\nkey ok\nwait 5\nkey right\nkey right\nkey right\nkey ok\nwait 5\n"
+				+ string.Concat(System.Linq.Enumerable.Repeat("key left\n", 32)) + "key ok\nwait 5\nkey soft2");
+			dynamic cafe = app.maps_[0].modelTable_[129].FirstElement();
+			// The passengers of the start port board while the ship is docked; it leaves at 16:00 and they use the ship.
+			for (int i = 0; i < 60 && (int)cafe.thisMonthProfit_ == 0; i++)
+			{
+				game.Run("wait 25");
+			}
+			Assert.True((int)app.maps_[0].humans_[1].Size() > 0);
+			Assert.True((int)cafe.thisMonthProfit_ > 0);
+		}
+	}
+}
