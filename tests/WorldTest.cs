@@ -73,5 +73,24 @@ namespace tests
 			Assert.True((int)app.maps_[0].humans_[1].Size() > 0);
 			Assert.True((int)cafe.thisMonthProfit_ > 0);
 		}
+
+		[Fact]
+		public void PassengersBookedAtTheTourOfficeComeBackWithTheExcursionResult()
+		{
+			GameRun game = NewGame();
+			// A cabin, then the tour office (ツアー窓口, sixth of category 1) four cells further along.
+			EnterBuildMode(game, "key right\nkey right\n");
+			game.Run("key ok\nwait 5\nkey soft2\nwait 5");
+			game.Run("key soft2\nwait 5\nkey ok\nwait 5\nkey right\nkey right\nkey down\nkey down\nkey right\nkey ok\nwait 5\n"
+				+ string.Concat(System.Linq.Enumerable.Repeat("key left\n", 32)) + "key ok\nwait 5");
+			Assert.Equal(1, (int)game.AppData.maps_[0].modelTable_[143].Size());
+			// Through the night at sea to the next port; windows the voyage opens on the way are closed with OK.
+			dynamic forms = game.Static("form.FormManager", "GetInstance");
+			for (int i = 0; i < 300 && !game.Host.OnScreen("観光結果"); i++)
+			{
+				game.Run(ReferenceEquals(forms.GetTopForm(), game.AppData.frmGame_) ? "wait 20" : "key ok\nwait 20");
+			}
+			Assert.True(game.Host.OnScreen("観光客が帰って来ました"));
+		}
 	}
 }
