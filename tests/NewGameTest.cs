@@ -56,7 +56,7 @@ namespace tests
 		{
 			GameRun game = NewGame();
 			// Menu -> 建築 -> 花壇 (below じゅうたん), through the hint, built on the cursor's cell, then the save soft key.
-			game.Run("key soft2\nwait 5\nkey ok\nwait 5\nkey down\nkey ok");
+			game.Run("key soft2\nwait 5\nkey ok\nuntil 決めましょう 200\nkey ok\nwait 5\nkey down\nkey ok");
 			game.Until("もできます。", 200);
 			game.Run("key ok\nwait 5\nkey ok\nwait 5\nkey soft2\nwait 5\nkey soft2\nwait 5\nkey soft1");
 			game.Until("ゲームセーブ完了", 100);

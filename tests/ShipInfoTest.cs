@@ -30,7 +30,7 @@ namespace tests
 		{
 			GameRun game = NewGame();
 			// 花壇 (charge 0) where the cursor starts, then 売店 (charge 200, first of category 2) ten steps right of it.
-			game.Run("key soft2\nwait 5\nkey ok\nwait 5\nkey down\nkey ok");
+			game.Run("key soft2\nwait 5\nkey ok\nuntil 決めましょう 200\nkey ok\nwait 5\nkey down\nkey ok");
 			game.Until("もできます。", 200);
 			game.Run("key ok\nwait 5\nkey ok\nwait 5\nkey soft2\nwait 5");
 			game.Run("key soft2\nwait 5\nkey ok\nwait 5\nkey right\nkey right\nkey right\nkey right\nkey ok\nwait 5");

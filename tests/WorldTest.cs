@@ -15,10 +15,10 @@ namespace tests
 			return game;
 		}
 
-		/// <summary>Menu -> 建築 -> keys to the entry -> OK: place mode, through the first-use hint.</summary>
+		/// <summary>Menu -> 建築 (its first-use hint) -> keys to the entry -> OK: place mode, through its hint.</summary>
 		static void EnterBuildMode(GameRun game, string keys)
 		{
-			game.Run("key soft2\nwait 5\nkey ok\nwait 5\n" + keys + "key ok");
+			game.Run("key soft2\nwait 5\nkey ok\nuntil 決めましょう 200\nkey ok\nwait 5\n" + keys + "key ok");
 			game.Until("もできます。", 200);
 			game.Run("key ok\nwait 5");
 		}

@@ -31,7 +31,7 @@ namespace bririlin.unity.form
 			return forms_.Count == 0 ? null : forms_[forms_.Count - 1];
 		}
 
-		/// <summary>The form being updated, else the top form.</summary>
+		/// <summary>The form being updated, or the one whose Init runs (a window it opens goes above it), else the top form.</summary>
 		public FormBase GetCurrentForm()
 		{
 			return current_ != null && forms_.Contains(current_) ? current_ : GetTopForm();
@@ -48,7 +48,16 @@ namespace bririlin.unity.form
 		{
 			int index = parent == null ? -1 : forms_.IndexOf(parent);
 			forms_.Insert(index < 0 ? forms_.Count : index + 1, form);
-			return form.Init();
+			FormBase current = current_;
+			current_ = form;
+			try
+			{
+				return form.Init();
+			}
+			finally
+			{
+				current_ = current;
+			}
 		}
 
 		/// <summary>Removes the top form.</summary>
