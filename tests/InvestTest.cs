@@ -23,7 +23,6 @@ namespace tests
 			// Investing opens as event 245 leaves it: bit 4 of save ints[6].
 			app.save_.ints[6] |= 4;
 			dynamic country = app.countryData_[1];
-			country.financeGrowthRate_ = 100;
 			int finance = country.finance_;
 			long money = app.save_.lngs[0];
 			int cost = country.GetFinanceIndustryCost();
