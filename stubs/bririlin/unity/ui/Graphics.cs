@@ -57,7 +57,7 @@ namespace bririlin.unity.ui
 				var first = glyphs_[i];
 				string text = first.text;
 				int end = first.x + first.w;
-				for (; i + 1 < glyphs_.Count && glyphs_[i + 1].y == first.y && glyphs_[i + 1].x <= end + 4; i++)
+				for (; i + 1 < glyphs_.Count && glyphs_[i + 1].y == first.y && glyphs_[i + 1].x <= end + 10; i++)
 				{
 					text += glyphs_[i + 1].text;
 					end = System.Math.Max(end, glyphs_[i + 1].x + glyphs_[i + 1].w);

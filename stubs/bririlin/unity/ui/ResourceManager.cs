@@ -4,8 +4,9 @@
 //   seb COUNT FRAMES LAYERS   COUNT sprite sets of FRAMES frames with LAYERS layers each
 //   img COUNT WIDTH HEIGHT    COUNT blank images of that size
 //   snd COUNT FRAMES          COUNT sounds that last FRAMES frames when not looping
-//   txt INDEX GLYPHS          sprite set INDEX shows frame n as glyph n of GLYPHS (its characters,
-//                             or its comma-separated words when it has a comma), see Seb
+//   txt INDEX GLYPHS [WIDTH]  sprite set INDEX shows frame n as glyph n of GLYPHS (its characters,
+//                             or its comma-separated words when it has a comma), see Seb; WIDTH
+//                             is its sprites' width (a number font's cell)
 // The entry names given to the constructor select parts of the real packs; a descriptor has no
 // parts, so they are not used.
 using System.Collections.Generic;
@@ -43,7 +44,15 @@ namespace bririlin.unity.ui
 				}
 				if (f[0] == "txt")
 				{
-					sebs[int.Parse(f[1])].glyphs_ = f[2].Contains(',') ? f[2].Split(',') : System.Array.ConvertAll(f[2].ToCharArray(), c => c.ToString());
+					Seb glyphSeb = sebs[int.Parse(f[1])];
+					glyphSeb.glyphs_ = f[2].Contains(',') ? f[2].Split(',') : System.Array.ConvertAll(f[2].ToCharArray(), c => c.ToString());
+					for (int n = 0; f.Length > 3 && n < glyphSeb.GetMaxFrame(); n++)
+					{
+						foreach (int[] sprite in glyphSeb.GetSprites(n))
+						{
+							sprite[4] = int.Parse(f[3]);
+						}
+					}
 					continue;
 				}
 				int count = int.Parse(f[1]);
