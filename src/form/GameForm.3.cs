@@ -153,6 +153,7 @@ namespace form
                 }
                 else if (canvas_.CheckKeyPulse(1 << 20) || canvas_.CheckKeyRepeat(1 << 16) || canvas_.CheckKeyRepeat(1 << 18) || apdat_.IsPushSoftLabel(3))
                 {
+                    canvas_.DecideKeyState();
                     if ((beforeDeckState_ == 1))
                     {
                         // 建築
