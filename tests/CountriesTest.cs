@@ -43,8 +43,8 @@ namespace tests
 			dynamic app = game.AppData;
 			int judges = (int)game.Static("main.AppData", "CHARA_JUDGEMENTS");
 			app.InitExamData(app.characters_[judges + 1], 1);
-			app.examScore_[0] = 30;
-			app.examScore_[1] = 50;
+			app.examScore_[0] = 300;
+			app.examScore_[1] = 100;
 			// The result month is April; just before 05:10.
 			app.save_.ints[72] = 3;
 			app.save_.ints[1] = 3;
@@ -58,7 +58,7 @@ namespace tests
 			{
 				game.Run("wait 20\nkey ok");
 			}
-			Assert.Equal(80, (int)app.greatestExamScore_[1]);
+			Assert.Equal(400, (int)app.greatestExamScore_[1]);
 			Assert.Equal(2, (int)app.greatestExamRank_[1]);
 		}
 	}
