@@ -4,20 +4,10 @@ namespace tests
 {
 	public class CountriesTest
 	{
-		/// <summary>A new game through the intro talk, back on the play screen.</summary>
-		static GameRun NewGame()
-		{
-			GameRun game = new GameRun();
-			game.Run("key ok\ntype テスト\nkey ok");
-			game.Until("ようこそ");
-			game.Run("key ok\nwait 20\nkey ok\nwait 20\nkey ok\nwait 5");
-			return game;
-		}
-
 		[Fact]
 		public void ConfirmingAChangedCruisePlanStoresTheNewStops()
 		{
-			GameRun game = NewGame();
+			GameRun game = GameRun.NewGame();
 			dynamic app = game.AppData;
 			Assert.Equal(new[] { 0, 1 }, (int[])app.cruisePlan_);
 			// At sea, just before 04:50 of April.
@@ -39,7 +29,7 @@ namespace tests
 		[Fact]
 		public void AnExamResultIsKeptAsTheSectionsBest()
 		{
-			GameRun game = NewGame();
+			GameRun game = GameRun.NewGame();
 			dynamic app = game.AppData;
 			int judges = (int)game.Static("main.AppData", "CHARA_JUDGEMENTS");
 			app.InitExamData(app.characters_[judges + 1], 1);

@@ -4,20 +4,10 @@ namespace tests
 {
 	public class EventsTest
 	{
-		/// <summary>A new game, through its intro talk back to the play screen.</summary>
-		static GameRun NewGame()
-		{
-			GameRun game = new GameRun();
-			game.Run("key ok\ntype テスト\nkey ok");
-			game.Until("ようこそ", 100);
-			game.Run("key ok\nwait 20\nkey ok\nwait 20\nkey ok\nwait 5");
-			return game;
-		}
-
 		[Fact]
 		public void EndOfYear15StoresTheClearInTheSystemSave()
 		{
-			GameRun game = NewGame();
+			GameRun game = GameRun.NewGame();
 			// The last day of year 15, just before midnight; the game's own clock rolls on.
 			dynamic save = game.AppData.save_;
 			save.ints[0] = 15;

@@ -36,6 +36,16 @@ namespace tests
 			Until("スタート");
 		}
 
+		/// <summary>A new game on the first slot, the ship named name, through the intro talk to the play screen.</summary>
+		public static GameRun NewGame(string name = "テスト")
+		{
+			GameRun game = new GameRun();
+			game.Run("key ok\ntype " + name + "\nkey ok");
+			game.Until("ようこそ");
+			game.Run("key ok\nwait 20\nkey ok\nwait 20\nkey ok\nwait 5");
+			return game;
+		}
+
 		/// <summary>Runs the example's script commands, one a line; fails on a failed until.</summary>
 		public void Run(string script)
 		{

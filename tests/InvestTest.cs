@@ -5,20 +5,10 @@ namespace tests
 	/// <summary>Investments and VIP guests (issue 18).</summary>
 	public class InvestTest
 	{
-		/// <summary>A new game through the intro talk, back on the play screen.</summary>
-		static GameRun NewGame()
-		{
-			GameRun game = new GameRun();
-			game.Run("key ok\ntype テスト\nkey ok");
-			game.Until("ようこそ");
-			game.Run("key ok\nwait 20\nkey ok\nwait 20\nkey ok\nwait 5");
-			return game;
-		}
-
 		[Fact]
 		public void AnIndustryPlanRaisesItsCountryWhenItFinishes()
 		{
-			GameRun game = NewGame();
+			GameRun game = GameRun.NewGame();
 			dynamic app = game.AppData;
 			// Investing opens as event 245 leaves it: bit 4 of save ints[6].
 			app.save_.ints[6] |= 4;
@@ -41,7 +31,7 @@ namespace tests
 		[Fact]
 		public void AnInvitedGuestStaysLeavesAndThePlanEndsWithItsScript()
 		{
-			GameRun game = NewGame();
+			GameRun game = GameRun.NewGame();
 			dynamic app = game.AppData;
 			// A cabin (客室, first of category 1) on the cursor's cell.
 			game.Run("key soft2\nwait 5\nkey ok\nuntil 決めましょう 200\nkey ok\nwait 5\nkey right\nkey right\nkey ok");

@@ -8,20 +8,10 @@ namespace tests
 	/// <summary>The menus and their windows, settings and the manual, quit and the debug form (issues 14, 24, 26).</summary>
 	public class MenusTest
 	{
-		/// <summary>A new game through the intro talk, back on the play screen.</summary>
-		static GameRun NewGame()
-		{
-			GameRun game = new GameRun();
-			game.Run("key ok\ntype テスト\nkey ok");
-			game.Until("ようこそ");
-			game.Run("key ok\nwait 20\nkey ok\nwait 20\nkey ok\nwait 5");
-			return game;
-		}
-
 		[Fact]
 		public void ChoosingAMainMenuEntryOpensItsWindow()
 		{
-			GameRun game = NewGame();
+			GameRun game = GameRun.NewGame();
 			game.Run("key soft2\nwait 5\nkey down\nkey ok\nwait 5");
 			Assert.True(game.Host.OnScreen("外国の一覧"));
 		}
@@ -29,7 +19,7 @@ namespace tests
 		[Fact]
 		public void TouchingAMenuRowChoosesIt()
 		{
-			GameRun game = NewGame();
+			GameRun game = GameRun.NewGame();
 			// The main menu opens at (5, 25) with rows 25 high: row 1 is 外国.
 			game.Run("key soft2\nwait 5\ntap 40 65\nwait 5");
 			Assert.True(game.Host.OnScreen("外国の一覧"));
@@ -38,7 +28,7 @@ namespace tests
 		[Fact]
 		public void MusicVolumeZeroMutesTheChannelAndIsKept()
 		{
-			GameRun game = NewGame();
+			GameRun game = GameRun.NewGame();
 			// System (the last entry) -> settings -> the BGM row, from 3 down to 0, back.
 			game.Run("key soft2\nwait 5\nkey up\nkey ok\nwait 5\nkey down\nkey ok\nwait 5\nkey down\nkey down\nkey down\nkey left\nkey left\nkey left\nkey soft2\nwait 5");
 			dynamic sound = game.Static("bririlin.unity.ui.SoundPlayer", "GetInstance");
@@ -50,7 +40,7 @@ namespace tests
 		[Fact]
 		public void OkTurnsTheManualPage()
 		{
-			GameRun game = NewGame();
+			GameRun game = GameRun.NewGame();
 			game.Run("key soft2\nwait 5\nkey up\nkey ok\nwait 5\nkey down\nkey down\nkey ok\nwait 5\nkey ok\nwait 5");
 			Assert.True(game.Host.OnScreen("遊び方 2/2"));
 		}
@@ -68,7 +58,7 @@ namespace tests
 		[Fact]
 		public void DebugFormEditsTheMoney()
 		{
-			GameRun game = NewGame();
+			GameRun game = GameRun.NewGame();
 			Type config = AssemblyLoadContext.GetLoadContext(((object)game.Host).GetType().Assembly).Assemblies
 				.Select(a => a.GetType("bririlin.common.cfg.Config")).First(t => t != null);
 			config.GetField("DEBUG").SetValue(null, true);

@@ -5,16 +5,6 @@ namespace tests
 	/// <summary>A new game, the play screen's clock, save and continue (issues 12, 13, 23).</summary>
 	public class NewGameTest
 	{
-		/// <summary>Title -> スタート -> the empty slot 1 -> the ship's name, then through the intro talk.</summary>
-		static GameRun NewGame()
-		{
-			GameRun game = new GameRun();
-			game.Run("key ok\ntype 太郎\nkey ok");
-			game.Until("ようこそ");
-			game.Run("key ok\nwait 20\nkey ok\nwait 20\nkey ok\nwait 5");
-			return game;
-		}
-
 		[Fact]
 		public void ANewGameReachesThePlayScreenWithTheTypedName()
 		{
@@ -38,7 +28,7 @@ namespace tests
 		[Fact]
 		public void TimePassesAndTheMonthsEndRollsTheDateAndAutosaves()
 		{
-			GameRun game = NewGame();
+			GameRun game = GameRun.NewGame("太郎");
 			dynamic app = game.AppData;
 			int time = (int)app.GetTime();
 			game.Run("wait 10");
@@ -54,7 +44,7 @@ namespace tests
 		[Fact]
 		public void ASavedGameContinuesWithItsMoneyDateAndFacility()
 		{
-			GameRun game = NewGame();
+			GameRun game = GameRun.NewGame("太郎");
 			// Menu -> 建築 -> 花壇 (below じゅうたん), through the hint, built on the cursor's cell, then the save soft key.
 			game.Run("key soft2\nwait 5\nkey ok\nuntil 決めましょう 200\nkey ok\nwait 5\nkey down\nkey ok");
 			game.Until("もできます。", 200);

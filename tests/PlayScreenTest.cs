@@ -8,10 +8,7 @@ namespace tests
 		[Fact]
 		public void OkThatLeavesTheDeckViewDoesNotAlsoOpenTheFacilityUnderTheCursor()
 		{
-			GameRun game = new GameRun();
-			game.Run("key ok\ntype テスト\nkey ok");
-			game.Until("ようこそ");
-			game.Run("key ok\nwait 20\nkey ok\nwait 20\nkey ok\nwait 5");
+			GameRun game = GameRun.NewGame();
 			// A 花壇 on the cursor's cell, finished; then the deck key (階層) and OK.
 			game.Run("key soft2\nwait 5\nkey ok\nuntil 決めましょう 200\nkey ok\nwait 5\nkey down\nkey ok");
 			game.Until("もできます。", 200);

@@ -6,16 +6,6 @@ namespace tests
 	/// <summary>Ship information, the facility list and its sorting, the dictionaries (issue 22).</summary>
 	public class ShipInfoTest
 	{
-		/// <summary>A new game through the intro talk, back on the play screen.</summary>
-		static GameRun NewGame()
-		{
-			GameRun game = new GameRun();
-			game.Run("key ok\ntype テスト\nkey ok");
-			game.Until("ようこそ");
-			game.Run("key ok\nwait 20\nkey ok\nwait 20\nkey ok\nwait 5");
-			return game;
-		}
-
 		static int RowOf(GameRun game, string text)
 		{
 			foreach ((string text, int x, int y) s in game.Host.Screen())
@@ -28,7 +18,7 @@ namespace tests
 		[Fact]
 		public void TheFacilityListSortedByChargeComesOutInChargeOrder()
 		{
-			GameRun game = NewGame();
+			GameRun game = GameRun.NewGame();
 			// 花壇 (charge 0) where the cursor starts, then 売店 (charge 200, first of category 2) ten steps right of it.
 			game.Run("key soft2\nwait 5\nkey ok\nuntil 決めましょう 200\nkey ok\nwait 5\nkey down\nkey ok");
 			game.Until("もできます。", 200);

@@ -5,20 +5,10 @@ namespace tests
 	/// <summary>The shop: buying goods and facility items (issue 17).</summary>
 	public class ShopTest
 	{
-		/// <summary>A new game through the intro talk, back on the play screen.</summary>
-		static GameRun NewGame()
-		{
-			GameRun game = new GameRun();
-			game.Run("key ok\ntype テスト\nkey ok");
-			game.Until("ようこそ");
-			game.Run("key ok\nwait 20\nkey ok\nwait 20\nkey ok\nwait 5");
-			return game;
-		}
-
 		[Fact]
 		public void APurchasePaysThePriceAndAddsTheStock()
 		{
-			GameRun game = NewGame();
+			GameRun game = GameRun.NewGame();
 			dynamic app = game.AppData;
 			// The shop opens as event 118's month does: bit 2 of save ints[6].
 			app.save_.ints[6] |= 2;

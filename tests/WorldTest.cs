@@ -5,16 +5,6 @@ namespace tests
 	/// <summary>The ship: building, demolishing and relocating facilities, the facility window, the voyage (issues 15, 16, 20).</summary>
 	public class WorldTest
 	{
-		/// <summary>A new game through the intro talk, back on the play screen.</summary>
-		static GameRun NewGame()
-		{
-			GameRun game = new GameRun();
-			game.Run("key ok\ntype テスト\nkey ok");
-			game.Until("ようこそ");
-			game.Run("key ok\nwait 20\nkey ok\nwait 20\nkey ok\nwait 5");
-			return game;
-		}
-
 		/// <summary>Menu -> 建築 (its first-use hint) -> keys to the entry -> OK: place mode, through its hint.</summary>
 		static void EnterBuildMode(GameRun game, string keys)
 		{
@@ -26,7 +16,7 @@ namespace tests
 		[Fact]
 		public void BuildingAFacilityPaysItsPriceAndItStandsWhenConstructionEnds()
 		{
-			GameRun game = NewGame();
+			GameRun game = GameRun.NewGame();
 			dynamic app = game.AppData;
 			long money = app.save_.lngs[0];
 			// 花壇 is the third entry of category 0 (below じゅうたん); the cursor starts on cell (12,10) of deck 3.
@@ -45,7 +35,7 @@ namespace tests
 		[Fact]
 		public void RenamingAFacilityThroughItsWindowChangesItsName()
 		{
-			GameRun game = NewGame();
+			GameRun game = GameRun.NewGame();
 			EnterBuildMode(game, "key down\n");
 			game.Run("key ok\nwait 5\nkey soft2\nwait 40");
 			// OK on the finished 花壇 opens its window; the left soft key (名前) opens the text panel.
@@ -57,7 +47,7 @@ namespace tests
 		[Fact]
 		public void AfterAPortCallWithBoardingAPassengerIsAboardAndAFacilityHasEarned()
 		{
-			GameRun game = NewGame();
+			GameRun game = GameRun.NewGame();
 			dynamic app = game.AppData;
 			// A cabin (客室, first of category 1) on the cursor's cell, then a 喫茶店 (second) four cells further along.
 			EnterBuildMode(game, "key right\nkey right\n");
@@ -77,7 +67,7 @@ namespace tests
 		[Fact]
 		public void PassengersBookedAtTheTourOfficeComeBackWithTheExcursionResult()
 		{
-			GameRun game = NewGame();
+			GameRun game = GameRun.NewGame();
 			// A cabin, then the tour office (ツアー窓口, sixth of category 1) four cells further along.
 			EnterBuildMode(game, "key right\nkey right\n");
 			game.Run("key ok\nwait 5\nkey soft2\nwait 5");
