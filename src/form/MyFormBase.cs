@@ -261,7 +261,7 @@ namespace form
 				
 				case 851968:
 				{
-					return this.apdat_.sysSave_.ints[37];
+					return this.apdat_.save_.ints[37];
 				}
 				
 				default:
