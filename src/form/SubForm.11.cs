@@ -372,10 +372,6 @@ namespace form
 				result_ = backResult;
 				Pop();
 			} 
-			else if(apdat_.IsPushSoftLabel(10)) 
-			{
-				bririlin.unity.ui.Canvas.OpenBrowser(GameDefines.URL_SITE);
-			}
 			return null;
 		}
 		/// <summary>

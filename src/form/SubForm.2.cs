@@ -155,13 +155,14 @@ namespace form
 					edPoints_[i] = vals[i] * POINT_MUL[i];
                 edPoints_[0] /= 500L;
 
-                // The first subtotal sums the points of the first POINT_PAGE[0]-2 slots into slot
-                // 5, and the second sums the first POINT_PAGE[1]-2 slots into slot 10. Both run
-                // after the division in slot 0, so they use the scaled money points.
-                for (int i = 0; i < POINT_PAGE[0] - 2; i++)
+                // The subtotal sums the points of the first POINT_PAGE[0]-1 slots (0-4) into slot
+                // 5, and the total sums the subtotal and the slots after it up to POINT_PAGE[1]-2
+                // (5-9) into slot 10. Both run after the division in slot 0, so they use the
+                // scaled money points.
+                for (int i = 0; i < POINT_PAGE[0] - 1; i++)
                     vals[5] += edPoints_[i];
                 edPoints_[5] = vals[5];
-                for (int i = 0; i < POINT_PAGE[1] - 2; i++)
+                for (int i = POINT_PAGE[0] - 1; i < POINT_PAGE[1] - 1; i++)
                     vals[10] += edPoints_[i];
                 edPoints_[10] = vals[10];
 

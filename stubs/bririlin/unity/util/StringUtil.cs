@@ -46,13 +46,17 @@ namespace bririlin.unity.util
 
 		/// <summary>
 		/// Replaces "&lt;n&gt;" with the n-th field of args, a tab-separated list: Replace("&lt;0&gt;階",
-		/// "3") gives "3階".
+		/// "3") gives "3階". An empty text gives args itself.
 		/// </summary>
 		public static string Replace(string text, string args)
 		{
 			if (args == null)
 			{
 				return text;
+			}
+			if (text.Length == 0)
+			{
+				return args;
 			}
 			string[] fields = args.Split('\t');
 			for (int i = 0; i < fields.Length; i++)
