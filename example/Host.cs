@@ -18,6 +18,7 @@ namespace example
 		readonly TextWriter out_;
 		main.Main app_;
 		int urlsSeen_;
+		bool closed_;
 
 		public Host(string saveDir, TextWriter output)
 		{
@@ -27,7 +28,7 @@ namespace example
 			Directory.CreateDirectory(saveDir);
 		}
 
-		public bool Ended => app_ != null && app_.IsTerminated();
+		public bool Ended => app_ != null && (closed_ || app_.IsTerminated());
 
 		public void Start()
 		{
@@ -131,7 +132,7 @@ namespace example
 				case "drag": Drag(n[0], n[1], n[2], n[3]); break;
 				case "type": kfw.panel.MainPanel.QueueText(arg); break;
 				case "screen": PrintScreen(); break;
-				case "quit": app_.AppDestroy(); return true;
+				case "quit": app_.AppDestroy(); closed_ = true; return true;
 				default: throw new ArgumentException("unknown command: " + cmd);
 			}
 			return true;

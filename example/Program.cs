@@ -1,5 +1,6 @@
 // The example program: `dotnet run --project example -- [--save DIR] [SCRIPT]`. The save folder is
 // DIR, else $GAME_SAVE_DIR, else a fresh temporary folder; commands come from SCRIPT or standard input.
+// The run ends through the application's close (Host's quit), as the engine closes it.
 using System;
 using System.IO;
 
@@ -25,9 +26,9 @@ namespace example
 				string line;
 				while (!host.Ended && (line = input.ReadLine()) != null)
 				{
-					if (line.Trim() == "quit") break;
 					if (!host.Run(line)) return 2;
 				}
+				host.Run("quit");
 				return 0;
 			}
 			catch (Exception e)

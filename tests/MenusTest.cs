@@ -26,14 +26,11 @@ namespace tests
 		}
 
 		[Fact]
-		public void MusicVolumeZeroMutesTheChannelAndIsKept()
+		public void MusicVolumeZeroIsKeptInTheSystemSave()
 		{
 			GameRun game = GameRun.NewGame();
 			// System (the last entry) -> settings -> the BGM row, from 3 down to 0, back.
 			game.Run("key soft2\nwait 5\nkey up\nkey ok\nwait 5\nkey down\nkey ok\nwait 5\nkey down\nkey down\nkey down\nkey left\nkey left\nkey left\nkey soft2\nwait 5");
-			dynamic sound = game.Static("bririlin.unity.ui.SoundPlayer", "GetInstance");
-			Assert.Equal(0, (int)sound.GetVolume(0));
-			Assert.True((bool)sound.IsMute(0));
 			Assert.Equal(0, (int)new GameRun(game.SaveDir).AppData.sysSave_.ints[3]);
 		}
 

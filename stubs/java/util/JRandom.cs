@@ -1,5 +1,5 @@
 // Replacement for the Java-style runtime: java.util.Random with Java's 48-bit linear congruential
-// generator, so that nextInt and nextInt(n) keep Java's contract.
+// generator, so that nextInt keeps Java's contract.
 namespace java.util
 {
 	public class JRandom
@@ -49,26 +49,6 @@ namespace java.util
 		public int NextInt()
 		{
 			return Next(32);
-		}
-
-		public int NextInt(int bound)
-		{
-			if (bound <= 0)
-			{
-				throw new System.ArgumentException("bound must be positive");
-			}
-			if ((bound & -bound) == bound)
-			{
-				return (int)((bound * (long)Next(31)) >> 31);
-			}
-			int bits;
-			int val;
-			do
-			{
-				bits = Next(31);
-				val = bits % bound;
-			} while (bits - val + (bound - 1) < 0);
-			return val;
 		}
 	}
 }

@@ -25,7 +25,7 @@ namespace bririlin.common.cfg
 		public static string BASE64_PUBLIC_KEY = string.Empty;
 		/// <summary>The language index (see Language.Get); -1 = not chosen.</summary>
 		public static int LANGUAGE = -1;
-		/// <summary>Images drawn so far; counted by the renderer.</summary>
+		/// <summary>Images drawn so far; the renderer stand-in draws none, so it stays 0.</summary>
 		public static int drawImageCount_;
 
 		static Config()

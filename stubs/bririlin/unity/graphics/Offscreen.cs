@@ -1,7 +1,7 @@
 // Stand-in for the framework's offscreen target (bririlin.unity.graphics): an image the play
 // screen renders into. Reading Image sizes the image through the game's layout method and runs the
 // game's render method on the image's Graphics; RenderStatics runs the static-layer render method.
-using System.Collections.Generic;
+// The statics' transforms are not kept (nothing is drawn).
 using bririlin.unity.ui;
 
 namespace bririlin.unity.graphics
@@ -17,7 +17,6 @@ namespace bririlin.unity.graphics
 		private GetLayoutMethod layout_;
 		private Image image_;
 		private bool empty_ = true;
-		private Dictionary<int, float[]> staticsTransforms_ = new Dictionary<int, float[]>();
 
 		public static Offscreen CreateOffscreen(RenderMethod render, RenderMethod staticRender, GetLayoutMethod layout, int mode)
 		{
@@ -61,7 +60,6 @@ namespace bririlin.unity.graphics
 
 		public void SetMultiStaticsTransform(int index, float x, float y, float z, float scaleX, float scaleY)
 		{
-			staticsTransforms_[index] = new float[] { x, y, z, scaleX, scaleY };
 		}
 	}
 }

@@ -1,6 +1,6 @@
 // Replacement for the framework's touch-surface manager base (bririlin.unity.surface): what
-// Canvas.GetSurfaceManager hands back. The game's surface layer derives from it and attaches itself
-// with Canvas.SetSurfaceManager; the canvas has none until then.
+// Canvas.GetSurfaceManager would hand back. Nothing derives from it or attaches one, so the canvas
+// has none and GetSurfaceManager stays null, which the game's callers check for.
 namespace bririlin.unity.surface
 {
 	public abstract class SurfaceManager

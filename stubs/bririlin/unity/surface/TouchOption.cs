@@ -1,12 +1,10 @@
-// Replacement for the framework's touch option (bririlin.unity.surface): flags, drag steps and
-// arguments attached to a registered touch area.
+// Replacement for the framework's touch option (bririlin.unity.surface): flags and arguments
+// attached to a registered touch area; a drag option keeps no steps (nothing reads them).
 namespace bririlin.unity.surface
 {
 	public class TouchOption
 	{
 		public int flag;
-		public int dragX;
-		public int dragY;
 		public int[] args;
 
 		public static TouchOption Create(int flag)
@@ -25,10 +23,7 @@ namespace bririlin.unity.surface
 
 		public static TouchOption Drag(int dragX, int dragY)
 		{
-			TouchOption o = new TouchOption();
-			o.dragX = dragX;
-			o.dragY = dragY;
-			return o;
+			return new TouchOption();
 		}
 
 		public TouchOption Flag(int flag)

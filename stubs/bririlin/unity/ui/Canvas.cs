@@ -28,7 +28,6 @@ namespace bririlin.unity.ui
 		private int background_;
 		private IApplication display_;
 		private bool linearFilter_ = true;
-		private bririlin.unity.surface.SurfaceManager surfaceManager_;
 
 		public static Canvas GetInstance()
 		{
@@ -192,16 +191,10 @@ namespace bririlin.unity.ui
 			return linearFilter_;
 		}
 
-		/// <summary>The touch surface manager attached to the screen, or null when none is.</summary>
+		/// <summary>The touch surface manager attached to the screen: nothing attaches one, so null, which the callers check for.</summary>
 		public bririlin.unity.surface.SurfaceManager GetSurfaceManager()
 		{
-			return surfaceManager_;
-		}
-
-		/// <summary>Attaches the touch surface manager (the game's surface layer calls it).</summary>
-		public void SetSurfaceManager(bririlin.unity.surface.SurfaceManager manager)
-		{
-			surfaceManager_ = manager;
+			return null;
 		}
 
 		public static void OpenBrowser(string url)

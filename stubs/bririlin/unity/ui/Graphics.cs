@@ -1,8 +1,7 @@
 // Stand-in for the framework's renderer (bririlin.unity.ui): draws no pixels. It keeps the state
 // the game reads back (colour, origin, clip, font, matrices, render and flip modes, mesh managers)
-// and, per frame, records every string drawn (text and position after the origin) and counts the
-// other draw calls. The host reads the last complete frame with GetFrameStrings/GetFrameDrawCalls
-// and starts the next one with NewFrame. Glyphs of placeholder art (RecordGlyph, from Seb) are
+// and, per frame, records every string drawn (text and position after the origin). The host reads
+// the last complete frame with GetFrameStrings and starts the next one with NewFrame. Glyphs of placeholder art (RecordGlyph, from Seb) are
 // joined at the frame's end: those that touch on one line make one string.
 using System.Collections.Generic;
 using bririlin.unity.graphics;
@@ -14,8 +13,6 @@ namespace bririlin.unity.ui
 		private static List<(string text, int x, int y)> strings_ = new List<(string text, int x, int y)>();
 		private static List<(string text, int x, int y)> lastStrings_ = new List<(string text, int x, int y)>();
 		private static List<(string text, int x, int y, int w)> glyphs_ = new List<(string text, int x, int y, int w)>();
-		private static int drawCalls_;
-		private static int lastDrawCalls_;
 		private static bool autoTextLayout_;
 
 		private int color_ = GetColorOfRGB(0, 0, 0);
@@ -42,12 +39,6 @@ namespace bririlin.unity.ui
 			return lastStrings_;
 		}
 
-		// Host side: how many other draw calls the last complete frame made.
-		public static int GetFrameDrawCalls()
-		{
-			return lastDrawCalls_;
-		}
-
 		// Host side: ends the current frame (it becomes the last complete one) and starts the next.
 		public static void NewFrame()
 		{
@@ -66,9 +57,7 @@ namespace bririlin.unity.ui
 			}
 			glyphs_.Clear();
 			lastStrings_ = strings_;
-			lastDrawCalls_ = drawCalls_;
 			strings_ = new List<(string text, int x, int y)>();
-			drawCalls_ = 0;
 		}
 
 		public static void SetAutoTextLayout(bool enable)
@@ -312,7 +301,6 @@ namespace bririlin.unity.ui
 
 		public void GLClear(bool clearDepth, bool clearColor, bool clearStencil, int color)
 		{
-			drawCalls_++;
 		}
 
 		public void Dispose(bool disposeImage)
@@ -321,52 +309,42 @@ namespace bririlin.unity.ui
 
 		public void FillRect(float x, float y, float w, float h)
 		{
-			drawCalls_++;
 		}
 
 		public void DrawRect(float x, float y, float w, float h)
 		{
-			drawCalls_++;
 		}
 
 		public void DrawRect2(float x, float y, float w, float h)
 		{
-			drawCalls_++;
 		}
 
 		public void DrawLine(float x1, float y1, float x2, float y2, float width)
 		{
-			drawCalls_++;
 		}
 
 		public void FillArc(float x, float y, float w, float h, int start, int arc)
 		{
-			drawCalls_++;
 		}
 
 		public void FillRoundRect(float x, float y, float w, float h, float r)
 		{
-			drawCalls_++;
 		}
 
 		public void DrawPolygons(Image texture, float[] vertices, float[] uvs, int[] colors, int[] indices, float[] normals)
 		{
-			drawCalls_++;
 		}
 
 		public void DrawImage(Image img, float x, float y)
 		{
-			drawCalls_++;
 		}
 
 		public void DrawImage(Image img, float x, float y, int sx, int sy, int w, int h)
 		{
-			drawCalls_++;
 		}
 
 		public void DrawScaledImage(Image img, float x, float y, float w, float h, int sx, int sy, int sw, int sh)
 		{
-			drawCalls_++;
 		}
 
 		public void DrawString(string text, float x, float y)

@@ -1,8 +1,7 @@
 // Replacement for the framework's application base (bririlin.unity.ui.IApplication, with Starter
 // and NotPermitException): the engine object the game's Main derives from. The host drives it
-// through the App* entries (start once, one frame at a time, suspend/resume/destroy) and sees
-// through IsTerminated that the game ended. The device screen size and orientation are set by the
-// host.
+// through the App* entries (start once, one frame at a time, destroy) and sees through
+// IsTerminated that the game ended. The device screen is 240 x 280, held upright.
 using System.Collections.Generic;
 using System.Threading;
 
@@ -15,14 +14,12 @@ namespace bririlin.unity.ui
 		private readonly Queue<KeyValuePair<System.Func<object>, object[]>> uiCalls_ = new Queue<KeyValuePair<System.Func<object>, object[]>>();
 		private Thread frameThread_;
 		private bool created_;
-		private bool paused_;
 		private bool terminated_;
 		private int width_ = 240;
 		private int height_ = 280;
 		private int viewportWidth_;
 		private int viewportHeight_;
 		private int orientation_ = -1;
-		private int deviceOrientation_;
 
 		public static IApplication GetCurrentApp()
 		{
@@ -63,19 +60,6 @@ namespace bririlin.unity.ui
 
 		// ---- host-facing entries ----
 
-		/// <summary>Host: the device screen size in pixels (default 240 x 280).</summary>
-		public void SetScreenSize(int width, int height)
-		{
-			width_ = width;
-			height_ = height;
-		}
-
-		/// <summary>Host: the orientation the device is held in (0..3 quarter turns), used while none is locked.</summary>
-		public void SetDeviceOrientation(int orientation)
-		{
-			deviceOrientation_ = orientation;
-		}
-
 		/// <summary>Host: starts the application once (runs OnCreate).</summary>
 		public void AppStart()
 		{
@@ -90,11 +74,11 @@ namespace bririlin.unity.ui
 
 		/// <summary>
 		/// Host: one frame. Runs the calls queued for the frame thread, takes in the keys, then runs
-		/// OnUpdate and OnDraw. Nothing runs once the application has terminated or while suspended.
+		/// OnUpdate and OnDraw. Nothing runs once the application has terminated.
 		/// </summary>
 		public void AppFrame()
 		{
-			if (!created_ || terminated_ || paused_)
+			if (!created_ || terminated_)
 			{
 				return;
 			}
@@ -105,26 +89,6 @@ namespace bririlin.unity.ui
 			if (!terminated_)
 			{
 				OnDraw();
-			}
-		}
-
-		/// <summary>Host: the application goes to the background (runs OnSuspend).</summary>
-		public void AppSuspend()
-		{
-			if (created_ && !paused_)
-			{
-				paused_ = true;
-				OnSuspend();
-			}
-		}
-
-		/// <summary>Host: the application comes back (runs OnResume).</summary>
-		public void AppResume()
-		{
-			if (created_ && paused_)
-			{
-				paused_ = false;
-				OnResume();
 			}
 		}
 
@@ -185,10 +149,10 @@ namespace bririlin.unity.ui
 			orientation_ = orientation;
 		}
 
-		/// <summary>The orientation in effect: the locked one, else the device's.</summary>
+		/// <summary>The orientation in effect: the locked one, else the device's (upright, 0).</summary>
 		public int GetOrientation()
 		{
-			return orientation_ >= 0 ? orientation_ : deviceOrientation_;
+			return orientation_ >= 0 ? orientation_ : 0;
 		}
 
 		/// <summary>Unlocks the orientation again.</summary>
@@ -200,7 +164,7 @@ namespace bririlin.unity.ui
 		/// <summary>True while the application is in the foreground.</summary>
 		public bool Focus()
 		{
-			return created_ && !paused_;
+			return created_;
 		}
 
 		/// <summary>The name of the assembly that holds the application.</summary>
