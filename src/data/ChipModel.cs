@@ -851,10 +851,12 @@ namespace data {
 				// The item count is stored in one byte, ahead of the per-item values.
 				int consumeItemLength = StreamUtil.ReadByte(stream);
 				for (int i=0; i<consumeItemLength; i++) {
-					// Only as many entries as the current item table holds are stored. Any
-					// remaining entries stay at 0.
+					// Only as many entries as the current item table holds are kept, and extra
+					// stored entries are read and discarded. Any remaining entries stay at 0.
 					if (i < itemUseNum_.Length) {
 						itemUseNum_[i] = StreamUtil.ReadByte(stream);
+					} else {
+						StreamUtil.ReadByte(stream);
 					}
 				}
 			}
