@@ -294,6 +294,7 @@ namespace data
 			excursionGauge_ = 0;
 			excursionGaugeMax_ = 0;
 			startBonus_ = false;
+			kingSatisfaction_ = false;
 
 			// Going through ChangeState rather than assigning state_ keeps any state side effects
 			// in one place; for the unfound state nothing else is touched.
