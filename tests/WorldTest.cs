@@ -33,6 +33,25 @@ namespace tests
 		}
 
 		[Fact]
+		public void RemovingARangeOfCarpetPaysEachTilesRemovalCost()
+		{
+			GameRun game = GameRun.NewGame();
+			dynamic app = game.AppData;
+			dynamic carpet = app.chipModels_[21];
+			long money = app.save_.lngs[0];
+			// じゅうたん (first of category 0), through its hint; OK starts the range, OK three cells on lays it.
+			game.Run("key soft2\nwait 5\nkey ok\nuntil 決めましょう 200\nkey ok\nwait 5\nkey ok");
+			game.Until("伸ばせます。", 300);
+			game.Run("key ok\nwait 5\nkey ok\nwait 5\nkey right\nkey right\nkey right\nkey ok\nwait 5\nkey soft2\nwait 5");
+			long laid = app.save_.lngs[0];
+			long tiles = (money - laid) / (int)carpet.price_;
+			Assert.True(tiles > 0);
+			// Menu -> 建築 -> 撤去: the cursor is on the carpet; OK starts the range, OK three cells back removes it.
+			game.Run("key soft2\nwait 5\nkey ok\nwait 5\nkey right\nkey ok\nwait 30\nkey ok\nwait 5\nkey left\nkey left\nkey left\nkey ok\nwait 5");
+			Assert.Equal(laid - tiles * (int)carpet.removal_, (long)app.save_.lngs[0]);
+		}
+
+		[Fact]
 		public void RenamingAFacilityThroughItsWindowChangesItsName()
 		{
 			GameRun game = GameRun.NewGame();

@@ -1725,6 +1725,8 @@ namespace form
                             {
                                 apdat_.PlaySe(9);
                                 BuildBefore();
+                                apdat_.SubMoney(cost);
+                                apdat_.AddReport(1, 2, cost);
                                 apdat_.maps_[0].update_ = false;
                                 int[] rect = GetBuildRoadRect();
                                 if ((rect != null))
