@@ -528,7 +528,7 @@ namespace form
 				}
 				else
 				{
-					data.CountryData data_ = apdat_.countryData_[port_];
+					data.CountryData data_ = port_ != -1 ? apdat_.countryData_[port_] : null;
 					float x2_ = border_ + 170 * scale_;
 					float y2_ = py_ + 15;
 					float w2_ = apdat_.resGame_.seb[130].GetSprite(0, 0)[4] * scale_;
