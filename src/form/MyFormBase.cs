@@ -444,7 +444,7 @@ namespace form
 			{
 				string @base = title;
 				title = @base + " " + (page + 1) + "/" + pageMax;
-				if (!Jp())
+				if (!Jp() && barArwSpace != -1)
 				{
 					// Languages other than Japanese get 10 more units of arrow spacing around the
 					// page label.
