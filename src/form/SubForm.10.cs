@@ -1284,7 +1284,7 @@ public partial class SubForm : MyFormBase
 							//変更
 							int select = -1;
 							// An entry of -1 becomes select -1. The lookup of itemData_[select]
-							// below is reached only when that differs from the current setting.
+							// below is skipped for -1.
 							if (list1_[select_]!=-1)
 							{
 								select=list1_[select_];
@@ -1295,7 +1295,7 @@ public partial class SubForm : MyFormBase
 								//変更をやめる
 								mode_=0;
 							}
-							else if (apdat_.itemData_[select].data_[0][0]==0)
+							else if (select==-1 || apdat_.itemData_[select].data_[0][0]==0)
 							{
 								building.specialSetting_=select;
 								building.UpdateAttraction(false);
