@@ -580,6 +580,17 @@ namespace form
 			case 983040:
 				// The click report runs on its own thread so the network call does not block the
 				// game while the browser opens.
+				// isclick is 0 on the first click ever and 1 after that, because the key is stored
+				// on the first click.
+				clickState_ = 0;
+				if (UnityEngine.PlayerPrefs.HasKey("isclick"))
+				{
+					clickState_ = 1;
+				}
+				else
+				{
+					UnityEngine.PlayerPrefs.SetInt("isclick", 1);
+				}
 				JThread t = new JThread(new System.Threading.ThreadStart(this.OnClick));
 				t.Start();
 				UnityEngine.Application.OpenURL(GameDefines.ButtonsURL_SeltSite);
@@ -589,21 +600,12 @@ namespace form
 				break;
 			}
 		}
+		private int clickState_;
 		private void OnClick()
 		{
 			try
 			{
-				int isClick = 0;
-				// isclick is 0 on the first click ever and 1 after that, because the key is stored
-				// on the first click.
-				if (UnityEngine.PlayerPrefs.HasKey("isclick"))
-				{
-					isClick = 1;
-				}
-				else
-				{
-					UnityEngine.PlayerPrefs.SetInt("isclick", 1);
-				}
+				int isClick = clickState_;
 				
 				string channelId = "&channel=" + ThirdPartyPlatform.ChannelId;
 				string pId = "&pid=" + GameDefines.GAME_ID;
