@@ -642,8 +642,8 @@ namespace form
 			form.select_ = 0;
 			form.humanCharaIndex_ = characterIndex;
 			// This overload has no header fields, so there is no following message (-1) and every
-			// tab-separated field is a page. It still passes the whole text, tabs included, to the
-			// layout. By contrast, the id-based overload sets only page 0.
+			// tab-separated field is a page. As in the id-based overload, only page 0 is laid out
+			// now.
 			form.nextIndex_ = - 1;
 			form.textAry_ = StringUtil.Split(text, "\t");
 			form.textIdx_ = 0;
@@ -652,7 +652,7 @@ namespace form
 			form.textLay_.SetSpeed(3000);
 			form.textLay_.SetColor(Graphics.GetColorOfRGB(7, 7, 7));
 			form.textLay_.SetLineSpace(4);
-			form.textLay_.SetText(text);
+			form.textLay_.SetText(form.textAry_[form.textIdx_]);
 			return form;
 		}
 		
