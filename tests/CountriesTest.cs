@@ -51,5 +51,31 @@ namespace tests
 			Assert.Equal(400, (int)app.greatestExamScore_[1]);
 			Assert.Equal(2, (int)app.greatestExamRank_[1]);
 		}
+
+		[Fact]
+		public void ARankAboveTheSectionsBestGivesNoBonusOfTheRanksAlreadyReached()
+		{
+			GameRun game = GameRun.NewGame();
+			dynamic app = game.AppData;
+			int judges = (int)game.Static("main.AppData", "CHARA_JUDGEMENTS");
+			// The best is rank 2, whose bonus is one 飾り; 600 points reach rank 3, which has none.
+			app.greatestExamRank_[1] = 2;
+			app.InitExamData(app.characters_[judges + 1], 1);
+			app.examScore_[0] = 300;
+			app.examScore_[1] = 300;
+			app.save_.ints[72] = 3;
+			app.save_.ints[1] = 3;
+			app.save_.ints[2] = 0;
+			app.save_.ints[3] = 74000;
+			game.Until("私が採点しました", 20);
+			dynamic forms = game.Static("form.FormManager", "GetInstance");
+			for (int i = 0; i < 20 && !ReferenceEquals(forms.GetTopForm(), app.frmGame_); i++)
+			{
+				game.Run("wait 20\nkey ok");
+			}
+			game.Run("wait 50");
+			Assert.Equal(3, (int)app.greatestExamRank_[1]);
+			Assert.Equal(0, (int)app.itemData_[0].stock_);
+		}
 	}
 }

@@ -1277,13 +1277,13 @@ public partial class SubForm : MyFormBase {
 					});
 					int oldRank = apdat_.greatestExamRank_[apdat_.examSection_];
 					int newRank = value3_;
-					// Rewards apply only when the rank improves. The loop covers oldRank..newRank
-					// inclusive, so the old rank's bonus is granted again.
+					// Rewards apply only when the rank improves. The loops cover the ranks above
+					// oldRank up to newRank inclusive.
 					if (oldRank < newRank) {
 						int oldStars = AppData.EXAM_RANK_PARAM[oldRank][0];
 						int newStars = AppData.EXAM_RANK_PARAM[newRank][0];
 						bool hasBonus = false;
-						for (int i = oldRank; i <= newRank; ++i) {
+						for (int i = oldRank + 1; i <= newRank; ++i) {
 							if (apdat_.rankData_[apdat_.examSection_].bonus_[i].Length > 0) {
 								hasBonus = true;
 								break;
@@ -1314,7 +1314,7 @@ public partial class SubForm : MyFormBase {
 							}
 						}
 						apdat_.save_.ints[72] = -1;
-						for (int i = oldRank; i <= newRank; ++i) {
+						for (int i = oldRank + 1; i <= newRank; ++i) {
 							for (int j = 0; j < apdat_.rankData_[apdat_.examSection_].bonus_[i].Length; ++j) {
 								int[] bonus = apdat_.rankData_[apdat_.examSection_].bonus_[i][j];
 								apdat_.AddPopupScriptBuffer(new int[] {
