@@ -561,7 +561,8 @@ namespace game {
 						mapchips_[i+size][mapchips_[i].Length-1] = mc;
 						mc.Reset(mapchips_[i].Length-1, i+size);
 						mapchips_[i][mapchips_[i].Length-1] = mc2;
-						mc2.Reset(mapchips_[i].Length-1, i);
+						if (mc2 != null)
+							mc2.Reset(mapchips_[i].Length-1, i);
 					}
 					for (int i = 0; i < map_.gangWayLink_.Length; i++)
 						map_.gangWayLink_[i][2] += size;
