@@ -441,7 +441,7 @@ namespace game {
 								continue;
 							}
 							MapChip mapchipTarget = mapchip.map_.deck_[mapchip.deck_].mapchips_[yi][xi];
-							if (!mapchipTarget.Check(1 << 18)) {
+							if (mapchipTarget == null || !mapchipTarget.Check(1 << 18)) {
 								continue;
 							}
 							if (mapchip2 == null || mapchip2.exchange_ < mapchipTarget.exchange_) {
@@ -480,7 +480,8 @@ namespace game {
 					Human follower = (Human)human.followers_.ElementAt(i);
 					JoinGroupMember(follower);
 				}
-				DissolveGroup();
+				human.followers_.RemoveAllElements();
+				human.traceRecords_ = null;
 			}
 			if (traceRecords_ == null) {
 				// The trace buffer is sized only when it is first made. It holds 6 entries per
