@@ -841,6 +841,7 @@ namespace game {
 							ClearScript ();
 							SetFukidashi (20, 20);
 							ChangeState (2);
+							return true;
 						} else {
 							followers_ = followers;
 							for (int i = 0 ; i < followers_.Size(); i ++) {
@@ -1578,10 +1579,10 @@ namespace game {
 						if (pay != null) {
 							int satisfaction = PayVisitSatisfaction (pay);
 							// The first positive satisfaction raises event 140, which reads the
-							// name from home_'s model.
+							// name from the paid building's model.
 							if (!apdat_.CheckAlreadyEvent (140) && satisfaction > 0) {
 								apdat_.ExecEvent (140, 
-								                  home_.model_.name_ + "\t" + satisfaction);
+								                  pay.model_.name_ + "\t" + satisfaction);
 							}
 							pay.AddVisitorRecord (this, -1, satisfaction);
 							AddActionRecord (pay, -1, satisfaction);
