@@ -381,6 +381,9 @@ public void  Control(int index){
 					Vector locate = new Vector();
 					MapChip curr = map_.GetMapChip(deck_,(int)x_,(int)y_);
 					int pri0 = 0;
+					if (curr == null){
+						return;
+					}
 					if (curr.GetModelId() == SCR_SCRIPT_BIND){
 						pri0 = 1;
 					}
@@ -400,6 +403,9 @@ public void  Control(int index){
 							continue;
 						}
 						MapChip mc = map_.deck_[deck_].mapchips_[yi][xi];
+						if (mc == null){
+							continue;
+						}
 						int pri1 = 0;
 						if (mc.GetModelId() == SCR_SCRIPT_BIND){
 							pri1 = 1;
