@@ -328,7 +328,7 @@ namespace game {
 			// chip, 30 lower, so a person on the upper end of a ramp follows it.
 			if (id == 0) {
 				MapChip underChip = map_.GetMapChip(deck_ - 1, x_, y_, false);
-				int under = underChip.GetModelId();
+				int under = underChip != null ? underChip.GetModelId() : 0;
 				if (under == 116 || under == 117 || under == 124) {
 					mapchip = underChip;
 					height -= 30;
