@@ -609,9 +609,9 @@ namespace main {
 				num = maps_[0].modelTable_[array2[num3++]].Size();
 				break;
 			case 35:
-				// num is still 0 here, so Random(100) < 0 and the term is always false before
-				// bounds.
-				result = Random(100) < num;
+				// The operand is the chance in percent; the term passes when Random(100) falls
+				// below it.
+				result = Random(100) < array2[num3++];
 				break;
 			case 36:
 				num = scriptArgEstimation_;
