@@ -351,7 +351,7 @@ namespace main
 	    }
 	
 	    public long IntsToLong(int hi, int lo) {
-		    return hi | lo;
+		    return ((long)hi << 32) | (lo & 0xFFFFFFFFL);
 	    }
 	
 	    /// <summary>
@@ -741,7 +741,7 @@ namespace main
 				    if(human.deck_ != deck) {
 					    continue;
 				    }
-				    MapChip tmp = mapChips[human.targetX_][human.targetY_];
+				    MapChip tmp = mapChips[human.targetY_][human.targetX_];
 				    Building build = tmp.GetBuilding();
 				    if(human.targetType_ == 0){
 					    if(chkBuild != null && chkBuild == build) {
@@ -983,8 +983,8 @@ namespace main
 					    lastDir = tmpHuman.queueDirection_;
 				    }
 				    int q = 1;
-				    if(human.followers_ != null) {
-				        q += human.followers_.Size();
+				    if(tmpHuman.followers_ != null) {
+				        q += tmpHuman.followers_.Size();
 				    }
 				    if((tmpHuman.queueDirection_ == dir && tmpHuman.queueIndex_ < index) || tmpHuman.queueIndex_ == 0) {
 					    humanIndex += q;
@@ -1075,8 +1075,8 @@ namespace main
 		                last = tmpHuman.queueIndex_;
 	                }
 				    int q = 1;
-				    if(human.followers_ != null) {
-				        q += human.followers_.Size();
+				    if(tmpHuman.followers_ != null) {
+				        q += tmpHuman.followers_.Size();
 				    }
 				    if(tmpHuman.queueIndex_ < index || tmpHuman.queueIndex_ == 0) {
 					    humanIndex += q;
