@@ -369,12 +369,16 @@ public partial class AppData
 						}
 						sy--;
 						bool[][] usesCustomerWalk = null;
+						int ox = map1.portRect_[0];
+						int oy = map1.portRect_[1];
 						if (lastVisitPortId == id || this.save_.ints[58] == 0)
 						{
 							int wx = map1.portRect_[0] + 2;
 							int wy = gwCm.yi_ - 10;
 							int wx2 = map1.portRect_[2] - wx + 1;
 							int wy2 = map1.portRect_[3] - wy + 1;
+							ox = wx;
+							oy = wy;
 							// The grid marks tiles that are blocked or already taken. In the queue
 							// layout it covers the area from 10 rows above the gangway down to the
 							// bottom of the port rect. Otherwise it covers the rect up to sy.
@@ -391,8 +395,8 @@ public partial class AppData
 						{
 							for (int x = 0; x < usesCustomerWalk[y].Length; x++)
 							{
-								int xi = map1.portRect_[0] + x;
-								int yi = map1.portRect_[1] + y;
+								int xi = ox + x;
+								int yi = oy + y;
 								game.MapChip mc = upperDeck.mapchips_[yi][xi];
 								// Tiles holding these models count as blocked from the start.
 								if (mc.GetModelId() == RESGAME_SEB_TOUCH_ARROW || mc.GetModelId() == 159 || mc.GetModelId() == 101)
