@@ -14,13 +14,17 @@ namespace main
             native.WebBoxPlugin.Create();
         }
 
+        private WebBox(bool nativeCreated)
+        {
+        }
+
         public static WebBox Create()
         {
             bool success = native.WebBoxPlugin.Create();
             if (!success)
                 return null;
 
-            return new WebBox();
+            return new WebBox(true);
         }
 
         public void SetViewRect(int x, int y, int width, int height)
