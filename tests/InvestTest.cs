@@ -2,7 +2,7 @@ using Xunit;
 
 namespace tests
 {
-	/// <summary>Investments and VIP guests (issue 18).</summary>
+	/// <summary>Investments and VIP guests.</summary>
 	public class InvestTest
 	{
 		[Fact]

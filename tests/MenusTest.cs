@@ -5,7 +5,7 @@ using Xunit;
 
 namespace tests
 {
-	/// <summary>The menus and their windows, settings and the manual, quit and the debug form (issues 14, 24, 26).</summary>
+	/// <summary>The menus and their windows, settings and the manual, quit and the debug form.</summary>
 	public class MenusTest
 	{
 		[Fact]

@@ -2,7 +2,7 @@ using Xunit;
 
 namespace tests
 {
-	/// <summary>A new game, the play screen's clock, save and continue (issues 12, 13, 23).</summary>
+	/// <summary>A new game, the play screen's clock, save and continue.</summary>
 	public class NewGameTest
 	{
 		[Fact]

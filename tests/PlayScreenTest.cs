@@ -2,7 +2,7 @@ using Xunit;
 
 namespace tests
 {
-	/// <summary>The play screen: deck view (issue 13).</summary>
+	/// <summary>The play screen: deck view.</summary>
 	public class PlayScreenTest
 	{
 		[Fact]

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace tests
 {
-	/// <summary>Ship information, the facility list and its sorting, the dictionaries (issue 22).</summary>
+	/// <summary>Ship information, the facility list and its sorting, the dictionaries.</summary>
 	public class ShipInfoTest
 	{
 		static int RowOf(GameRun game, string text)

@@ -2,7 +2,7 @@ using Xunit;
 
 namespace tests
 {
-	/// <summary>The shop: buying goods and facility items (issue 17).</summary>
+	/// <summary>The shop: buying goods and facility items.</summary>
 	public class ShopTest
 	{
 		[Fact]

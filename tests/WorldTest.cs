@@ -2,7 +2,7 @@ using Xunit;
 
 namespace tests
 {
-	/// <summary>The ship: building, demolishing and relocating facilities, the facility window, the voyage (issues 15, 16, 20).</summary>
+	/// <summary>The ship: building, demolishing and relocating facilities, the facility window, the voyage.</summary>
 	public class WorldTest
 	{
 		/// <summary>Menu -> 建築 (its first-use hint) -> keys to the entry -> OK: place mode, through its hint.</summary>
