@@ -335,7 +335,7 @@ namespace form
 					break;
 				}
 				
-				// Touch up after a drag: inertia is the newest delta minus the oldest kept one,
+				// Touch up after a drag: inertia is the release's delta minus the newest kept one,
 				// stored in the x and z components.
 				case 1:
 				{
