@@ -470,125 +470,121 @@ namespace main {
 		/// follow, the boolean result stands.
 		/// </summary>
 		public bool CheckTermScript(int[]/*int[]*/ terms) {
-			long num = 0L;
-			num = 0L;
-			int[]/*int[]*/ array = terms;
-			int num2 = array[1];
-			int[]/*int[]*/ array2 = array;
-			int num3 = 2;
+			long value = 0L;
+			int at = 2;
 			bool result = true;
-			switch (num2) {
+			switch (terms[1]) {
 			case 0:
 				result = false;
 				break;
 			case 1:
-				num = save_.lngs[0];
+				value = save_.lngs[0];
 				break;
 			case 2:
-				result = CheckAlreadyEvent(array2[num3++]);
+				result = CheckAlreadyEvent(terms[at++]);
 				break;
 			case 3:
 				// These counters are stored zero-based and compared one-based, e.g. a stored 0
 				// matches a term minimum of 1.
-				num = save_.ints[0] + 1;
+				value = save_.ints[0] + 1;
 				break;
 			case 4:
-				num = save_.ints[1] + 1;
+				value = save_.ints[1] + 1;
 				break;
 			case 5:
-				num = save_.ints[2] + 1;
+				value = save_.ints[2] + 1;
 				break;
 			case 6:
 				// save_.ints[3] is compared in whole hours plus one, e.g. 7200 gives 3.
-				num = save_.ints[3] / 3600 + 1;
+				value = save_.ints[3] / 3600 + 1;
 				break;
 			case 7:
-				result = itemData_[array2[num3++]].state_ == 1;
+				result = itemData_[terms[at++]].state_ == 1;
 				break;
 			case 8:
-				result = chipModels_[array2[num3++]].state_ == 1;
+				result = chipModels_[terms[at++]].state_ == 1;
 				break;
 			case 9:
-				num = 12L;
+				value = 12L;
 				break;
 			case 10:
 				break;
 			case 11:
-				result = investData_[array2[num3++]].state_ == 3;
+				result = investData_[terms[at++]].state_ == 3;
 				break;
 			case 12:
 				for (int i = 0; i < characters_.Length; i++) {
 					data.Character character = characters_[i];
-					num += character.fan_;
+					value += character.fan_;
 				}
 				break;
 			case 13: {
-				data.Character character = characters_[array2[num3++]];
-				num += character.fan_;
+				data.Character character = characters_[terms[at++]];
+				value += character.fan_;
 				break;
 			}
 			case 14: {
-				data.Character character2 = characters_[array2[num3++]];
-				num += character2.fan_;
+				data.Character character2 = characters_[terms[at++]];
+				value += character2.fan_;
 				break;
 			}
 			case 15:
-				num = 0L;
+				value = 0L;
 				break;
 			case 16:
 				break;
 			case 18: {
-				data.Character character3 = characters_[array2[num3++]];
-				num = character3.lodgingCount_;
+				data.Character character3 = characters_[terms[at++]];
+				value = character3.lodgingCount_;
 				break;
 			}
 			case 19:
-				num = chipModels_[array2[num3++]].useNum_;
+				value = chipModels_[terms[at++]].useNum_;
 				break;
 			case 22: {
-				int buyNum_ = itemData_[array2[num3++]].buyNum_;
+				int buyNum_ = itemData_[terms[at++]].buyNum_;
 				// With a bound after the item id the buy count is compared; without one the term
 				// only asks whether the item was ever bought.
-				if (num3 < array2.Length) {
-					num = buyNum_;
+				if (at < terms.Length) {
+					value = buyNum_;
 				} else {
 					result = buyNum_ > 0;
 				}
 				break;
 			}
 			case 23:
-				result = characters_[array2[num3++]].state_ == 1;
+				result = characters_[terms[at++]].state_ == 1;
 				break;
 			case 25:
 				break;
 			case 26:
 				break;
 			case 27:
-				num = scriptArgMapChip_.GetModel().itemUseNum_[array2[num3++]];
+				value = scriptArgMapChip_.GetModel().itemUseNum_[terms[at++]];
 				break;
 			case 30: {
-				int num16 = array2[num3++];
-				if (num16 < 1000) {
-					data.Character character4 = characters_[num16];
+				int id = terms[at++];
+				if (id < 1000) {
+					data.Character character4 = characters_[id];
 					if (character4.state_ == 1) {
-						num = character4.fan_;
+						value = character4.fan_;
 					}
 				} else {
-					int num17 = num16 % 1000;
+					int gender = id % 1000;
 					for (int j = 0; j < characters_.Length; j++) {
 						data.Character character4 = characters_[j];
 						if (!character4.CheckNormalCustomer() || character4.state_ == 0) {
 							continue;
 						}
-						if (num16 < 4000 && character4.gender_ == num17) {
-							num += character4.fan_;
+						if (id < 4000 && character4.gender_ == gender) {
+							value += character4.fan_;
 						}
 					}
 				}
 				break;
 			}
 			case 31:
-				num = GetShipPopularity();
+				value = GetShipPopularity();
 				break;
 			case 32:
 				if (global::bririlin.common.cfg.Config.DEBUG) {
@@ -597,43 +593,43 @@ namespace main {
 				if (scriptArgVisitMoney_ == -1) {
 					return false;
 				}
-				num = scriptArgVisitMoney_;
+				value = scriptArgVisitMoney_;
 				break;
 			case 33:
 				if (scriptArgVisitSatisfaction_ == -1) {
 					return false;
 				}
-				num = scriptArgVisitSatisfaction_;
+				value = scriptArgVisitSatisfaction_;
 				break;
 			case 34:
-				num = maps_[0].modelTable_[array2[num3++]].Size();
+				value = maps_[0].modelTable_[terms[at++]].Size();
 				break;
 			case 35:
 				// The operand is the chance in percent; the term passes when Random(100) falls
 				// below it.
-				result = Random(100) < array2[num3++];
+				result = Random(100) < terms[at++];
 				break;
 			case 36:
-				num = scriptArgEstimation_;
+				value = scriptArgEstimation_;
 				break;
 			case 37:
-				num = save_.ints[54];
+				value = save_.ints[54];
 				break;
 			case 38:
-				result = countryData_[array2[num3++]].state_ == 2;
+				result = countryData_[terms[at++]].state_ == 2;
 				break;
 			case 39:
-				num = countryData_[array2[num3++]].GetFans();
+				value = countryData_[terms[at++]].GetFans();
 				break;
 			case 40: {
-				AreaData areaData = areaData_[array2[num3++]];
+				AreaData areaData = areaData_[terms[at++]];
 				for (int i = 0; i < countryData_.Length; i++) {
 					CountryData countryData = countryData_[i];
 					if (countryData.area_ == areaData.id_ && countryData.state_ == 2) {
 						for (int k = 0; k < countryData.people_.Length; k++) {
 							data.Character character5 = characters_[countryData.people_[k]];
 							if (character5.state_ == 1) {
-								num += character5.fan_;
+								value += character5.fan_;
 							}
 						}
 					}
@@ -644,21 +640,21 @@ namespace main {
 				for (int i = 0; i < characters_.Length; i++) {
 					data.Character character6 = characters_[i];
 					if (character6.state_ == 1) {
-						num += character6.fan_;
+						value += character6.fan_;
 					}
 				}
 				break;
 			case 42:
 				for (int i = 0; i < countryData_.Length; i++) {
 					if (countryData_[i].state_ == 2) {
-						num++;
+						value++;
 					}
 				}
 				break;
 			case 43:
 				// Reads the operand without advancing, so the same value is then used as the lower
 				// bound of the range check.
-				if (array2[num3] == 0) {
+				if (terms[at] == 0) {
 					result = true;
 					for (int i = 0; i < greatestExamRank_.Length; i++) {
 						if (greatestExamRank_[i] < EXAM_RANK_PARAM.Length - 1) {
@@ -668,11 +664,11 @@ namespace main {
 				}
 				break;
 			}
-			if (result && num3 < array2.Length) {
-				result = (array2[num3] <= num && (array2.Length <= num3 + 1 || !(num > array2[num3 + 1])));
+			if (result && at < terms.Length) {
+				result = (terms[at] <= value && (terms.Length <= at + 1 || !(value > terms[at + 1])));
 			}
 			// A first element of 1 inverts the outcome, including the bound check.
-			if (array2[0] == 1) {
+			if (terms[0] == 1) {
 				result = !result;
 			}
 			if (!result) {
