@@ -14,23 +14,23 @@ using System;
 
 namespace main {
 	public partial class AppData {
-		public form.SubForm ExecuteScript(int[]/*int[]*/ scr, bool popup, string args, int[]/*int[]*/ argi, int[][]/*int[][]*/ script) {
+		public form.SubForm ExecuteScript(int[] scr, bool popup, string args, int[] argi, int[][] script) {
 			if (scr == null || scr.Length == 0) {
 				return null;
 			}
 			form.SubForm subForm = null;
-			int num = scr[0];
+			int op = scr[0];
 			// Placeholders are resolved into a copy, so the caller's script array keeps its
 			// references and can be run again with different argi.
-			int[]/*int[]*/ array = new int[scr.Length];
-			global::java.lang.JSystem.Arraycopy(scr, 0, array, 0, array.Length);
+			int[] resolved = new int[scr.Length];
+			global::java.lang.JSystem.Arraycopy(scr, 0, resolved, 0, resolved.Length);
 			// Element 0 is the opcode and is never substituted; only operands are.
-			for (int i = 1; i < array.Length; i++) {
+			for (int i = 1; i < resolved.Length; i++) {
 				// Values at or below int.MinValue + 99 are references into argi rather than
 				// literals; subtracting int.MinValue gives the argi index, so int.MinValue maps to
 				// argi[0] and int.MinValue + 99 to argi[99].
-				if (array[i] <= -2147483549) {
-					int num2 = array[i] - -2147483648;
+				if (resolved[i] <= -2147483549) {
+					int argIndex = resolved[i] - -2147483648;
 					// The debug dialogs only report a bad reference; the read below still runs and
 					// will throw on a null argi or an out-of-range index.
 					if (global::bririlin.common.cfg.Config.DEBUG) {
@@ -38,17 +38,17 @@ namespace main {
 							Dialog dialog = new Dialog(0, "ｴﾗｰ");
 							dialog.SetText("スクリプトの実行に失敗しました。整数引数への参照が null です。");
 							dialog.Show();
-						} else if (argi.Length <= num2) {
+						} else if (argi.Length <= argIndex) {
 							Dialog dialog2 = new Dialog(0, "ｴﾗｰ");
-							dialog2.SetText("スクリプトの実行に失敗しました。整数引数への参照番号が範囲外です。" + num2 + "/" + argi.Length);
+							dialog2.SetText("スクリプトの実行に失敗しました。整数引数への参照番号が範囲外です。" + argIndex + "/" + argi.Length);
 							dialog2.Show();
 						}
 					}
-					array[i] = argi[num2];
+					resolved[i] = argi[argIndex];
 				}
 			}
-			scr = array;
-			switch (num) {
+			scr = resolved;
+			switch (op) {
 			case 0: {
 				// dlgid is chosen from scr[2] but never passed on in this branch.
 				int dlgid = 6;
@@ -74,18 +74,18 @@ namespace main {
 				break;
 			case 2:
 				if (scr.Length > 2) {
-					string text = string.Empty;
+					string joined = string.Empty;
 					// Operands from index 2 on are string table ids; each expanded text is joined
 					// with tabs and replaces args, so the talk form receives one tab-separated
 					// argument list.
 					for (int j = 2; j < scr.Length; j++) {
 						if (j != 2) {
-							text += "\t";
+							joined += "\t";
 						}
-						string text2 = EventData.stringTable_[scr[j]];
-						text += StringUtil.Replace(text2, args);
+						string entry = EventData.stringTable_[scr[j]];
+						joined += StringUtil.Replace(entry, args);
 					}
-					args = text;
+					args = joined;
 				}
 				subForm = SubForm.MakeTalkForm(scr[1], args);
 				Push(subForm);
@@ -97,31 +97,28 @@ namespace main {
 				break;
 			case 4:
 				if (scr.Length > 2) {
-					string text3 = string.Empty;
+					string joined = string.Empty;
 					for (int j = 2; j < scr.Length; j++) {
 						if (j != 2) {
-							text3 += "\t";
+							joined += "\t";
 						}
-						string text2 = EventData.stringTable_[scr[j]];
-						text3 += StringUtil.Replace(text2, args);
+						string entry = EventData.stringTable_[scr[j]];
+						joined += StringUtil.Replace(entry, args);
 					}
-					args = text3;
+					args = joined;
 				}
 				subForm = SubForm.MakeEvent(eventMsgs_[scr[1]], args);
 				Push(subForm);
 				break;
 			case 6: {
-				int num3 = 1;
+				int count = 1;
 				if (2 < scr.Length) {
-					num3 = scr[2];
+					count = scr[2];
 				}
 				// Category 2 items are not stocked; the count goes to the chip model named by the
 				// second value of the first purchase script line.
 				if (itemData_[scr[1]].category_ == 2) {
-					int[][]/*int[][]*/ array2 = itemData_[scr[1]].purchaseScript_;
-					int[] array3 = haveChipModels_;
-					int num4 = array2[0][1];
-					array3[num4] += num3;
+					haveChipModels_[itemData_[scr[1]].purchaseScript_[0][1]] += count;
 				} else {
 					// Facility 138 is only unlocked, never stocked, and gets no popup because of
 					// the early break.
@@ -132,7 +129,7 @@ namespace main {
 						break;
 					}
 					data.ItemData itemData = itemData_[scr[1]];
-					itemData.stock_ = itemData.stock_ + num3;
+					itemData.stock_ = itemData.stock_ + count;
 					if (itemData_[scr[1]].state_ == 0) {
 						itemData_[scr[1]].ChangeState(1);
 					}
@@ -140,9 +137,9 @@ namespace main {
 				// scr[3] == 1 routes the notice through event 179 with name and count as
 				// tab-separated args instead of the popup.
 				if (3 < scr.Length && scr[3] == 1) {
-					ExecEvent(179, itemData_[scr[1]].name_ + "\t" + JString.ValueOf(num3), null);
+					ExecEvent(179, itemData_[scr[1]].name_ + "\t" + JString.ValueOf(count), null);
 				} else if (popup) {
-					AddPopupMessage(2, MyFormBase.LT("『<co=000080><0></co>』を<1>個入手", itemData_[scr[1]].name_ + "\t" + num3));
+					AddPopupMessage(2, MyFormBase.LT("『<co=000080><0></co>』を<1>個入手", itemData_[scr[1]].name_ + "\t" + count));
 				}
 				break;
 			}
@@ -189,39 +186,39 @@ namespace main {
 				break;
 			case 12: {
 				bool flag = false;
-				Vector vector = new Vector();
+				Vector newIds = new Vector();
 				// flag keeps only the result for the last listed character, so the 4096 check of
 				// earlier ones does not suppress the form.
 				for (int i = 1; i < scr.Length; i++) {
 					flag = characters_[scr[i]].Check(4096);
 					if (characters_[scr[i]].state_ == 0) {
-						vector.AddElement(new JInteger(scr[i]));
+						newIds.AddElement(new JInteger(scr[i]));
 					}
 				}
-				for (int i = 0; i < vector.Size(); i++) {
-					int num32 = ((JInteger)vector.ElementAt(i)).IntValue();
-					characters_[num32].ChangeState(1);
+				for (int i = 0; i < newIds.Size(); i++) {
+					int id = ((JInteger)newIds.ElementAt(i)).IntValue();
+					characters_[id].ChangeState(1);
 				}
-				if (vector.Size() > 0 && !flag) {
+				if (newIds.Size() > 0 && !flag) {
 					subForm = new SubForm(29);
-					subForm.list1_ = new int[vector.Size()];
+					subForm.list1_ = new int[newIds.Size()];
 					for (int i = 0; i < subForm.list1_.Length; i++) {
-						subForm.list1_[i] = ((JInteger)vector.ElementAt(i)).IntValue();
+						subForm.list1_[i] = ((JInteger)newIds.ElementAt(i)).IntValue();
 					}
-					bool flag2 = false;
+					bool investSuccess = false;
 					// Reference comparison: the form is marked with arg1_ = 1 only when the
 					// running script is the very success script array of a type 1 invest entry.
 					if (script != null) {
-						for (int i = 0; i < investData_.Length && !flag2; i++) {
+						for (int i = 0; i < investData_.Length && !investSuccess; i++) {
 							if (investData_[i].type_ != 1) {
 								continue;
 							}
 							if (investData_[i].successScript_ == script) {
-								flag2 = true;
+								investSuccess = true;
 							}
 						}
 					}
-					if (flag2) {
+					if (investSuccess) {
 						subForm.arg1_ = 1;
 					}
 					Push(subForm);
@@ -242,7 +239,7 @@ namespace main {
 				break;
 			case 23:
 			case 24: {
-				Vector vector2 = new Vector();
+				Vector targets = new Vector();
 				for (int i = 0; i < characters_.Length; i++) {
 					data.Character character = characters_[i];
 					if (!character.CheckNormalCustomer()) {
@@ -256,20 +253,20 @@ namespace main {
 					// above matches no one.
 					if (scr[1] < 1000) {
 						if (character.id_ == scr[1] % 1000) {
-							vector2.AddElement(character);
+							targets.AddElement(character);
 						}
 					} else if (scr[1] < 4000) {
 						if (character.gender_ == scr[1] % 1000) {
-							vector2.AddElement(character);
+							targets.AddElement(character);
 						}
 					} else if (scr[1] < 5000 && character.GetMoney() == scr[1] % 1000) {
-						vector2.AddElement(character);
+						targets.AddElement(character);
 					}
 				}
-				for (int i = 0; i < vector2.Size(); i++) {
-					data.Character character2 = (data.Character)vector2.ElementAt(i);
+				for (int i = 0; i < targets.Size(); i++) {
+					data.Character character2 = (data.Character)targets.ElementAt(i);
 					// Opcode 24 collects the same characters but changes nothing.
-					if (num == 23) {
+					if (op == 23) {
 						// Fan rating is capped at 100; no lower clamp, so a negative scr[2] can
 						// push it below zero.
 						character2.fan_ = ClampMax(character2.fan_ + scr[2], 100);
@@ -290,7 +287,7 @@ namespace main {
 					if (StringEx.Length(save_.strs[1]) > 0) {
 						save_.strs[1] += ",";
 					}
-					if (num == 27) {
+					if (op == 27) {
 						// Each operand is appended as "0&id" or "1&id", comma-separated, e.g.
 						// opcode 27 with 5 and 7 on an empty string gives "0&5,0&7".
 						save_.strs[1] = save_.strs[1] + "0&" + scr[i];
@@ -334,16 +331,16 @@ namespace main {
 				break;
 			}
 			case 34: {
-				int num29 = 10000;
+				int price = 10000;
 				// Rounds down to a multiple of 100; with the fixed 10000 the value stays 10000.
-				num29 = num29 / 100 * 100;
+				price = price / 100 * 100;
 				if (StringEx.Length(scriptArgStrings_) > 0) {
 					scriptArgStrings_ += "\t";
 				}
-				scriptArgStrings_ += MyFormBase.YEN(num29);
+				scriptArgStrings_ += MyFormBase.YEN(price);
 				scriptArgInts_ = new int[1]
 				{
-					num29
+					price
 				};
 				break;
 			}
@@ -359,49 +356,49 @@ namespace main {
 			}
 			case 37: {
 				if (scr.Length > 1) {
-					string text = string.Empty;
+					string joined = string.Empty;
 					for (int j = 1; j < scr.Length; j++) {
 						if (j != 1) {
-							text += "\t";
+							joined += "\t";
 						}
-						string text2 = EventData.stringTable_[scr[j]];
-						text += StringUtil.Replace(text2, args);
+						string entry = EventData.stringTable_[scr[j]];
+						joined += StringUtil.Replace(entry, args);
 					}
-					args = text;
+					args = joined;
 				}
 				// The talk text is chosen by which table the running script came from, using the
 				// delay id ranges of GetDelayId; 8000 range and unknown scripts fall through and
 				// only log.
 				int delayId = GetDelayId(script);
-				int num31 = delayId % 1000;
-				string text4 = null;
+				int row = delayId % 1000;
+				string talk = null;
 				if (3000 <= delayId && delayId < 4000) {
-					text4 = investData_[num31].findTalkText_;
+					talk = investData_[row].findTalkText_;
 				}
 				if (4000 <= delayId && delayId < 5000) {
-					text4 = investData_[num31].investTalkText_;
+					talk = investData_[row].investTalkText_;
 				}
 				if (5000 <= delayId && delayId < 6000) {
-					text4 = investData_[num31].finishTalkText_;
+					talk = investData_[row].finishTalkText_;
 				}
 				if (6000 <= delayId && delayId < 7000) {
-					text4 = investData_[num31].successTalkText_;
+					talk = investData_[row].successTalkText_;
 				}
 				if (7000 <= delayId && delayId < 8000) {
-					text4 = investData_[num31].failureTalkText_;
+					talk = investData_[row].failureTalkText_;
 				}
 				if (7000 <= delayId && delayId < 8000) {
-					text4 = investData_[num31].failureTalkText_;
+					talk = investData_[row].failureTalkText_;
 				}
 				if (9000 <= delayId && delayId < 10000) {
-					text4 = excursionEventData_[num31].eventTalkText_;
+					talk = excursionEventData_[row].eventTalkText_;
 				}
-				if (text4 == null) {
+				if (talk == null) {
 					if (Config.PRINT) {
 						Log.Info("特殊会話の実行に失敗:" + delayId + " が見つからない", null);
 					}
 				} else {
-					subForm = SubForm.MakeTalkForm(text4, args);
+					subForm = SubForm.MakeTalkForm(talk, args);
 					Push(subForm);
 				}
 				break;
@@ -409,7 +406,7 @@ namespace main {
 			case 38:
 				if (scr[1] == 0) {
 					data.Character character3 = characters_[save_.ints[8]];
-					int num47 = 0;
+					int count = 0;
 					for (int k = 0; k < countryData_.Length; k++) {
 						data.CountryData countryData = countryData_[k];
 						if (countryData.state_ == 2) {
@@ -421,9 +418,9 @@ namespace main {
 						if (countryData_[character3.hometown_].diplomaticRelations_[k] >= 10) {
 							continue;
 						}
-						num47++;
+						count++;
 					}
-					if (num47 > 0) {
+					if (count > 0) {
 						DiplomaticRelations(countryData_[character3.hometown_]);
 						ExecEvent(217, null, null);
 					} else if (!CheckAlreadyEvent(218)) {
@@ -453,7 +450,7 @@ namespace main {
 		/// <summary>
 		/// All terms must pass; stops at the first failure. An empty array passes.
 		/// </summary>
-		public bool CheckTermScript(int[][]/*int[][]*/ terms) {
+		public bool CheckTermScript(int[][] terms) {
 			bool result = true;
 			for (int i = 0; i < terms.Length; i++) {
 				result = CheckTermScript(terms[i]);
@@ -469,7 +466,7 @@ namespace main {
 		/// the condition is compared as min &lt;= value &lt;= max, with max optional; if no bounds
 		/// follow, the boolean result stands.
 		/// </summary>
-		public bool CheckTermScript(int[]/*int[]*/ terms) {
+		public bool CheckTermScript(int[] terms) {
 			long value = 0L;
 			int at = 2;
 			bool result = true;
@@ -682,7 +679,7 @@ namespace main {
 		/// table plus the row index. Tables hold fewer than 1000 rows for this to round-trip
 		/// through GetDelayScript; -1 when not found.
 		/// </summary>
-		public int GetDelayId(int[][]/*int[][]*/ script) {
+		public int GetDelayId(int[][] script) {
 			for (int i = 0; i < eventData_.Length; i++) {
 				if (eventData_[i] != null && script == eventData_[i].execsScript_) {
 					return 0 + i;
@@ -750,7 +747,7 @@ namespace main {
 			return -1;
 		}
 
-		public int[][]/*int[][]*/ GetDelayScript(int delayId) {
+		public int[][] GetDelayScript(int delayId) {
 			// Inverse of GetDelayId, e.g. 4012 gives investData_[12].investScript_; 13000 and up
 			// gives null.
 			int num = delayId % 1000;
@@ -907,7 +904,7 @@ namespace main {
 
 		public void DrawEffect(bririlin.unity.ui.Graphics/*Graphics*/ g, int camX, int camY) {
 			for (int i = 0; i < effect_.Size(); i++) {
-				int[]/*int[]*/ array = (int[])effect_.ElementAt(i);
+				int[] array = (int[])effect_.ElementAt(i);
 				int num = array[0];
 				if (num == 4) {
 					Human human = SearchHumanId(maps_[0], array[1]);
@@ -1055,7 +1052,7 @@ namespace main {
 
 		public void DrawEffect2(bririlin.unity.ui.Graphics/*Graphics*/ g) {
 			for (int i = 0; i < effect_.Size(); i++) {
-				int[]/*int[]*/ array = (int[])effect_.ElementAt(i);
+				int[] array = (int[])effect_.ElementAt(i);
 				int num = array[0];
 				// Negative timers are not drawn yet.
 				if (num == 7 && array[2] >= 0) {
