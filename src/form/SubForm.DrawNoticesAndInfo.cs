@@ -26,124 +26,124 @@ namespace form
 				{
 					return;
 				}
-				string text = string.Empty;
+				string title = string.Empty;
 				if (this.type_ == 17)
 				{
 					if (this.arg1_ == 0)
 					{
-						text = "新しい施設";
+						title = "新しい施設";
 					}
 					else
 					{
-						text = "施設の入手";
+						title = "施設の入手";
 					}
 				}
 				if (this.type_ == SubForm.TYPE_DIPLOMATIC_RELATIONS)
 				{
-					text = "新しい国の紹介";
+					title = "新しい国の紹介";
 					if (this.arg2_ == 1)
 					{
-						text = "航路が開通";
+						title = "航路が開通";
 					}
 				}
 				if (this.type_ == SubForm.TYPE_NEW_DANCE)
 				{
-					text = "新しい演目";
+					title = "新しい演目";
 				}
-				this.apdat_.DrawWindow(g, 200, 170, 0, text);
+				this.apdat_.DrawWindow(g, 200, 170, 0, title);
 				this.apdat_.DrawBox(g, 26, 113, 212, 199);
-				int num = this.eventIds_[(int)this.page_];
-				int num2 = 56;
-				this.resEvents_[num].seb[0].DrawFrame(g, 29f, (float)(num2 + 2), this.resEvents_[num].img, 0, -1);
+				int eventId = this.eventIds_[this.page_];
+				int wy = 56;
+				this.resEvents_[eventId].seb[0].DrawFrame(g, 29f, (float)(wy + 2), this.resEvents_[eventId].img, 0, -1);
 				if (this.type_ == 17 || (this.type_ == SubForm.TYPE_DIPLOMATIC_RELATIONS || this.type_ == SubForm.TYPE_NEW_DANCE))
 				{
-					this.resEvents_[num].seb[2].DrawFrame(g, 29f, (float)(num2 + 2), this.resEvents_[num].img, this.frame2_, -1);
-					this.frame2_ = (this.frame2_ + 1) % this.resEvents_[num].seb[2].GetMaxFrame();
+					this.resEvents_[eventId].seb[2].DrawFrame(g, 29f, (float)(wy + 2), this.resEvents_[eventId].img, this.frame2_, -1);
+					this.frame2_ = (this.frame2_ + 1) % this.resEvents_[eventId].seb[2].GetMaxFrame();
 				}
 				this.frame_++;
-				int num3 = this.frame_ * 3;
-				if (num3 >= 255)
+				int revealHeight = this.frame_ * 3;
+				if (revealHeight >= 255)
 				{
-					num3 = 255;
+					revealHeight = 255;
 				}
 				if (this.type_ == 17)
 				{
-					this.resEvents_[num].DrawSeb(g, 120f, (float)(num2 + 40), 1);
-					g.SetClip(84f, (float)(num2 + 40 - 10), 72f, 64f);
-					int num4 = 98;
-					int num5 = num2 + 70 - 21;
+					this.resEvents_[eventId].DrawSeb(g, 120f, (float)(wy + 40), 1);
+					g.SetClip(84f, (float)(wy + 40 - 10), 72f, 64f);
+					int chipX = 98;
+					int chipY = wy + 70 - 21;
 					if (this.chipModel_.sizeWidth_ * this.chipModel_.sizeHeight_ == 9)
 					{
-						num5 += 21;
+						chipY += 21;
 					}
 					else if (this.chipModel_.sizeWidth_ * this.chipModel_.sizeHeight_ >= 6)
 					{
-						num5 += 11;
+						chipY += 11;
 					}
 					if (this.chipModel_.sizeWidth_ != this.chipModel_.sizeHeight_)
 					{
 						if (this.chipModel_.sizeWidth_ < this.chipModel_.sizeHeight_)
 						{
-							num4 -= 11;
+							chipX -= 11;
 						}
 						else
 						{
-							num4 += 11;
+							chipX += 11;
 						}
 					}
 					if (this.chipModel_.id_ == 142)
 					{
-						num5 -= 11;
+						chipY -= 11;
 					}
-					this.apdat_.DrawChipModel(g, this.chipModel_, num4, num5, false, AppData.ClampMin(this.chipModel_.frame_, 0), true);
+					this.apdat_.DrawChipModel(g, this.chipModel_, chipX, chipY, false, AppData.ClampMin(this.chipModel_.frame_, 0), true);
 					g.ClearClip();
 				}
 				else if (this.type_ == SubForm.TYPE_DIPLOMATIC_RELATIONS)
 				{
-					this.resEvents_[num].DrawSeb(g, 120f, (float)(num2 + 40), 1);
-					int num6 = 84;
-					int num7 = num2 + 40 - 10;
-					int num8 = 72;
-					int num9 = 64;
-					g.SetClip(num6, num7, num8, num9);
-					int num10 = 0;
-					int num11 = 0;
-					num11 = -(this.loopCounter_ / 2 % 120);
-					this.apdat_.resChart_.DrawSeb(g, (float)num6, (float)num7, 1, 0);
-					this.apdat_.resChart_.DrawSeb(g, (float)(num6 + 36), (float)(num7 + 8), 6, 0);
-					this.apdat_.resChart_.DrawSeb(g, (float)(num6 + 120), (float)(num7 + 4), 6, 1);
-					this.apdat_.resChart_.DrawSeb(g, (float)(num6 + 170), (float)(num7 + 10), 6, 2);
-					num10 = this.apdat_.RotaryMotion(this.loopCounter_ * 12 % 360, 2);
-					this.apdat_.resChart_.DrawSeb(g, 120f, (float)(num7 + num9 - 6 + num10), 4, this.apdat_.countryData_[this.arg1_].island_);
-					num11 = this.loopCounter_ % 11;
-					num10 = -1;
-					this.apdat_.resChart_.DrawSeb(g, (float)(num6 - 11 + num11), (float)(num7 + num10 + num9), 2, 0);
-					num11 = -(this.loopCounter_ % 11);
-					num10 = -1;
-					this.apdat_.resChart_.DrawSeb(g, (float)(num6 + num11), (float)(num7 + num10 + num9 + 7), 2, 1);
+					this.resEvents_[eventId].DrawSeb(g, 120f, (float)(wy + 40), 1);
+					int clipX = 84;
+					int clipY = wy + 40 - 10;
+					int clipW = 72;
+					int clipH = 64;
+					g.SetClip(clipX, clipY, clipW, clipH);
+					int offsetY = 0;
+					int offsetX = 0;
+					offsetX = -(this.loopCounter_ / 2 % 120);
+					this.apdat_.resChart_.DrawSeb(g, (float)clipX, (float)clipY, 1, 0);
+					this.apdat_.resChart_.DrawSeb(g, (float)(clipX + 36), (float)(clipY + 8), 6, 0);
+					this.apdat_.resChart_.DrawSeb(g, (float)(clipX + 120), (float)(clipY + 4), 6, 1);
+					this.apdat_.resChart_.DrawSeb(g, (float)(clipX + 170), (float)(clipY + 10), 6, 2);
+					offsetY = this.apdat_.RotaryMotion(this.loopCounter_ * 12 % 360, 2);
+					this.apdat_.resChart_.DrawSeb(g, 120f, (float)(clipY + clipH - 6 + offsetY), 4, this.apdat_.countryData_[this.arg1_].island_);
+					offsetX = this.loopCounter_ % 11;
+					offsetY = -1;
+					this.apdat_.resChart_.DrawSeb(g, (float)(clipX - 11 + offsetX), (float)(clipY + offsetY + clipH), 2, 0);
+					offsetX = -(this.loopCounter_ % 11);
+					offsetY = -1;
+					this.apdat_.resChart_.DrawSeb(g, (float)(clipX + offsetX), (float)(clipY + offsetY + clipH + 7), 2, 1);
 					g.ClearClip();
 				}
 				else if (this.type_ == SubForm.TYPE_NEW_DANCE)
 				{
-					this.resEvents_[num].DrawSeb(g, 120f, (float)(num2 + 40), 1);
-					g.SetClip(84f, (float)(num2 + 40 - 10), 72f, 64f);
-					this.apdat_.DrawTheater(g, 108, num2 + 70 - 21 + 15, false, 0, true, this.item_.id_, this.loopCounter_);
+					this.resEvents_[eventId].DrawSeb(g, 120f, (float)(wy + 40), 1);
+					g.SetClip(84f, (float)(wy + 40 - 10), 72f, 64f);
+					this.apdat_.DrawTheater(g, 108, wy + 70 - 21 + 15, false, 0, true, this.item_.id_, this.loopCounter_);
 					g.ClearClip();
 				}
-				g.SetClip(28f, (float)(num2 + 90), 182f, (float)num3);
-				string text2 = null;
+				g.SetClip(28f, (float)(wy + 90), 182f, (float)revealHeight);
+				string message = null;
 				if (this.type_ == 17)
 				{
 					if (this.arg1_ == 0)
 					{
-						text2 = ((!this.chipModel_.Check(128)) ? MyFormBase.LT("新たに") : string.Empty) + MyFormBase.LT("<co=3c64c8><0></co>が\n建築出来るようになりました!!", new object[]
+						message = ((!this.chipModel_.Check(128)) ? MyFormBase.LT("新たに") : string.Empty) + MyFormBase.LT("<co=3c64c8><0></co>が\n建築出来るようになりました!!", new object[]
 						{
 							this.chipModel_.name_
 						});
 					}
 					else
 					{
-						text2 = MyFormBase.LT("<co=3c64c8><0></co>を\n貰いました!!", new object[]
+						message = MyFormBase.LT("<co=3c64c8><0></co>を\n貰いました!!", new object[]
 						{
 							this.chipModel_.name_
 						});
@@ -153,14 +153,14 @@ namespace form
 				{
 					if (this.arg2_ == 1)
 					{
-						text2 = MyFormBase.LT("新しい島\n<co=3c64c8><0></co>への\n航路が開通しました!!", new object[]
+						message = MyFormBase.LT("新しい島\n<co=3c64c8><0></co>への\n航路が開通しました!!", new object[]
 						{
 							this.apdat_.countryData_[this.arg1_].name_
 						});
 					}
 					else
 					{
-						text2 = MyFormBase.LT("新しい国\n<co=3c64c8><0></co>を\n紹介してもらいました!!", new object[]
+						message = MyFormBase.LT("新しい国\n<co=3c64c8><0></co>を\n紹介してもらいました!!", new object[]
 						{
 							this.apdat_.countryData_[this.arg1_].name_
 						});
@@ -168,16 +168,16 @@ namespace form
 				}
 				if (this.type_ == SubForm.TYPE_NEW_DANCE)
 				{
-					text2 = MyFormBase.LT("新たに<co=3c64c8><0></co>が\nｼｱﾀｰに設定出来るように\nなりました!!", new object[]
+					message = MyFormBase.LT("新たに<co=3c64c8><0></co>が\nｼｱﾀｰに設定出来るように\nなりました!!", new object[]
 					{
 						this.item_.name_
 					});
 				}
-				TextLayout.Draw(g, text2, 28f, (float)(num2 + 90), 182f, 44f, Graphics.GetColorOfRGB(30, 30, 30), 4, 14);
+				TextLayout.Draw(g, message, 28f, (float)(wy + 90), 182f, 44f, Graphics.GetColorOfRGB(30, 30, 30), 4, 14);
 				g.ClearClip();
 				if (this.frame_ >= 17)
 				{
-					this.apdat_.resCom_.seb[8].Draw(g, 203f, (float)(num2 + 145), this.apdat_.resCom_.img, -1);
+					this.apdat_.resCom_.seb[8].Draw(g, 203f, (float)(wy + 145), this.apdat_.resCom_.img, -1);
 					GameView.AddTouch(2);
 				}
 			}
