@@ -188,47 +188,46 @@ namespace form
 					return;
 				}
 				Character character = this.apdat_.characters_[this.list1_[0]];
-				int wndFlag_BOX = MyFormBase.WNDFLAG_BOX;
-				int[] array = this.DrawWindow(g, 203, 154, "新しいお客様", 8, 8, 8, 80, wndFlag_BOX);
-				int num12 = array[MyFormBase.WNDRET_BOX_LEFT] + 10;
-				int num13 = array[MyFormBase.WNDRET_BOX_TOP] + 1;
-				int num14 = this.eventIds_[(int)this.page_];
-				ResourceManager resourceManager2 = this.resEvents_[num14];
-				int num15 = 31;
-				int num16 = num13 + 4;
-				int num17 = 178;
-				int num18 = 79;
-				resourceManager2.seb[0].DrawFrame(g, (float)num15, (float)num16, resourceManager2.img, this.frame2_, -1);
-				this.frame2_ = (this.frame2_ + 1) % resourceManager2.seb[0].GetMaxFrame();
-				g.SetClip(num15 + 1, num16 + 1, num17 - 1, num18 - 1);
-				int num19 = this.frame_ % resourceManager2.seb[4].GetMaxFrame();
-				resourceManager2.DrawSeb(g, (float)(num15 + num17 / 2 - 67), (float)(num16 + num18 - 24), 4, num19);
-				resourceManager2.DrawSeb(g, (float)(num15 + num17 / 2 + 9), (float)(num16 + num18 - 13), 5, num19);
-				resourceManager2.DrawSeb(g, (float)(num15 + num17 / 2 + 25), (float)(num16 + num18 - 13), 6, num19);
-				resourceManager2.DrawSeb(g, (float)(num15 + num17 / 2), (float)(num16 + num18), 2, 0);
-				resourceManager2.DrawSeb(g, (float)num15, (float)(num16 + num18), 1, 0);
-				num13 = num16 + num18 - 1;
-				this.apdat_.DrawHuman(g, 100, num13, 22, this.loopCounter_ / main.AppData.BODY_PARAMS[22][1] % this.apdat_.resBody_.seb[22].GetMaxFrame(), 1, character);
-				this.apdat_.DrawFukidashi(g, 100, num13 - 30, 0, this.loopCounter_);
+				int[] wnd = this.DrawWindow(g, 203, 154, "新しいお客様", 8, 8, 8, 80, MyFormBase.WNDFLAG_BOX);
+				int x = wnd[MyFormBase.WNDRET_BOX_LEFT] + 10;
+				int y = wnd[MyFormBase.WNDRET_BOX_TOP] + 1;
+				int eventId = this.eventIds_[this.page_];
+				ResourceManager res = this.resEvents_[eventId];
+				int picX = 31;
+				int picY = y + 4;
+				int picW = 178;
+				int picH = 79;
+				res.seb[0].DrawFrame(g, (float)picX, (float)picY, res.img, this.frame2_, -1);
+				this.frame2_ = (this.frame2_ + 1) % res.seb[0].GetMaxFrame();
+				g.SetClip(picX + 1, picY + 1, picW - 1, picH - 1);
+				int animFrame = this.frame_ % res.seb[4].GetMaxFrame();
+				res.DrawSeb(g, (float)(picX + picW / 2 - 67), (float)(picY + picH - 24), 4, animFrame);
+				res.DrawSeb(g, (float)(picX + picW / 2 + 9), (float)(picY + picH - 13), 5, animFrame);
+				res.DrawSeb(g, (float)(picX + picW / 2 + 25), (float)(picY + picH - 13), 6, animFrame);
+				res.DrawSeb(g, (float)(picX + picW / 2), (float)(picY + picH), 2, 0);
+				res.DrawSeb(g, (float)picX, (float)(picY + picH), 1, 0);
+				y = picY + picH - 1;
+				this.apdat_.DrawHuman(g, 100, y, 22, this.loopCounter_ / main.AppData.BODY_PARAMS[22][1] % this.apdat_.resBody_.seb[22].GetMaxFrame(), 1, character);
+				this.apdat_.DrawFukidashi(g, 100, y - 30, 0, this.loopCounter_);
 				g.ClearClip();
-				num13 = array[MyFormBase.WNDRET_BOX_BOTTOM] - 14;
-				string text3 = string.Empty;
+				y = wnd[MyFormBase.WNDRET_BOX_BOTTOM] - 14;
+				string message = string.Empty;
 				if (this.list1_.Length == 1)
 				{
-					text3 = MyFormBase.LT("新たに<co=3c64c8><0></co>さんが\nお客様になりました!!", new object[]
+					message = MyFormBase.LT("新たに<co=3c64c8><0></co>さんが\nお客様になりました!!", new object[]
 					{
 						this.apdat_.characters_[this.list1_[0]].name_
 					});
 				}
 				else
 				{
-					text3 = MyFormBase.LT("新たに <0>人のお客様が\n客層に追加されました!!", new object[]
+					message = MyFormBase.LT("新たに <0>人のお客様が\n客層に追加されました!!", new object[]
 					{
 						(long)this.list1_.Length
 					});
 				}
-				TextLayout.Draw(g, text3, 28f, (float)num13, 182f, 28f, Graphics.GetColorOfRGB(30, 30, 30), 4, 14);
-				this.apdat_.resCom_.seb[8].Draw(g, (float)(array[MyFormBase.WNDRET_BOX_RIGHT] - 5), (float)(array[MyFormBase.WNDRET_BOX_BOTTOM] + 4), this.apdat_.resCom_.img, -1);
+				TextLayout.Draw(g, message, 28f, (float)y, 182f, 28f, Graphics.GetColorOfRGB(30, 30, 30), 4, 14);
+				this.apdat_.resCom_.seb[8].Draw(g, (float)(wnd[MyFormBase.WNDRET_BOX_RIGHT] - 5), (float)(wnd[MyFormBase.WNDRET_BOX_BOTTOM] + 4), this.apdat_.resCom_.img, -1);
 				GameView.AddTouch(2);
 				this.frame_++;
 			}
