@@ -233,31 +233,31 @@ namespace form
 			}
 			else if (this.type_ == 18)
 			{
-				int flags_BOX_LEFT_ARW_RIGHT_ARW = MyFormBase.WNDFLAG_BOX | MyFormBase.WNDFLAG_LEFT_ARW | MyFormBase.WNDFLAG_RIGHT_ARW;
-				int[] array2 = this.DrawWindow(g, 218, 202, "客船情報 ", 8, 24, 21, 80, flags_BOX_LEFT_ARW_RIGHT_ARW, (int)this.page_, 2);
-				int num20 = array2[MyFormBase.WNDRET_BOX_LEFT] + 10;
-				int num21 = GetBoxHeaderY(array2[MyFormBase.WNDRET_BOX_TOP]);
+				int flags = MyFormBase.WNDFLAG_BOX | MyFormBase.WNDFLAG_LEFT_ARW | MyFormBase.WNDFLAG_RIGHT_ARW;
+				int[] wnd = this.DrawWindow(g, 218, 202, "客船情報 ", 8, 24, 21, 80, flags, this.page_, 2);
+				int x = wnd[MyFormBase.WNDRET_BOX_LEFT] + 10;
+				int y = GetBoxHeaderY(wnd[MyFormBase.WNDRET_BOX_TOP]);
 				if (this.page_ == 0)
 				{
 					g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
-					g.DrawString(this.apdat_.save_.strs[0], 120f, (float)num21, 2);
-					num21 = array2[MyFormBase.WNDRET_BOX_TOP] + 7 + 2;
+					g.DrawString(this.apdat_.save_.strs[0], 120f, (float)y, 2);
+					y = wnd[MyFormBase.WNDRET_BOX_TOP] + 7 + 2;
 					g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
-					g.DrawString("最高魅力", (float)num20, (float)num21);
-					int num23 = 90;
-					int num24 = 122;
+					g.DrawString("最高魅力", (float)x, (float)y);
+					int selX = 90;
+					int selW = 122;
 					if (!MyFormBase.Jp())
 					{
-						num23 += 10;
-						num24 -= 10;
+						selX += 10;
+						selW -= 10;
 					}
 					if (this.select_ == 0)
 					{
 						g.SetColor(AppData.COLOR_SELECT_BG);
-						g.FillRect((float)num23, (float)(num21 - 1), (float)num24, 14f);
+						g.FillRect((float)selX, (float)(y - 1), (float)selW, 14f);
 					}
-					GameView.AddTouch(g, 3, num23, num21 - 1, num24, 14, 131072);
-					int num25 = 0;
+					GameView.AddTouch(g, 3, selX, y - 1, selW, 14, 131072);
+					int bestAttraction = 0;
 					for (int i = 0; i < this.apdat_.maps_[0].buildings_.Size(); i++)
 					{
 						Building building = (Building)this.apdat_.maps_[0].buildings_.ElementAt(i);
@@ -265,234 +265,234 @@ namespace form
 						{
 							if (building.Check(16384))
 							{
-								if (num25 < building.attraction_)
+								if (bestAttraction < building.attraction_)
 								{
-									num25 = building.attraction_;
+									bestAttraction = building.attraction_;
 								}
 							}
 						}
 					}
-					if (num25 == 0)
+					if (bestAttraction == 0)
 					{
 						g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
-						g.DrawString("--", 150f, (float)num21, 2);
+						g.DrawString("--", 150f, (float)y, 2);
 					}
 					else
 					{
-						this.apdat_.DrawNumImage(g, 74, string.Empty, (long)num25, string.Empty, 150, num21, 0, 2);
+						this.apdat_.DrawNumImage(g, 74, string.Empty, (long)bestAttraction, string.Empty, 150, y, 0, 2);
 					}
 					if (this.select_ == 0)
 					{
-						this.apdat_.resCom_.seb[0].Draw(g, 220f, (float)(num21 + 6), this.apdat_.resCom_.img, -1);
+						this.apdat_.resCom_.seb[0].Draw(g, 220f, (float)(y + 6), this.apdat_.resCom_.img, -1);
 					}
-					num21 += 16;
-					int num26 = 0;
+					y += 16;
+					int passengers = 0;
 					for (int j = 0; j < this.apdat_.maps_[0].allHumans_.Size(); j++)
 					{
 						Human human = (Human)this.apdat_.maps_[0].allHumans_.ElementAt(j);
 						if (human.type_ == 1 && human.home_ != null)
 						{
-							num26++;
+							passengers++;
 						}
 					}
 					g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
-					g.DrawString("乗船客", (float)num20, (float)num21);
+					g.DrawString("乗船客", (float)x, (float)y);
 					if (this.select_ == 1)
 					{
 						g.SetColor(AppData.COLOR_SELECT_BG);
-						g.FillRect((float)num23, (float)(num21 - 1), (float)num24, 14f);
+						g.FillRect((float)selX, (float)(y - 1), (float)selW, 14f);
 					}
-					GameView.AddTouch(g, 3, num23, num21 - 1, num24, 14, 131073);
+					GameView.AddTouch(g, 3, selX, y - 1, selW, 14, 131073);
 					g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
 					g.DrawString(MyFormBase.LT("<0>", new object[]
 					{
-						(long)num26
-					}), 150f, (float)num21, 2);
+						(long)passengers
+					}), 150f, (float)y, 2);
 					if (this.select_ == 1)
 					{
-						this.apdat_.resCom_.seb[0].Draw(g, 220f, (float)(num21 + 6), this.apdat_.resCom_.img, -1);
+						this.apdat_.resCom_.seb[0].Draw(g, 220f, (float)(y + 6), this.apdat_.resCom_.img, -1);
 					}
-					num21 += 16;
+					y += 16;
 					g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
-					g.DrawString("維持費", (float)num20, (float)num21);
+					g.DrawString("維持費", (float)x, (float)y);
 					if (this.select_ == 2)
 					{
 						g.SetColor(AppData.COLOR_SELECT_BG);
-						g.FillRect((float)num23, (float)(num21 - 1), (float)num24, 14f);
+						g.FillRect((float)selX, (float)(y - 1), (float)selW, 14f);
 					}
-					GameView.AddTouch(g, 3, num23, num21 - 1, num24, 14, 131074);
+					GameView.AddTouch(g, 3, selX, y - 1, selW, 14, 131074);
 					g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
 					g.DrawString(MyFormBase.LT("<0>/月", new object[]
 					{
 						MyFormBase.YEN((long)this.apdat_.GetTotalUpkeep())
-					}), 150f, (float)num21, 2);
+					}), 150f, (float)y, 2);
 					if (this.select_ == 2)
 					{
-						this.apdat_.resCom_.seb[0].Draw(g, 220f, (float)(num21 + 6), this.apdat_.resCom_.img, -1);
+						this.apdat_.resCom_.seb[0].Draw(g, 220f, (float)(y + 6), this.apdat_.resCom_.img, -1);
 					}
-					num21 += 16;
+					y += 16;
 					g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
-					g.DrawString("来客", (float)num20, (float)num21);
+					g.DrawString("来客", (float)x, (float)y);
 					g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
 					g.DrawString(MyFormBase.LT("<0>人", new object[]
 					{
 						JString.ValueOf(this.apdat_.save_.ints[21])
-					}), 115f, (float)num21, 4);
+					}), 115f, (float)y, 4);
 					g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
-					g.DrawString("適用相性", 125f, (float)num21);
+					g.DrawString("適用相性", 125f, (float)y);
 					g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
 					g.DrawString(MyFormBase.LT("<0>個", new object[]
 					{
 						(long)this.apdat_.maps_[0].GetBonusNum()
-					}), (float)(array2[MyFormBase.WNDRET_BOX_RIGHT] - 10), (float)num21, 4);
-					num21 += 16;
-					num21 += 2;
+					}), (float)(wnd[MyFormBase.WNDRET_BOX_RIGHT] - 10), (float)y, 4);
+					y += 16;
+					y += 2;
 					for (int k = 0; k < 4; k++)
 					{
-						this.apdat_.resCom_.DrawSeb(g, (float)(num20 + 80 - 2), (float)num21, 112, 4 + k);
-						int num27 = num20 + 85;
-						int num28 = num21 - 1;
+						this.apdat_.resCom_.DrawSeb(g, (float)(x + 80 - 2), (float)y, 112, 4 + k);
+						int starsX = x + 85;
+						int starsY = y - 1;
 						for (int l = 0; l < 5; l++)
 						{
-							int num29 = num27 + l * 18 + 2;
-							this.apdat_.resCom_.DrawSeb(g, (float)num29, (float)num28, 116, 0);
+							int starX = starsX + l * 18 + 2;
+							this.apdat_.resCom_.DrawSeb(g, (float)starX, (float)starsY, 116, 0);
 						}
-						int[] array3 = AppData.EXAM_RANK_PARAM[this.apdat_.greatestExamRank_[k]];
-						int num30 = array3[0];
-						int num31 = array3[1];
+						int[] rankParam = AppData.EXAM_RANK_PARAM[this.apdat_.greatestExamRank_[k]];
+						int stars = rankParam[0];
+						int halfStar = rankParam[1];
 						for (int m = 0; m < 6; m++)
 						{
-							int num32 = num27 + m * 18 + 2;
-							if (m < num30)
+							int starX = starsX + m * 18 + 2;
+							if (m < stars)
 							{
-								this.apdat_.resCom_.DrawSeb(g, (float)num32, (float)num28, 116, 1);
+								this.apdat_.resCom_.DrawSeb(g, (float)starX, (float)starsY, 116, 1);
 								int[] sprite = this.apdat_.resCom_.seb[116].GetSprite(1, 0);
-								int num33 = -15 + this.loopCounter_ % 15 * 2;
-								int val = AppData.Clamp(num33 + 2, 0, sprite[4] - 1);
-								if (num33 < 0)
+								int shineLeft = -15 + this.loopCounter_ % 15 * 2;
+								int shineRight = AppData.Clamp(shineLeft + 2, 0, sprite[4] - 1);
+								if (shineLeft < 0)
 								{
-									num33 = 0;
+									shineLeft = 0;
 								}
-								int num34 = val - num33;
-								if (num34 > 0)
+								int shineWidth = shineRight - shineLeft;
+								if (shineWidth > 0)
 								{
 									g.SetRenderMode(1, 255, 255);
-									g.DrawImage(this.apdat_.resCom_.img[sprite[1]], (float)(num32 + sprite[6] + num33), (float)(num28 + sprite[7]), sprite[2] + num33, sprite[3], num34, sprite[5]);
+									g.DrawImage(this.apdat_.resCom_.img[sprite[1]], (float)(starX + sprite[6] + shineLeft), (float)(starsY + sprite[7]), sprite[2] + shineLeft, sprite[3], shineWidth, sprite[5]);
 									g.SetRenderMode(0, 255, 0);
 								}
 							}
-							if (m == num30)
+							if (m == stars)
 							{
-								if (num31 == 1)
+								if (halfStar == 1)
 								{
-									if (num30 == 5)
+									if (stars == 5)
 									{
-										num32 -= 2;
-										num28++;
+										starX -= 2;
+										starsY++;
 									}
-									this.apdat_.resCom_.DrawSeb(g, (float)num32, (float)num28, 110, 0);
-									int[] sprite2 = this.apdat_.resCom_.seb[110].GetSprite(0, 0);
-									int num35 = -15 + this.loopCounter_ % 15 * 2;
-									int val2 = AppData.Clamp(num35 + 2, 0, sprite2[4] - 1);
-									if (num35 < 0)
+									this.apdat_.resCom_.DrawSeb(g, (float)starX, (float)starsY, 110, 0);
+									int[] sprite = this.apdat_.resCom_.seb[110].GetSprite(0, 0);
+									int shineLeft = -15 + this.loopCounter_ % 15 * 2;
+									int shineRight = AppData.Clamp(shineLeft + 2, 0, sprite[4] - 1);
+									if (shineLeft < 0)
 									{
-										num35 = 0;
+										shineLeft = 0;
 									}
-									int num36 = val2 - num35;
-									if (num36 > 0)
+									int shineWidth = shineRight - shineLeft;
+									if (shineWidth > 0)
 									{
 										g.SetRenderMode(1, 255, 255);
-										g.DrawImage(this.apdat_.resCom_.img[sprite2[1]], (float)(num32 + sprite2[6] + num35), (float)(num28 + sprite2[7]), sprite2[2] + num35, sprite2[3], num36, sprite2[5]);
+										g.DrawImage(this.apdat_.resCom_.img[sprite[1]], (float)(starX + sprite[6] + shineLeft), (float)(starsY + sprite[7]), sprite[2] + shineLeft, sprite[3], shineWidth, sprite[5]);
 										g.SetRenderMode(0, 255, 0);
 									}
 								}
 							}
 						}
-						num21 += 16;
+						y += 16;
 					}
-					num21 = GetBoxFooterY(array2[MyFormBase.WNDRET_BOX_BOTTOM]);
+					y = GetBoxFooterY(wnd[MyFormBase.WNDRET_BOX_BOTTOM]);
 					g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
-					string text4 = string.Empty;
+					string hint = string.Empty;
 					if (this.select_ == 0)
 					{
-						text4 = "船内で最も魅力的な施設です";
+						hint = "船内で最も魅力的な施設です";
 					}
 					if (this.select_ == 1)
 					{
-						text4 = "現在乗船している人数です";
+						hint = "現在乗船している人数です";
 					}
 					if (this.select_ == 2)
 					{
-						text4 = "毎月引かれる維持費の合計です";
+						hint = "毎月引かれる維持費の合計です";
 					}
-					g.DrawString(text4, 120f, (float)num21, 2);
+					g.DrawString(hint, 120f, (float)y, 2);
 				}
 				else if (this.page_ == 1)
 				{
-					num20 -= 10;
-					string[] array4 = new string[]
+					x -= 10;
+					string[] periodNames = new string[]
 					{
 						"年間収支",
 						"月間収支"
 					};
 					g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
-					g.DrawString(array4[(int)this.select_], (float)(num20 + 10), (float)num21);
-					g.DrawString("収入", (float)(num20 + 88), (float)num21);
-					g.DrawString("支出", (float)(num20 + 166), (float)num21);
-					this.DrawScroll(g, array2, 2, 1, 0, 131072);
-					num20 = array2[MyFormBase.WNDRET_BOX_LEFT] + 10;
-					num21 = array2[MyFormBase.WNDRET_BOX_TOP];
-					long num37 = 0L;
-					long num38 = 0L;
-					long[][] recordReport = this.apdat_.recordReports_[((int)this.select_ + 1) % 2];
+					g.DrawString(periodNames[this.select_], (float)(x + 10), (float)y);
+					g.DrawString("収入", (float)(x + 88), (float)y);
+					g.DrawString("支出", (float)(x + 166), (float)y);
+					this.DrawScroll(g, wnd, 2, 1, 0, 131072);
+					x = wnd[MyFormBase.WNDRET_BOX_LEFT] + 10;
+					y = wnd[MyFormBase.WNDRET_BOX_TOP];
+					long totalIncome = 0L;
+					long totalExpense = 0L;
+					long[][] recordReport = this.apdat_.recordReports_[(this.select_ + 1) % 2];
 					for (int n = 0; n <= 7; n++)
 					{
-						int num39 = num21 + 9 + n * 16;
-						string text5 = string.Empty;
-						long num40 = 0L;
-						long num41 = 0L;
+						int rowY = y + 9 + n * 16;
+						string label = string.Empty;
+						long income = 0L;
+						long expense = 0L;
 						if (n == 7)
 						{
-							text5 = "合計";
-							num40 = num37;
-							num41 = num38;
+							label = "合計";
+							income = totalIncome;
+							expense = totalExpense;
 						}
 						else
 						{
-							text5 = AppData.REPORTTEXT[n];
-							num40 = recordReport[0][n];
-							num41 = recordReport[1][n];
-							num37 += num40;
-							num38 += num41;
+							label = AppData.REPORTTEXT[n];
+							income = recordReport[0][n];
+							expense = recordReport[1][n];
+							totalIncome += income;
+							totalExpense += expense;
 						}
-						int num42 = 0;
+						int indent = 0;
 						if (!MyFormBase.Jp())
 						{
-							num42 = 20;
+							indent = 20;
 						}
 						g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
-						g.DrawString(MyFormBase.LF("10,,+1"), text5, (float)(num20 + 64 + num42), (float)num39, 4);
-						int[] evenlyDivisionArea = this.apdat_.GetEvenlyDivisionArea(num20 + 69 + num42, array2[MyFormBase.WNDRET_BOX_RIGHT] - 10, 5, 0, 2);
+						g.DrawString(MyFormBase.LF("10,,+1"), label, (float)(x + 64 + indent), (float)rowY, 4);
+						int[] evenlyDivisionArea = this.apdat_.GetEvenlyDivisionArea(x + 69 + indent, wnd[MyFormBase.WNDRET_BOX_RIGHT] - 10, 5, 0, 2);
 						if (BitUtil.Check(AppData.REPORTFLAGS[n], 1))
 						{
 							g.SetColor(Graphics.GetColorOfRGB(30, 30, 200));
-							g.DrawString(MyFormBase.LF("10,,+1"), MyFormBase.YEN("\\", num40), (float)evenlyDivisionArea[1], (float)num39, 4);
+							g.DrawString(MyFormBase.LF("10,,+1"), MyFormBase.YEN("\\", income), (float)evenlyDivisionArea[1], (float)rowY, 4);
 						}
-						evenlyDivisionArea = this.apdat_.GetEvenlyDivisionArea(num20 + 148, array2[MyFormBase.WNDRET_BOX_RIGHT] - 10, 5, 1, 2);
+						evenlyDivisionArea = this.apdat_.GetEvenlyDivisionArea(x + 148, wnd[MyFormBase.WNDRET_BOX_RIGHT] - 10, 5, 1, 2);
 						if (BitUtil.Check(AppData.REPORTFLAGS[n], 2))
 						{
 							g.SetColor(Graphics.GetColorOfRGB(200, 30, 30));
-							g.DrawString(MyFormBase.LF("10,,+1"), MyFormBase.YEN("\\", num41), (float)evenlyDivisionArea[1], (float)num39, 4);
+							g.DrawString(MyFormBase.LF("10,,+1"), MyFormBase.YEN("\\", expense), (float)evenlyDivisionArea[1], (float)rowY, 4);
 						}
 						g.SetColor(Graphics.GetColorOfRGB(240, 240, 255));
-						g.DrawLine((float)(num20 + 24), (float)(num39 + 12), (float)(array2[MyFormBase.WNDRET_BOX_RIGHT] - 6), (float)(num39 + 12), 1f);
+						g.DrawLine((float)(x + 24), (float)(rowY + 12), (float)(wnd[MyFormBase.WNDRET_BOX_RIGHT] - 6), (float)(rowY + 12), 1f);
 					}
-					num21 = GetBoxFooterY(array2[MyFormBase.WNDRET_BOX_BOTTOM]);
+					y = GetBoxFooterY(wnd[MyFormBase.WNDRET_BOX_BOTTOM]);
 					g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
-					g.DrawString("来客", (float)(num20 + 100), (float)num21);
-					g.DrawString("人", (float)(array2[MyFormBase.WNDRET_BOX_RIGHT] - 10), (float)num21, 4);
+					g.DrawString("来客", (float)(x + 100), (float)y);
+					g.DrawString("人", (float)(wnd[MyFormBase.WNDRET_BOX_RIGHT] - 10), (float)y, 4);
 					g.SetColor(Graphics.GetColorOfRGB(30, 30, 200));
-					g.DrawString(JString.ValueOf(recordReport[0][7]), (float)(array2[MyFormBase.WNDRET_BOX_RIGHT] - 10 - 14), (float)num21, 4);
+					g.DrawString(JString.ValueOf(recordReport[0][7]), (float)(wnd[MyFormBase.WNDRET_BOX_RIGHT] - 10 - 14), (float)y, 4);
 				}
 			}
 			else if (this.type_ == 20)
