@@ -497,257 +497,257 @@ namespace form
 			}
 			else if (this.type_ == 20)
 			{
-				int num43 = MyFormBase.WNDFLAG_BOX;
+				int flags = MyFormBase.WNDFLAG_BOX;
 				if (this.human_ != null)
 				{
-					num43 |= (MyFormBase.WNDFLAG_LEFT_ARW | MyFormBase.WNDFLAG_RIGHT_ARW);
+					flags |= (MyFormBase.WNDFLAG_LEFT_ARW | MyFormBase.WNDFLAG_RIGHT_ARW);
 				}
-				int[] array5 = this.DrawWindow(g, 218, 186, "乗船客の情報", 8, 24, 21, 80, num43, (int)this.page_, 2);
-				this.apdat_.DrawBox(g, array5[MyFormBase.WNDRET_BOX_LEFT], array5[MyFormBase.WNDRET_BOX_TOP], array5[MyFormBase.WNDRET_BOX_RIGHT], array5[MyFormBase.WNDRET_BOX_BOTTOM]);
-				Character character2 = this.chara_;
-				int num44 = array5[MyFormBase.WNDRET_BOX_LEFT] + 10;
-				int num45 = GetBoxHeaderY(array5[MyFormBase.WNDRET_BOX_TOP]);
+				int[] wnd = this.DrawWindow(g, 218, 186, "乗船客の情報", 8, 24, 21, 80, flags, this.page_, 2);
+				this.apdat_.DrawBox(g, wnd[MyFormBase.WNDRET_BOX_LEFT], wnd[MyFormBase.WNDRET_BOX_TOP], wnd[MyFormBase.WNDRET_BOX_RIGHT], wnd[MyFormBase.WNDRET_BOX_BOTTOM]);
+				Character character = this.chara_;
+				int x = wnd[MyFormBase.WNDRET_BOX_LEFT] + 10;
+				int y = GetBoxHeaderY(wnd[MyFormBase.WNDRET_BOX_TOP]);
 				if (this.page_ == 0)
 				{
 					g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
-					g.DrawString(character2.name_, 115f, (float)num45, 2);
-					string text6 = string.Empty;
-					if (this.human_.inviteInvest_ != -1 || character2.Check(256))
+					g.DrawString(character.name_, 115f, (float)y, 2);
+					string kind = string.Empty;
+					if (this.human_.inviteInvest_ != -1 || character.Check(256))
 					{
-						text6 = "特別客";
+						kind = "特別客";
 					}
 					else if (this.human_.customerType_ == 0)
 					{
-						text6 = "旅行客";
+						kind = "旅行客";
 					}
 					else
 					{
-						text6 = "移動客";
+						kind = "移動客";
 					}
 					g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
-					g.DrawString(text6, (float)(array5[MyFormBase.WNDRET_BOX_RIGHT] - 10), (float)num45, 4);
-					this.apdat_.resCom_.DrawSeb(g, (float)num44, (float)(num45 - 4), 101, this.apdat_.countryData_[character2.hometown_].island_);
-					num45 = array5[MyFormBase.WNDRET_BOX_TOP] + 7 + 4;
-					int num46 = num44 + 30;
-					this.apdat_.DrawHuman(g, num46, num45 + 29, 7, this.loopCounter_ / 5 * 3 % this.apdat_.resBody_.seb[7].GetMaxFrame(), 1, character2);
-					num46 += 30;
-					num45 += 2;
+					g.DrawString(kind, (float)(wnd[MyFormBase.WNDRET_BOX_RIGHT] - 10), (float)y, 4);
+					this.apdat_.resCom_.DrawSeb(g, (float)x, (float)(y - 4), 101, this.apdat_.countryData_[character.hometown_].island_);
+					y = wnd[MyFormBase.WNDRET_BOX_TOP] + 7 + 4;
+					int humanX = x + 30;
+					this.apdat_.DrawHuman(g, humanX, y + 29, 7, this.loopCounter_ / 5 * 3 % this.apdat_.resBody_.seb[7].GetMaxFrame(), 1, character);
+					humanX += 30;
+					y += 2;
 					g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
-					g.DrawString(MyFormBase.LF("10,,+1"), "出身地", 100f, (float)num45);
+					g.DrawString(MyFormBase.LF("10,,+1"), "出身地", 100f, (float)y);
 					g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
-					g.DrawString(MyFormBase.LF("10,,+1"), this.apdat_.countryData_[character2.hometown_].name_, (float)(array5[MyFormBase.WNDRET_BOX_RIGHT] - 10), (float)num45, 4);
-					num45 += 16;
+					g.DrawString(MyFormBase.LF("10,,+1"), this.apdat_.countryData_[character.hometown_].name_, (float)(wnd[MyFormBase.WNDRET_BOX_RIGHT] - 10), (float)y, 4);
+					y += 16;
 					g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
-					g.DrawString(MyFormBase.LF("10,-12,+1"), "海域", 112f, (float)num45);
-					AreaData areaData = this.apdat_.areaData_[this.apdat_.countryData_[character2.hometown_].area_];
-					this.apdat_.DrawIcon(g, array5[MyFormBase.WNDRET_BOX_RIGHT] - 5 - 16, num45 - 2, areaData.icon_);
+					g.DrawString(MyFormBase.LF("10,-12,+1"), "海域", 112f, (float)y);
+					AreaData areaData = this.apdat_.areaData_[this.apdat_.countryData_[character.hometown_].area_];
+					this.apdat_.DrawIcon(g, wnd[MyFormBase.WNDRET_BOX_RIGHT] - 5 - 16, y - 2, areaData.icon_);
 					g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
-					g.DrawString(MyFormBase.LF("10,,+1"), areaData.name_, (float)(array5[MyFormBase.WNDRET_BOX_RIGHT] - 5 - 16 - 5), (float)num45, 4);
-					num45 += 18;
+					g.DrawString(MyFormBase.LF("10,,+1"), areaData.name_, (float)(wnd[MyFormBase.WNDRET_BOX_RIGHT] - 5 - 16 - 5), (float)y, 4);
+					y += 18;
 					g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
-					g.DrawString(MyFormBase.LF("10,,+1"), "所持金", 100f, (float)num45);
-					int num47 = character2.GetMoney();
+					g.DrawString(MyFormBase.LF("10,,+1"), "所持金", 100f, (float)y);
+					int money = character.GetMoney();
 					if (this.human_ != null)
 					{
-						num47 = this.human_.money_;
+						money = this.human_.money_;
 					}
 					g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
-					g.DrawString(MyFormBase.LF("10,,+1"), MyFormBase.YEN((long)num47), (float)(array5[MyFormBase.WNDRET_BOX_RIGHT] - 5), (float)num45, 4);
-					num45 += 24;
-					if (!character2.Check(256))
+					g.DrawString(MyFormBase.LF("10,,+1"), MyFormBase.YEN((long)money), (float)(wnd[MyFormBase.WNDRET_BOX_RIGHT] - 5), (float)y, 4);
+					y += 24;
+					if (!character.Check(256))
 					{
 						g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
-						g.DrawString(MyFormBase.LF("10,,+1"), "ﾌｧﾝ数", (float)num44, (float)num45);
-						this.apdat_.DrawNumImage(g, 71, string.Empty, (long)character2.fan_, string.Empty, 95, num45 + 1, 0, 4);
+						g.DrawString(MyFormBase.LF("10,,+1"), "ﾌｧﾝ数", (float)x, (float)y);
+						this.apdat_.DrawNumImage(g, 71, string.Empty, (long)character.fan_, string.Empty, 95, y + 1, 0, 4);
 						g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
-						g.DrawString(MyFormBase.LF("10,,+1"), "期待感", 100f, (float)num45);
-						int num48 = 1;
-						if (character2.Check(512))
+						g.DrawString(MyFormBase.LF("10,,+1"), "期待感", 100f, (float)y);
+						int hopeStars = 1;
+						if (character.Check(512))
 						{
-							if (character2.hope_ >= 9)
+							if (character.hope_ >= 9)
 							{
-								num48 = 5;
+								hopeStars = 5;
 							}
-							else if (character2.hope_ >= 6)
+							else if (character.hope_ >= 6)
 							{
-								num48 = 4;
+								hopeStars = 4;
 							}
-							else if (character2.hope_ >= 3)
+							else if (character.hope_ >= 3)
 							{
-								num48 = 3;
+								hopeStars = 3;
 							}
-							else if (character2.hope_ >= 1)
+							else if (character.hope_ >= 1)
 							{
-								num48 = 2;
+								hopeStars = 2;
 							}
 						}
-						else if (character2.hope_ >= 15)
+						else if (character.hope_ >= 15)
 						{
-							num48 = 5;
+							hopeStars = 5;
 						}
-						else if (character2.hope_ >= 10)
+						else if (character.hope_ >= 10)
 						{
-							num48 = 4;
+							hopeStars = 4;
 						}
-						else if (character2.hope_ >= 6)
+						else if (character.hope_ >= 6)
 						{
-							num48 = 3;
+							hopeStars = 3;
 						}
-						else if (character2.hope_ >= 3)
+						else if (character.hope_ >= 3)
 						{
-							num48 = 2;
+							hopeStars = 2;
 						}
-						for (int num49 = 0; num49 < 5; num49++)
+						for (int star = 0; star < 5; star++)
 						{
-							int num50 = 0;
-							if (num49 < num48)
+							int starFrame = 0;
+							if (star < hopeStars)
 							{
-								num50 = 1;
+								starFrame = 1;
 							}
-							this.apdat_.resCom_.DrawSeb(g, (float)(array5[MyFormBase.WNDRET_BOX_RIGHT] - 10 - (5 - num49) * 13), (float)(num45 - 1), 104, num50);
+							this.apdat_.resCom_.DrawSeb(g, (float)(wnd[MyFormBase.WNDRET_BOX_RIGHT] - 10 - (5 - star) * 13), (float)(y - 1), 104, starFrame);
 						}
 					}
-					num45 += 18;
+					y += 18;
 					g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
-					g.DrawString(MyFormBase.LF("10,,+1"), "ﾃﾝｼｮﾝ", 100f, (float)num45);
+					g.DrawString(MyFormBase.LF("10,,+1"), "ﾃﾝｼｮﾝ", 100f, (float)y);
 					int num51 = 13;
-					int num52 = 50;
-					int num53 = array5[MyFormBase.WNDRET_BOX_RIGHT] - 10 - num52;
+					int barWidth = 50;
+					int drawX = wnd[MyFormBase.WNDRET_BOX_RIGHT] - 10 - barWidth;
 					g.SetColor(Graphics.GetColorOfRGB(128, 128, 128));
-					g.FillRect((float)num53, (float)(num45 + 9), (float)(num52 - 1), 3f);
+					g.FillRect((float)drawX, (float)(y + 9), (float)(barWidth - 1), 3f);
 					g.SetColor(Graphics.GetColorOfRGB(0, 0, 0));
-					g.FillRect((float)(num53 + 1), (float)(num45 + 9 + 1), (float)(num52 - 3), 1f);
-					int num54 = this.human_.exchangeDeciaml_ * (num52 - 3) / this.human_.GetExchangeDeciamlMax();
-					if (num54 > 0)
+					g.FillRect((float)(drawX + 1), (float)(y + 9 + 1), (float)(barWidth - 3), 1f);
+					int fillWidth = this.human_.exchangeDeciaml_ * (barWidth - 3) / this.human_.GetExchangeDeciamlMax();
+					if (fillWidth > 0)
 					{
 						g.SetColor(Graphics.GetColorOfRGB(0, 255, 0));
-						g.FillRect((float)(num53 + 1), (float)(num45 + 9 + 1), (float)num54, 1f);
+						g.FillRect((float)(drawX + 1), (float)(y + 9 + 1), (float)fillWidth, 1f);
 					}
-					num53 = array5[MyFormBase.WNDRET_BOX_RIGHT] - 10 - (num51 * 2 - 1);
-					for (int num55 = 0; num55 < 2; num55++)
+					drawX = wnd[MyFormBase.WNDRET_BOX_RIGHT] - 10 - (num51 * 2 - 1);
+					for (int slot = 0; slot < 2; slot++)
 					{
-						int num56 = 0;
-						if (this.human_ != null && num55 < this.human_.exchange_)
+						int iconFrame = 0;
+						if (this.human_ != null && slot < this.human_.exchange_)
 						{
-							num56 = 1;
+							iconFrame = 1;
 						}
-						this.apdat_.resCom_.DrawSeb(g, (float)num53, (float)(num45 - 1), 92, num56);
-						num53 += num51;
+						this.apdat_.resCom_.DrawSeb(g, (float)drawX, (float)(y - 1), 92, iconFrame);
+						drawX += num51;
 					}
-					num45 = array5[MyFormBase.WNDRET_BOX_BOTTOM] - 12 - 8;
-					if (character2.Check(256))
+					y = wnd[MyFormBase.WNDRET_BOX_BOTTOM] - 12 - 8;
+					if (character.Check(256))
 					{
-						string text7 = MyFormBase.LT("審査中");
+						string label = MyFormBase.LT("審査中");
 						g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
-						g.DrawString(MyFormBase.LF("10,,+1"), text7, (float)num44, (float)num45);
-						int num57 = num44 + 55;
-						int num58 = 12;
-						int num59 = array5[MyFormBase.WNDRET_BOX_RIGHT] - 10 - num58 - num57 + 11;
+						g.DrawString(MyFormBase.LF("10,,+1"), label, (float)x, (float)y);
+						int dotsX = x + 55;
+						int dotWidth = 12;
+						int dotsSpace = wnd[MyFormBase.WNDRET_BOX_RIGHT] - 10 - dotWidth - dotsX + 11;
 						if (!MyFormBase.Jp())
 						{
 							Font font = new Font(g.GetFont(null));
 							font.SetSize(10, true);
-							num57 += font.StringWidth(text7);
-							num58 = font.StringWidth("・");
-							num59 = array5[MyFormBase.WNDRET_BOX_RIGHT] - 10 - num58 - num57 + 11;
+							dotsX += font.StringWidth(label);
+							dotWidth = font.StringWidth("・");
+							dotsSpace = wnd[MyFormBase.WNDRET_BOX_RIGHT] - 10 - dotWidth - dotsX + 11;
 						}
-						int num60 = num59 / num58 + 1;
-						for (int num61 = 0; num61 < this.loopCounter_ / 2 % num60; num61++)
+						int dotSteps = dotsSpace / dotWidth + 1;
+						for (int dot = 0; dot < this.loopCounter_ / 2 % dotSteps; dot++)
 						{
-							g.DrawString(MyFormBase.LF("10,,+1"), "・", (float)(num57 + num61 * num58), (float)num45);
+							g.DrawString(MyFormBase.LF("10,,+1"), "・", (float)(dotsX + dot * dotWidth), (float)y);
 						}
 					}
 					else
 					{
 						g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
-						g.DrawString(MyFormBase.LF("10,,+1"), "評価", (float)num44, (float)num45);
-						num53 = num44 + 30;
-						num51 = array5[MyFormBase.WNDRET_BOX_RIGHT] - 10 - 40 - num53;
-						int num62 = character2.GetEstimationMax();
-						if (character2.Check(16))
+						g.DrawString(MyFormBase.LF("10,,+1"), "評価", (float)x, (float)y);
+						drawX = x + 30;
+						num51 = wnd[MyFormBase.WNDRET_BOX_RIGHT] - 10 - 40 - drawX;
+						int gaugeMax = character.GetEstimationMax();
+						if (character.Check(16))
 						{
-							num62 = character2.GetSatisfactionMax();
+							gaugeMax = character.GetSatisfactionMax();
 						}
-						this.apdat_.DrawSeb(g, num53, num45, this.apdat_.resCom_.seb[66], this.apdat_.resCom_.img, 0, 1000, 1000, num51, -1);
-						this.apdat_.resCom_.DrawSeb(g, (float)(num53 + num51), (float)num45, 66, 1);
-						if (character2 != null)
+						this.apdat_.DrawSeb(g, drawX, y, this.apdat_.resCom_.seb[66], this.apdat_.resCom_.img, 0, 1000, 1000, num51, -1);
+						this.apdat_.resCom_.DrawSeb(g, (float)(drawX + num51), (float)y, 66, 1);
+						if (character != null)
 						{
-							num54 = AppData.ClampMax(character2.estimation_ * (num51 - 6) / (num62 - 1), num51 - 6);
-							if (num54 > 0)
+							fillWidth = AppData.ClampMax(character.estimation_ * (num51 - 6) / (gaugeMax - 1), num51 - 6);
+							if (fillWidth > 0)
 							{
-								this.apdat_.DrawSeb(g, num53 + 3, num45 + 3, this.apdat_.resCom_.seb[67], this.apdat_.resCom_.img, 0, 1000, 1000, num54, -1);
+								this.apdat_.DrawSeb(g, drawX + 3, y + 3, this.apdat_.resCom_.seb[67], this.apdat_.resCom_.img, 0, 1000, 1000, fillWidth, -1);
 							}
 						}
 						g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
-						g.DrawString(MyFormBase.LF("10,,+1"), character2.estimation_ + "/" + num62, (float)(array5[MyFormBase.WNDRET_BOX_RIGHT] - 10), (float)num45, 4);
+						g.DrawString(MyFormBase.LF("10,,+1"), character.estimation_ + "/" + gaugeMax, (float)(wnd[MyFormBase.WNDRET_BOX_RIGHT] - 10), (float)y, 4);
 					}
-					num45 += 16;
-					num45 = GetBoxFooterY(array5[MyFormBase.WNDRET_BOX_BOTTOM]);
+					y += 16;
+					y = GetBoxFooterY(wnd[MyFormBase.WNDRET_BOX_BOTTOM]);
 					g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
-					g.DrawString("乗船客の情報です", 120f, (float)num45, 2);
+					g.DrawString("乗船客の情報です", 120f, (float)y, 2);
 				}
 				else if (this.page_ == 1)
 				{
-					Vector vector = this.human_.actionRecord_;
-					int num63 = vector.Size() + 1;
+					Vector records = this.human_.actionRecord_;
+					int rows = records.Size() + 1;
 					g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
-					g.DrawString("施設", (float)num44, (float)num45);
-					g.DrawString("料金", (float)(array5[MyFormBase.WNDRET_BOX_RIGHT] - 10), (float)num45, 4);
-					g.DrawString("満足", (float)(array5[MyFormBase.WNDRET_BOX_RIGHT] - 80), (float)num45, 4);
-					this.DrawScroll(g, array5, num63, 7, 0, -1);
-					num45 = array5[MyFormBase.WNDRET_BOX_TOP] + 7;
-					for (int num64 = this.scrollValue_; num64 < this.scrollValue_ + 7; num64++)
+					g.DrawString("施設", (float)x, (float)y);
+					g.DrawString("料金", (float)(wnd[MyFormBase.WNDRET_BOX_RIGHT] - 10), (float)y, 4);
+					g.DrawString("満足", (float)(wnd[MyFormBase.WNDRET_BOX_RIGHT] - 80), (float)y, 4);
+					this.DrawScroll(g, wnd, rows, 7, 0, -1);
+					y = wnd[MyFormBase.WNDRET_BOX_TOP] + 7;
+					for (int row = this.scrollValue_; row < this.scrollValue_ + 7; row++)
 					{
-						if (num64 >= num63)
+						if (row >= rows)
 						{
 							break;
 						}
-						if (num64 == vector.Size())
+						if (row == records.Size())
 						{
 							g.SetColor(Graphics.GetColorOfRGB(133, 207, 242));
-							g.DrawLine((float)(array5[MyFormBase.WNDRET_BOX_LEFT] + 2), (float)num45, (float)(array5[MyFormBase.WNDRET_BOX_RIGHT] - 3), (float)num45, 1f);
-							num45 += 4;
+							g.DrawLine((float)(wnd[MyFormBase.WNDRET_BOX_LEFT] + 2), (float)y, (float)(wnd[MyFormBase.WNDRET_BOX_RIGHT] - 3), (float)y, 1f);
+							y += 4;
 							g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
-							g.DrawString(MyFormBase.LF("10,,+1"), "合計", (float)num44, (float)num45);
-							int num65 = 0;
-							int num66 = 0;
-							for (int num67 = 0; num67 < vector.Size(); num67++)
+							g.DrawString(MyFormBase.LF("10,,+1"), "合計", (float)x, (float)y);
+							int totalFee = 0;
+							int totalSatisfaction = 0;
+							for (int i = 0; i < records.Size(); i++)
 							{
-								object[] array6 = (object[])vector.ElementAt(num67);
-								int[] array7 = (int[])array6[1];
-								if (array7[1] != -1)
+								object[] record = (object[])records.ElementAt(i);
+								int[] values = (int[])record[1];
+								if (values[1] != -1)
 								{
-									num65 += array7[1];
+									totalFee += values[1];
 								}
-								if (array7[2] != -1)
+								if (values[2] != -1)
 								{
-									num66 += array7[2];
+									totalSatisfaction += values[2];
 								}
 							}
 							g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
-							g.DrawString(MyFormBase.LF("10,,+1"), MyFormBase.YEN((long)num65), (float)(array5[MyFormBase.WNDRET_BOX_RIGHT] - 10), (float)num45, 4);
+							g.DrawString(MyFormBase.LF("10,,+1"), MyFormBase.YEN((long)totalFee), (float)(wnd[MyFormBase.WNDRET_BOX_RIGHT] - 10), (float)y, 4);
 							g.DrawString(MyFormBase.LF("10,,+1"), MyFormBase.LT("<0>", new object[]
 							{
-								(long)num66
-							}), (float)(array5[MyFormBase.WNDRET_BOX_RIGHT] - 80), (float)num45, 4);
+								(long)totalSatisfaction
+							}), (float)(wnd[MyFormBase.WNDRET_BOX_RIGHT] - 80), (float)y, 4);
 						}
 						else
 						{
-							object[] array8 = (object[])vector.ElementAt(num64);
-							int[] array9 = (int[])array8[1];
+							object[] record = (object[])records.ElementAt(row);
+							int[] values = (int[])record[1];
 							g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
-							g.DrawString(MyFormBase.LF("10,,+1"), (string)array8[0], (float)num44, (float)num45);
-							g.DrawString(MyFormBase.LF("10,,+1"), (array9[1] != -1) ? MyFormBase.YEN((long)array9[1]) : string.Empty, (float)(array5[MyFormBase.WNDRET_BOX_RIGHT] - 10), (float)num45, 4);
-							g.DrawString(MyFormBase.LF("10,,+1"), (array9[2] != -1) ? MyFormBase.LT("<0>P", new object[]
+							g.DrawString(MyFormBase.LF("10,,+1"), (string)record[0], (float)x, (float)y);
+							g.DrawString(MyFormBase.LF("10,,+1"), (values[1] != -1) ? MyFormBase.YEN((long)values[1]) : string.Empty, (float)(wnd[MyFormBase.WNDRET_BOX_RIGHT] - 10), (float)y, 4);
+							g.DrawString(MyFormBase.LF("10,,+1"), (values[2] != -1) ? MyFormBase.LT("<0>P", new object[]
 							{
-								(long)array9[2]
-							}) : string.Empty, (float)(array5[MyFormBase.WNDRET_BOX_RIGHT] - 80), (float)num45, 4);
+								(long)values[2]
+							}) : string.Empty, (float)(wnd[MyFormBase.WNDRET_BOX_RIGHT] - 80), (float)y, 4);
 						}
-						num45 += 16;
+						y += 16;
 					}
-					num45 = GetBoxFooterY(array5[MyFormBase.WNDRET_BOX_BOTTOM]);
+					y = GetBoxFooterY(wnd[MyFormBase.WNDRET_BOX_BOTTOM]);
 					g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
-					g.DrawString("利用した施設の履歴です", 120f, (float)num45, 2);
+					g.DrawString("利用した施設の履歴です", 120f, (float)y, 2);
 				}
 			}
 			else if (this.type_ == 21)
