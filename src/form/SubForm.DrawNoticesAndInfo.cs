@@ -752,61 +752,60 @@ namespace form
 			}
 			else if (this.type_ == 21)
 			{
-				int wndFlag_BOX2 = MyFormBase.WNDFLAG_BOX;
-				int[] array10 = this.DrawWindow(g, 218, 186, "アイテムの購入", 8, 24, 21, 80, wndFlag_BOX2);
-				int num68 = array10[MyFormBase.WNDRET_BOX_LEFT] + 10;
-				int num69 = GetBoxHeaderY(array10[MyFormBase.WNDRET_BOX_TOP]);
-				this.DrawScroll(g, array10, this.ary1_.Size(), 5, 0, 131072);
+				int[] wnd = this.DrawWindow(g, 218, 186, "アイテムの購入", 8, 24, 21, 80, MyFormBase.WNDFLAG_BOX);
+				int x = wnd[MyFormBase.WNDRET_BOX_LEFT] + 10;
+				int y = GetBoxHeaderY(wnd[MyFormBase.WNDRET_BOX_TOP]);
+				this.DrawScroll(g, wnd, this.ary1_.Size(), 5, 0, 131072);
 				g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
-				g.DrawString("価格", (float)(array10[MyFormBase.WNDRET_BOX_RIGHT] - 10), (float)num69, 4);
-				g.DrawString("在庫", (float)(array10[MyFormBase.WNDRET_BOX_RIGHT] - 80 + 9), (float)num69, 4);
-				g.DrawString("合計", (float)num68, (float)num69);
+				g.DrawString("価格", (float)(wnd[MyFormBase.WNDRET_BOX_RIGHT] - 10), (float)y, 4);
+				g.DrawString("在庫", (float)(wnd[MyFormBase.WNDRET_BOX_RIGHT] - 80 + 9), (float)y, 4);
+				g.DrawString("合計", (float)x, (float)y);
 				g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
 				g.DrawString(MyFormBase.LT("<0>種類", new object[]
 				{
 					(long)this.ary1_.Size()
-				}), (float)(num68 + 65), (float)num69, 4);
-				num69 = array10[MyFormBase.WNDRET_BOX_TOP] + 7;
-				for (int num70 = this.scrollValue_; num70 < this.scrollValue_ + 5; num70++)
+				}), (float)(x + 65), (float)y, 4);
+				y = wnd[MyFormBase.WNDRET_BOX_TOP] + 7;
+				for (int row = this.scrollValue_; row < this.scrollValue_ + 5; row++)
 				{
-					if (num70 >= this.ary1_.Size())
+					if (row >= this.ary1_.Size())
 					{
 						break;
 					}
-					int num71 = ((JInteger)this.ary1_.ElementAt(num70)).IntValue();
-					ItemData itemData = this.apdat_.itemData_[num71];
-					if ((int)this.select_ == num70)
+					int itemId = ((JInteger)this.ary1_.ElementAt(row)).IntValue();
+					ItemData itemData = this.apdat_.itemData_[itemId];
+					if (this.select_ == row)
 					{
 						g.SetColor(AppData.COLOR_SELECT_BG);
-						g.FillRect((float)(num68 - 1), (float)(num69 - 1), (float)(array10[MyFormBase.WNDRET_BOX_RIGHT] - 10 - num68 + 1), 14f);
+						g.FillRect((float)(x - 1), (float)(y - 1), (float)(wnd[MyFormBase.WNDRET_BOX_RIGHT] - 10 - x + 1), 14f);
 					}
-					GameView.AddTouch(g, 11, num68 - 1, num69 - 1, array10[MyFormBase.WNDRET_BOX_RIGHT] - 10 - num68 + 2, 14, 131072 | num70, TouchOption.Create(16));
+					GameView.AddTouch(g, 11, x - 1, y - 1, wnd[MyFormBase.WNDRET_BOX_RIGHT] - 10 - x + 2, 14, 131072 | row, TouchOption.Create(16));
 					g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
-					g.DrawString(MyFormBase.LF("10,,+1"), itemData.name_, (float)(num68 + 20), (float)num69);
+					g.DrawString(MyFormBase.LF("10,,+1"), itemData.name_, (float)(x + 20), (float)y);
 					int purchaseCost = itemData.GetPurchaseCost();
 					g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
 					if (this.apdat_.save_.lngs[0] < (long)purchaseCost)
 					{
 						g.SetColor(Graphics.GetColorOfRGB(200, 0, 0));
 					}
-					g.DrawString(MyFormBase.LF("10,,+1"), MyFormBase.YEN((long)purchaseCost), (float)(array10[MyFormBase.WNDRET_BOX_RIGHT] - 10), (float)num69, 4);
-					this.apdat_.DrawIcon(g, num68, num69 - 3, itemData.icon_);
+					g.DrawString(MyFormBase.LF("10,,+1"), MyFormBase.YEN((long)purchaseCost), (float)(wnd[MyFormBase.WNDRET_BOX_RIGHT] - 10), (float)y, 4);
+					this.apdat_.DrawIcon(g, x, y - 3, itemData.icon_);
 					if (itemData.new_)
 					{
-						this.apdat_.resCom_.DrawSeb(g, (float)(num68 - 6), (float)(num69 - 2), 108);
+						this.apdat_.resCom_.DrawSeb(g, (float)(x - 6), (float)(y - 2), 108);
 					}
 					if (itemData.saleNum_ != -1)
 					{
 						if (!itemData.Check(2))
 						{
-							this.apdat_.DrawNumImage(g, 31, string.Empty, (long)itemData.saleNum_, string.Empty, array10[MyFormBase.WNDRET_BOX_RIGHT] - 80, num69 + 2, 0, 4);
+							this.apdat_.DrawNumImage(g, 31, string.Empty, (long)itemData.saleNum_, string.Empty, wnd[MyFormBase.WNDRET_BOX_RIGHT] - 80, y + 2, 0, 4);
 						}
 					}
-					if ((int)this.select_ == num70)
+					if (this.select_ == row)
 					{
-						this.apdat_.resCom_.seb[1].Draw(g, (float)(num68 - 10), (float)(num69 + 6), this.apdat_.resCom_.img, -1);
+						this.apdat_.resCom_.seb[1].Draw(g, (float)(x - 10), (float)(y + 6), this.apdat_.resCom_.img, -1);
 					}
-					num69 += 16;
+					y += 16;
 					if (itemData.new_)
 					{
 						this.list2_[itemData.id_]++;
@@ -815,47 +814,47 @@ namespace form
 				if (this.ary1_.Size() == 0)
 				{
 					g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
-					g.DrawString("在庫切れです", 120f, (float)num69, 2);
+					g.DrawString("在庫切れです", 120f, (float)y, 2);
 				}
-				num69 = array10[MyFormBase.WNDRET_BOX_BOTTOM] - 21 - 16;
+				y = wnd[MyFormBase.WNDRET_BOX_BOTTOM] - 21 - 16;
 				g.SetColor(Graphics.GetColorOfRGB(133, 207, 242));
-				g.DrawLine((float)(array10[MyFormBase.WNDRET_BOX_LEFT] + 2), (float)num69, (float)(array10[MyFormBase.WNDRET_BOX_RIGHT] - 3), (float)num69, 1f);
-				num69 += 4;
-				ItemData itemData2 = null;
-				if ((int)this.select_ < this.ary1_.Size())
+				g.DrawLine((float)(wnd[MyFormBase.WNDRET_BOX_LEFT] + 2), (float)y, (float)(wnd[MyFormBase.WNDRET_BOX_RIGHT] - 3), (float)y, 1f);
+				y += 4;
+				ItemData selectedItem = null;
+				if (this.select_ < this.ary1_.Size())
 				{
-					itemData2 = this.apdat_.itemData_[((JInteger)this.ary1_.ElementAt((int)this.select_)).IntValue()];
+					selectedItem = this.apdat_.itemData_[((JInteger)this.ary1_.ElementAt(this.select_)).IntValue()];
 				}
-				if (itemData2 != null)
+				if (selectedItem != null)
 				{
-					if (itemData2.Check(16))
+					if (selectedItem.Check(16))
 					{
-						TextLayout.Draw(MyFormBase.LF("10,,+1"), g, itemData2.explain_, (float)(array10[MyFormBase.WNDRET_BOX_LEFT] + 10), (float)num69, (float)(array10[MyFormBase.WNDRET_BOX_RIGHT] - array10[MyFormBase.WNDRET_BOX_LEFT] - 20), 32f, Graphics.GetColorOfRGB(30, 30, 30), 4, 0);
+						TextLayout.Draw(MyFormBase.LF("10,,+1"), g, selectedItem.explain_, (float)(wnd[MyFormBase.WNDRET_BOX_LEFT] + 10), (float)y, (float)(wnd[MyFormBase.WNDRET_BOX_RIGHT] - wnd[MyFormBase.WNDRET_BOX_LEFT] - 20), 32f, Graphics.GetColorOfRGB(30, 30, 30), 4, 0);
 					}
 					else
 					{
-						TextLayout.Draw(MyFormBase.LF("10,,+1"), g, itemData2.explain_, (float)(array10[MyFormBase.WNDRET_BOX_LEFT] + 10), (float)num69, (float)(array10[MyFormBase.WNDRET_BOX_RIGHT] - array10[MyFormBase.WNDRET_BOX_LEFT] - 20), 32f, Graphics.GetColorOfRGB(30, 30, 30), 4, 0);
+						TextLayout.Draw(MyFormBase.LF("10,,+1"), g, selectedItem.explain_, (float)(wnd[MyFormBase.WNDRET_BOX_LEFT] + 10), (float)y, (float)(wnd[MyFormBase.WNDRET_BOX_RIGHT] - wnd[MyFormBase.WNDRET_BOX_LEFT] - 20), 32f, Graphics.GetColorOfRGB(30, 30, 30), 4, 0);
 					}
-					if (!itemData2.Check(2))
+					if (!selectedItem.Check(2))
 					{
 						g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
-						g.DrawString(MyFormBase.LF(",+22"), "所有数", 130f, (float)(num69 + 16));
-						int num72 = itemData2.stock_;
-						if (itemData2.category_ == 2)
+						g.DrawString(MyFormBase.LF(",+22"), "所有数", 130f, (float)(y + 16));
+						int owned = selectedItem.stock_;
+						if (selectedItem.category_ == 2)
 						{
-							num72 = this.apdat_.haveChipModels_[itemData2.purchaseScript_[0][1]];
+							owned = this.apdat_.haveChipModels_[selectedItem.purchaseScript_[0][1]];
 						}
 						g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
 						g.DrawString(MyFormBase.LT("<0>", new object[]
 						{
-							(long)num72
-						}), (float)(array10[MyFormBase.WNDRET_BOX_RIGHT] - 10), (float)(num69 + 16), 4);
+							(long)owned
+						}), (float)(wnd[MyFormBase.WNDRET_BOX_RIGHT] - 10), (float)(y + 16), 4);
 					}
 				}
-				num68 = array10[MyFormBase.WNDRET_BOX_LEFT] + 5;
-				num69 = GetBoxFooterY(array10[MyFormBase.WNDRET_BOX_BOTTOM]);
+				x = wnd[MyFormBase.WNDRET_BOX_LEFT] + 5;
+				y = GetBoxFooterY(wnd[MyFormBase.WNDRET_BOX_BOTTOM]);
 				g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
-				g.DrawString("決定キーで購入します", 120f, (float)num69, 2);
+				g.DrawString("決定キーで購入します", 120f, (float)y, 2);
 			}
 			else
 			{
