@@ -66,19 +66,19 @@ namespace main {
 		}
 
 		public MapChip[] MapChipVectorToArray(Vector vector) {
-			MapChip[] array = new MapChip[vector.Size()];
-			for (int i = 0; i < array.Length; i++) {
-				array[i] = (MapChip)vector.ElementAt(i);
+			MapChip[] chips = new MapChip[vector.Size()];
+			for (int i = 0; i < chips.Length; i++) {
+				chips[i] = (MapChip)vector.ElementAt(i);
 			}
-			return array;
+			return chips;
 		}
 
 		public Building[] BuildingVectorToArray(Vector vector) {
-			Building[] array = new Building[vector.Size()];
-			for (int i = 0; i < array.Length; i++) {
-				array[i] = (Building)vector.ElementAt(i);
+			Building[] buildings = new Building[vector.Size()];
+			for (int i = 0; i < buildings.Length; i++) {
+				buildings[i] = (Building)vector.ElementAt(i);
 			}
-			return array;
+			return buildings;
 		}
 
 		/// <summary>
@@ -87,118 +87,118 @@ namespace main {
 		/// swap. mcs and costs must be the same length.
 		/// </summary>
 		public MapChip[] AdjustMapChip(MapChip[] mcs, int[] costs) {
-			int num = 0;
+			int count = 0;
 			for (int i = 0; i < costs.Length; i++) {
 				if (costs[i] < int.MaxValue) {
-					num++;
+					count++;
 				}
 			}
-			MapChip[] array = new MapChip[num];
-			int[] array2 = new int[num];
-			int num2 = 0;
+			MapChip[] chips = new MapChip[count];
+			int[] chipCosts = new int[count];
+			int slot = 0;
 			for (int j = 0; j < mcs.Length; j++) {
 				if (costs[j] == int.MaxValue) {
 					continue;
 				}
-				array[num2] = mcs[j];
-				array2[num2] = costs[j];
-				num2++;
+				chips[slot] = mcs[j];
+				chipCosts[slot] = costs[j];
+				slot++;
 			}
 			// The cost array is swapped alongside the chips so the two stay paired.
-			for (int k = 0; k < array.Length - 1; k++) {
-				for (int l = array.Length - 1; l > k; l--) {
-					if (array2[l] < array2[l - 1]) {
-						MapChip mapChip = array[l];
-						array[l] = array[l - 1];
-						array[l - 1] = mapChip;
-						int num3 = array2[l];
-						array2[l] = array2[l - 1];
-						array2[l - 1] = num3;
+			for (int k = 0; k < chips.Length - 1; k++) {
+				for (int l = chips.Length - 1; l > k; l--) {
+					if (chipCosts[l] < chipCosts[l - 1]) {
+						MapChip mapChip = chips[l];
+						chips[l] = chips[l - 1];
+						chips[l - 1] = mapChip;
+						int cost = chipCosts[l];
+						chipCosts[l] = chipCosts[l - 1];
+						chipCosts[l - 1] = cost;
 					}
 				}
 			}
-			return array;
+			return chips;
 		}
 
 		public MapChip[] AdjustLinkedMapChip(Map map, MapChip[] mcs, Map.RouteNode[][] nodeMap, bool includeConstruction) {
 			if (mcs == null || mcs.Length == 0) {
 				return mcs;
 			}
-			int[] array = new int[mcs.Length];
+			int[] costs = new int[mcs.Length];
 			for (int i = 0; i < mcs.Length; i++) {
-				array[i] = int.MaxValue;
+				costs[i] = int.MaxValue;
 				if (mcs[i] == null || (mcs[i].IsConstructing() && !includeConstruction)) {
 					continue;
 				}
 				MapChip mapChip = mcs[i];
 				Map.RouteNode nearNeighborNode = GetNearNeighborNode(map, nodeMap, mapChip.deck_, mapChip.xi_, mapChip.yi_, 0);
 				if (nearNeighborNode != null) {
-					array[i] = nearNeighborNode.cost_;
+					costs[i] = nearNeighborNode.cost_;
 				}
 			}
-			return AdjustMapChip(mcs, array);
+			return AdjustMapChip(mcs, costs);
 		}
 
 		public MapChip[] AdjustLinkedBuildings(Map map, Building[] buildings, Map.RouteNode[][] nodeMap, bool includeConstruction) {
 			if (buildings == null || buildings.Length == 0) {
 				return new MapChip[0];
 			}
-			int num = 0;
+			int cellCount = 0;
 			for (int i = 0; i < buildings.Length; i++) {
 				if (buildings[i] == null) {
 					continue;
 				}
 				ChipModel model = buildings[i].model_;
-				num += model.sizeWidth_ * model.sizeHeight_;
+				cellCount += model.sizeWidth_ * model.sizeHeight_;
 			}
-			// Sized for every footprint cell of every non-null building, so num2 never passes the
+			// Sized for every footprint cell of every non-null building, so slot never passes the
 			// end.
-			int[] array = new int[num];
-			MapChip[] array2 = new MapChip[num];
-			int num2 = 0;
+			int[] costs = new int[cellCount];
+			MapChip[] chips = new MapChip[cellCount];
+			int slot = 0;
 			for (int j = 0; j < buildings.Length; j++) {
 				if (buildings[j] == null) {
 					continue;
 				}
 				Building building = buildings[j];
-				ChipModel model2 = building.model_;
+				ChipModel model = building.model_;
 				MapChip[][] deckMapChips = map.GetDeckMapChips(building.mapchip_.deck_);
-				bool flag = building.IsConstructing() && !includeConstruction;
-				for (int k = 0; k < model2.sizeHeight_; k++) {
-					for (int l = 0; l < model2.sizeWidth_; l++) {
+				bool skipped = building.IsConstructing() && !includeConstruction;
+				for (int k = 0; k < model.sizeHeight_; k++) {
+					for (int l = 0; l < model.sizeWidth_; l++) {
 						// Footprint cells run from the anchor chip backwards: the anchor is the
 						// building's largest x and y corner, so cells are at yi-k and xi-l. An
 						// anchor near the map edge with a large model would index below zero.
 						MapChip mapChip = deckMapChips[building.mapchip_.yi_ - k][building.mapchip_.xi_ - l];
 						// Every slot starts unreachable; slots of skipped buildings keep a null
 						// chip and MaxValue, and AdjustMapChip drops them.
-						array[num2] = int.MaxValue;
-						if (!flag) {
-							array2[num2] = mapChip;
+						costs[slot] = int.MaxValue;
+						if (!skipped) {
+							chips[slot] = mapChip;
 							if (mapChip != null) {
 								Map.RouteNode nearNeighborNode = GetNearNeighborNode(map, nodeMap, mapChip.deck_, mapChip.xi_, mapChip.yi_, 0);
 								if (nearNeighborNode != null) {
-									array[num2] = nearNeighborNode.cost_;
+									costs[slot] = nearNeighborNode.cost_;
 								}
 							}
 						}
-						num2++;
+						slot++;
 					}
 				}
 			}
 			// The same tile can appear more than once when buildings overlap or share a cell, so
 			// later duplicates are knocked out of the ranking and only the first keeps its cost.
-			for (int m = 0; m < array2.Length; m++) {
-				if (array[m] == int.MaxValue) {
+			for (int m = 0; m < chips.Length; m++) {
+				if (costs[m] == int.MaxValue) {
 					continue;
 				}
-				for (int n = m + 1; n < array2.Length; n++) {
-					if (array2[m] == array2[n]) {
-						array[n] = int.MaxValue;
+				for (int n = m + 1; n < chips.Length; n++) {
+					if (chips[m] == chips[n]) {
+						costs[n] = int.MaxValue;
 					}
 				}
 			}
-			return AdjustMapChip(array2, array);
+			return AdjustMapChip(chips, costs);
 		}
 
 		public MapChip[] AdjustPreferenceChips(Map map, MapChip[] chips, Human human, bool includeConstruction) {
@@ -211,12 +211,12 @@ namespace main {
 			if (mcs == null || mcs.Length == 0) {
 				return mcs;
 			}
-			int[] array = new int[mcs.Length];
+			int[] costs = new int[mcs.Length];
 			// The model of the first chip is read unconditionally, so mcs[0] must not be null even
 			// though later null entries are skipped.
 			global::data.ChipModel model = mcs[0].GetModel();
 			for (int i = 0; i < mcs.Length; i++) {
-				array[i] = int.MaxValue;
+				costs[i] = int.MaxValue;
 				if (mcs[i] == null || (mcs[i].IsConstructing() && !includeConstruction)) {
 					continue;
 				}
@@ -228,23 +228,21 @@ namespace main {
 				// Walking cost is scaled by the per-step time and divided by 10, then each person
 				// already queued adds 20. Example: cost 30 with a step time of 10 gives 30; two in
 				// the queue make it 70.
-				int num2 = nearNeighborNode.cost_ * global::game.Map.NORMAL_ONE_STEP_TIME / 10;
+				int walkCost = nearNeighborNode.cost_ * global::game.Map.NORMAL_ONE_STEP_TIME / 10;
 				int queueNum = GetQueueNum(map, mapChip.deck_, mapChip.xi_, mapChip.yi_, -1);
-				int num3 = 0;
-				num3 = num2 + queueNum * 20;
-				array[i] = num3;
+				costs[i] = walkCost + queueNum * 20;
 			}
-			return AdjustMapChip(mcs, array);
+			return AdjustMapChip(mcs, costs);
 		}
 
 		public int GetTotalUpkeep() {
-			int num = 0;
+			int total = 0;
 			for (int i = 0; i < maps_[0].buildings_.Size(); i++) {
 				Building building = (Building)maps_[0].buildings_.ElementAt(i);
 				ChipModel model = building.model_;
-				num += model.upkeep_;
+				total += model.upkeep_;
 			}
-			return num;
+			return total;
 		}
 
 		/// <summary>
@@ -252,33 +250,33 @@ namespace main {
 		/// rects sets the buffer size, and each sprite is drawn at its own offset.
 		/// </summary>
 		public void DrawOutline(Graphics g, int x, int y, Seb[] seb, Image[][] images, int[] frame, int[][] offset, int lineWidth, int color) {
-			int[] array = new int[4];
-			JSystem.Arraycopy(seb[0].GetBoundingRect(), 0, array, 0, array.Length);
-			array[0] += offset[0][0];
-			array[1] += offset[0][1];
-			array[2] += offset[0][0];
-			array[3] += offset[0][1];
+			int[] bounds = new int[4];
+			JSystem.Arraycopy(seb[0].GetBoundingRect(), 0, bounds, 0, bounds.Length);
+			bounds[0] += offset[0][0];
+			bounds[1] += offset[0][1];
+			bounds[2] += offset[0][0];
+			bounds[3] += offset[0][1];
 			for (int i = 1; i < seb.Length; i++) {
 				int[] boundingRect = seb[i].GetBoundingRect();
-				int num = boundingRect[0] + offset[i][0];
-				int num2 = boundingRect[1] + offset[i][1];
-				int num3 = boundingRect[2] + offset[i][0];
-				int num4 = boundingRect[3] + offset[i][1];
-				if (num < array[0]) {
-					array[0] = num;
+				int left = boundingRect[0] + offset[i][0];
+				int top = boundingRect[1] + offset[i][1];
+				int right = boundingRect[2] + offset[i][0];
+				int bottom = boundingRect[3] + offset[i][1];
+				if (left < bounds[0]) {
+					bounds[0] = left;
 				}
-				if (num2 < array[1]) {
-					array[1] = num2;
+				if (top < bounds[1]) {
+					bounds[1] = top;
 				}
-				if (num3 > array[2]) {
-					array[2] = num3;
+				if (right > bounds[2]) {
+					bounds[2] = right;
 				}
-				if (num4 > array[3]) {
-					array[3] = num4;
+				if (bottom > bounds[3]) {
+					bounds[3] = bottom;
 				}
 			}
-			int width = array[2] - array[0] + lineWidth * 2;
-			int height = array[3] - array[1] + lineWidth * 2;
+			int width = bounds[2] - bounds[0] + lineWidth * 2;
+			int height = bounds[3] - bounds[1] + lineWidth * 2;
 			// The two scratch buffers are shared by both sprite overloads and only ever grow; if
 			// either is too small, both are freed and remade together so they stay the same size.
 			if (imgOutline1_ != null && (imgOutline1_.GetWidth() < width || imgOutline1_.GetHeight() < height)) {
@@ -306,7 +304,7 @@ namespace main {
 				for (int k = 0; k < 3; k++) {
 					for (int l = 0; l < 3; l++) {
 						if (k != 1 || l != 1) {
-							seb[j].DrawFrame(graOutline1_, l * lineWidth - array[0] + offset[j][0], k * lineWidth - array[1] + offset[j][1], images[j], frame[j], -1);
+							seb[j].DrawFrame(graOutline1_, l * lineWidth - bounds[0] + offset[j][0], k * lineWidth - bounds[1] + offset[j][1], images[j], frame[j], -1);
 						}
 					}
 				}
@@ -321,14 +319,14 @@ namespace main {
 			graOutline2_.DrawImage(imgOutline1_, 0f, 0f, 0, 0, width, height);
 			graOutline2_.SetRenderMode(0, 0, 0);
 			for (int m = 0; m < seb.Length; m++) {
-				seb[m].DrawFrame(graOutline2_, lineWidth - array[0] + offset[m][0], lineWidth - array[1] + offset[m][1], images[m], frame[m], -1);
+				seb[m].DrawFrame(graOutline2_, lineWidth - bounds[0] + offset[m][0], lineWidth - bounds[1] + offset[m][1], images[m], frame[m], -1);
 			}
 			graOutline2_.SetRenderMode(0, 255, 0);
 			imgOutline2_.SetTransparentColor(Graphics.GetColorOfRGB(0, 0, 0));
 			imgOutline2_.SetTransparentEnabled(true);
 			// The buffer was drawn with the bounding rect moved to the origin plus lineWidth, so
 			// it is placed back by the rect's corner minus lineWidth.
-			g.DrawImage(imgOutline2_, (float)(x + array[0] - lineWidth), (float)(y + array[1] - lineWidth), 0, 0, width, height);
+			g.DrawImage(imgOutline2_, (float)(x + bounds[0] - lineWidth), (float)(y + bounds[1] - lineWidth), 0, 0, width, height);
 		}
 
 		public void DrawOutline(Graphics g, int x, int y, Seb seb, Image[] images, int frame, int lineWidth, int color) {
@@ -379,76 +377,76 @@ namespace main {
 		/// call.
 		/// </summary>
 		public void DrawOutline(Graphics g, int x, int y, Image img, int u, int v, int w, int h, int lineWidth, int color) {
-			Image image = Image.CreateImage(w + lineWidth * 2, h + lineWidth * 2, Image.Format.RGB24, Image.Filter.Default);
-			Graphics graphics = image.GetGraphics();
-			Image image2 = Image.CreateImage(image.GetWidth(), image.GetHeight(), Image.Format.RGB24, Image.Filter.Default);
-			Graphics graphics2 = image2.GetGraphics();
-			graphics.SetColor(Graphics.GetColorOfRGB(255, 255, 255));
-			graphics.FillRect(0f, 0f, image.GetWidth(), image.GetHeight());
-			graphics.SetRenderMode(0, 0, 0);
+			Image maskImage = Image.CreateImage(w + lineWidth * 2, h + lineWidth * 2, Image.Format.RGB24, Image.Filter.Default);
+			Graphics maskGraphics = maskImage.GetGraphics();
+			Image outlineImage = Image.CreateImage(maskImage.GetWidth(), maskImage.GetHeight(), Image.Format.RGB24, Image.Filter.Default);
+			Graphics outlineGraphics = outlineImage.GetGraphics();
+			maskGraphics.SetColor(Graphics.GetColorOfRGB(255, 255, 255));
+			maskGraphics.FillRect(0f, 0f, maskImage.GetWidth(), maskImage.GetHeight());
+			maskGraphics.SetRenderMode(0, 0, 0);
 			for (int i = 0; i < 3; i++) {
 				for (int j = 0; j < 3; j++) {
 					if (i != 1 || j != 1) {
-						graphics.DrawImage(img, (float)(j * lineWidth), (float)(i * lineWidth), u, v, w, h);
+						maskGraphics.DrawImage(img, (float)(j * lineWidth), (float)(i * lineWidth), u, v, w, h);
 					}
 				}
 			}
-			graphics.SetRenderMode(0, 255, 0);
-			graphics2.SetColor(color);
-			graphics2.FillRect(0f, 0f, image2.GetWidth(), image2.GetHeight());
-			graphics2.SetRenderMode(2, 255, 255);
-			graphics2.DrawImage(image, 0f, 0f);
-			graphics2.SetRenderMode(0, 0, 0);
-			graphics2.DrawImage(img, (float)lineWidth, (float)lineWidth, u, v, w, h);
-			graphics2.SetRenderMode(0, 255, 0);
-			image2.SetTransparentColor(Graphics.GetColorOfRGB(0, 0, 0));
-			image2.SetTransparentEnabled(true);
-			g.DrawImage(image2, (float)(x - lineWidth), (float)(y - lineWidth));
-			graphics.Dispose(false);
-			image.Dispose();
-			graphics2.Dispose(false);
-			image2.Dispose();
+			maskGraphics.SetRenderMode(0, 255, 0);
+			outlineGraphics.SetColor(color);
+			outlineGraphics.FillRect(0f, 0f, outlineImage.GetWidth(), outlineImage.GetHeight());
+			outlineGraphics.SetRenderMode(2, 255, 255);
+			outlineGraphics.DrawImage(maskImage, 0f, 0f);
+			outlineGraphics.SetRenderMode(0, 0, 0);
+			outlineGraphics.DrawImage(img, (float)lineWidth, (float)lineWidth, u, v, w, h);
+			outlineGraphics.SetRenderMode(0, 255, 0);
+			outlineImage.SetTransparentColor(Graphics.GetColorOfRGB(0, 0, 0));
+			outlineImage.SetTransparentEnabled(true);
+			g.DrawImage(outlineImage, (float)(x - lineWidth), (float)(y - lineWidth));
+			maskGraphics.Dispose(false);
+			maskImage.Dispose();
+			outlineGraphics.Dispose(false);
+			outlineImage.Dispose();
 		}
 
 		/// <summary>
 		/// Turns a list into an array indexed by id_, sized to the largest id plus one; ids with no
-		/// entry stay null. The id argument picks the element type and must be 0 to 6, or array
+		/// entry stay null. The id argument picks the element type and must be 0 to 6, or table
 		/// stays null and the fill throws.
 		/// </summary>
 		public BaseData[] AdjustDataList(BaseData[] list, int id) {
-			int num = 0;
+			int size = 0;
 			for (int i = 0; i < list.Length; i++) {
-				if (num < list[i].id_) {
-					num = list[i].id_;
+				if (size < list[i].id_) {
+					size = list[i].id_;
 				}
 			}
-			num++;
-			BaseData[] array = null;
+			size++;
+			BaseData[] table = null;
 			if (id == 0) {
-				array = new CategoryData[num];
+				table = new CategoryData[size];
 			}
 			if (id == 1) {
-				array = new Character[num];
+				table = new Character[size];
 			}
 			if (id == 2) {
-				array = new ChipModel[num];
+				table = new ChipModel[size];
 			}
 			if (id == 3) {
-				array = new EventData[num];
+				table = new EventData[size];
 			}
 			if (id == 4) {
-				array = new ItemData[num];
+				table = new ItemData[size];
 			}
 			if (id == 5) {
-				array = new CountryData[num];
+				table = new CountryData[size];
 			}
 			if (id == 6) {
-				array = new AreaData[num];
+				table = new AreaData[size];
 			}
 			for (int j = 0; j < list.Length; j++) {
-				array[list[j].id_] = list[j];
+				table[list[j].id_] = list[j];
 			}
-			return array;
+			return table;
 		}
 
 		/// <summary>
@@ -496,36 +494,35 @@ namespace main {
 				y--;
 				height += 2;
 			}
-			int num = 0;
-			int num2 = scaleNum;
-			int num3 = 1;
+			int first = 0;
+			int end = scaleNum;
+			int step = 1;
 			// Reverse fills from the right-hand scale leftwards.
 			if (reverse) {
-				num = scaleNum - 1;
-				num2 = -1;
-				num3 = -1;
+				first = scaleNum - 1;
+				end = -1;
+				step = -1;
 			}
 			// Each scale holds max/scaleNum of the value; value is used up scale by scale, so a
 			// partly filled scale shows proportionally and later ones show empty. If max is less
 			// than scaleNum this is zero and the division below fails.
-			int num4 = max / scaleNum;
-			int num5 = value;
-			for (int i = num; i != num2; i += num3) {
-				int num6 = height - 8;
+			int perScale = max / scaleNum;
+			int remaining = value;
+			for (int i = first; i != end; i += step) {
+				int barHeight = height - 8;
 				g.SetColor(Graphics.GetColorOfRGB(32, 32, 32));
-				g.FillRect(x + 2 + i * 2, y + 4, 1f, num6);
-				int num7 = ClampMax(num5 * num6 / num4, num6);
-				if (num7 > 0) {
+				g.FillRect(x + 2 + i * 2, y + 4, 1f, barHeight);
+				int fill = ClampMax(remaining * barHeight / perScale, barHeight);
+				if (fill > 0) {
 					g.SetColor(Graphics.GetColorOfRGB(64, 255, 128));
-					g.FillRect(x + 2 + i * 2, y + 4 + num6 - num7, 1f, num7);
+					g.FillRect(x + 2 + i * 2, y + 4 + barHeight - fill, 1f, fill);
 				}
-				num5 -= num4;
+				remaining -= perScale;
 			}
 		}
 
 		public int GetAllStock(int itemId) {
-			int num = 0;
-			return num;
+			return 0;
 		}
 
 		/// <summary>
@@ -542,11 +539,11 @@ namespace main {
 			if (stock == null) {
 				return 0;
 			}
-			int num = 0;
+			int total = 0;
 			for (int i = 0; i < stock.Length; i++) {
-				num += stock[i];
+				total += stock[i];
 			}
-			return num;
+			return total;
 		}
 
 		public static int SearchInteger(int[] array, int key) {
@@ -566,11 +563,11 @@ namespace main {
 		}
 
 		public Human SearchHuman(int chara, Vector humans) {
-			int num = SearchHumanIndex(chara, humans);
-			if (num == -1) {
+			int index = SearchHumanIndex(chara, humans);
+			if (index == -1) {
 				return null;
 			}
-			return (Human)humans.ElementAt(num);
+			return (Human)humans.ElementAt(index);
 		}
 
 		public int SearchHumanIndex(int chara, Map map) {
@@ -620,19 +617,19 @@ namespace main {
 		public int[] DrawCommand(Graphics g, string str, float x, float y, float w, int anchor, bool active, bool cursor, FormBase form, int frame) {
 			Font font = g.GetFont(null);
 			int height = font.GetHeight();
-			float x2 = x;
-			float y2 = y;
+			float textX = x;
+			float textY = y;
 			if ((anchor & 2) != 0) {
-				x2 += w / 2;
+				textX += w / 2;
 			}
 			else if ((anchor & 4) != 0) {
-				x2 += w;
+				textX += w;
 			}
 			if ((anchor & 32) != 0) {
-				y2 += height / 2;
+				textY += height / 2;
 			}
 			else if ((anchor & 64) != 0) {
-				y2 += height;
+				textY += height;
 			}
 			int color = g.GetColor();
 			if (active) {
@@ -640,7 +637,7 @@ namespace main {
 				g.FillRect(x, y - 1 - 1, w, height + 2 + 2);
 			}
 			g.SetColor(color);
-			g.DrawString(str, x2, y2, anchor);
+			g.DrawString(str, textX, textY, anchor);
 			if (cursor && IsTopForm(form)) {
 				resCom_.DrawSeb(g, x + w + 7, y + 6, 0, frame % resCom_.seb[0].GetMaxFrame());
 			}
@@ -652,19 +649,19 @@ namespace main {
 		}
 
 		public int GetMainBGM() {
-			int num = 0;
+			int openedCount = 0;
 			for (int i = 0; i < countryData_.Length; i++) {
 				if (countryData_[i].state_ == 2) {
-					num++;
+					openedCount++;
 				}
 			}
 			// Music tier rises with countries in state 2: 0–3 gives 2, 4–10 gives 3, 11 or more
 			// gives 4.
 			int result = 2;
-			if (num >= 4) {
+			if (openedCount >= 4) {
 				result = 3;
 			}
-			if (num >= 11) {
+			if (openedCount >= 11) {
 				result = 4;
 			}
 			return result;
@@ -681,11 +678,11 @@ namespace main {
 
 		public static void Sort(int[] list) {
 			for (int i = 0; i < list.Length - 1; i++) {
-				for (int num = list.Length - 1; num > i; num--) {
-					if (list[num - 1] > list[num]) {
-						int num2 = list[num];
-						list[num] = list[num - 1];
-						list[num - 1] = num2;
+				for (int j = list.Length - 1; j > i; j--) {
+					if (list[j - 1] > list[j]) {
+						int temp = list[j];
+						list[j] = list[j - 1];
+						list[j - 1] = temp;
 					}
 				}
 			}
@@ -700,9 +697,9 @@ namespace main {
 		/// Example: week 5, time 400 gives 21600 + 100 = 21700.
 		/// </summary>
 		public int GetTime(int week, int time) {
-			int num = 0;
-			num += week % 4 * 21600;
-			return num + time / 4;
+			int total = 0;
+			total += week % 4 * 21600;
+			return total + time / 4;
 		}
 
 		public bool CheckNightTime() {
@@ -714,8 +711,8 @@ namespace main {
 		/// GetTime gives hours past 24 in later weeks, which all read as night.
 		/// </summary>
 		public bool CheckNightTime(int time) {
-			int num = time / 3600;
-			return num < 5 || 21 <= num;
+			int hour = time / 3600;
+			return hour < 5 || 21 <= hour;
 		}
 
 		/// <summary>
@@ -724,53 +721,53 @@ namespace main {
 		/// inside when the signed sum of crossings is non-zero.
 		/// </summary>
 		internal bool CheckPointInPolygon(int x, int y, int[][] aPoint) {
-			int num = 0;
-			int[] array = aPoint[0];
-			bool flag = x <= array[0];
-			bool flag2 = y <= array[1];
+			int winding = 0;
+			int[] prev = aPoint[0];
+			bool prevRight = x <= prev[0];
+			bool prevBelow = y <= prev[1];
 			for (int i = 1; i < aPoint.Length + 1; i++) {
-				int[] array2 = aPoint[i % aPoint.Length];
-				bool flag3 = x <= array2[0];
-				bool flag4 = y <= array2[1];
+				int[] cur = aPoint[i % aPoint.Length];
+				bool curRight = x <= cur[0];
+				bool curBelow = y <= cur[1];
 				// Only edges that straddle the point's row matter; edges entirely above or below
 				// contribute nothing.
-				if (flag2 != flag4) {
+				if (prevBelow != curBelow) {
 					// Both ends on the same side in x: the crossing is decided without division,
 					// and counts only when both ends are to the right of (or on) the point.
-					if (flag == flag3) {
-						if (flag) {
+					if (prevRight == curRight) {
+						if (prevRight) {
 							// The sign depends on edge direction, so a clockwise and an
 							// anticlockwise crossing cancel.
-							num += ((!flag2) ? 1 : (-1));
+							winding += ((!prevBelow) ? 1 : (-1));
 						}
 					}
-					else if (x <= array[0] + (array2[0] - array[0]) * (y - array[1]) / (array2[1] - array[1])) {
-						num += ((!flag2) ? 1 : (-1));
+					else if (x <= prev[0] + (cur[0] - prev[0]) * (y - prev[1]) / (cur[1] - prev[1])) {
+						winding += ((!prevBelow) ? 1 : (-1));
 					}
 				}
-				array = array2;
-				flag = flag3;
-				flag2 = flag4;
+				prev = cur;
+				prevRight = curRight;
+				prevBelow = curBelow;
 			}
-			return 0 != num;
+			return 0 != winding;
 		}
 
 		public void DrawFukidashiWindow(Graphics g, int x, int y, int width) {
-			int num = width;
+			int boxWidth = width;
 			// Width is made even and padded by 4 so both halves of the balloon line up on the
 			// centre.
-			num += num % 2 + 4;
-			resGame_.DrawSeb(g, x - num / 2, y, 8, 0);
-			resGame_.DrawSeb(g, x + num / 2, y, 8, 1);
+			boxWidth += boxWidth % 2 + 4;
+			resGame_.DrawSeb(g, x - boxWidth / 2, y, 8, 0);
+			resGame_.DrawSeb(g, x + boxWidth / 2, y, 8, 1);
 			int[] sprite = resGame_.seb[8].GetSprite(2, 0);
 			// The middle piece is tiled across the width, and the last tile is cut short so it
 			// doesn't pass the right cap.
-			for (int i = 0; i < num; i += sprite[4]) {
-				int num2 = sprite[4];
-				if (i + num2 > num) {
-					num2 = num - i;
+			for (int i = 0; i < boxWidth; i += sprite[4]) {
+				int tileWidth = sprite[4];
+				if (i + tileWidth > boxWidth) {
+					tileWidth = boxWidth - i;
 				}
-				g.DrawImage(resGame_.img[sprite[1]], x - num / 2 + i + sprite[6], y + sprite[7], sprite[2], sprite[3], num2, sprite[5]);
+				g.DrawImage(resGame_.img[sprite[1]], x - boxWidth / 2 + i + sprite[6], y + sprite[7], sprite[2], sprite[3], tileWidth, sprite[5]);
 			}
 			resGame_.DrawSeb(g, x, y, 8, 3);
 		}
@@ -783,20 +780,20 @@ namespace main {
 			if (fukidashiId >= FUKIDASHITEXT.Length) {
 				return y;
 			}
-			int num = FUKIDASHIPARAM[fukidashiId][0];
+			int mode = FUKIDASHIPARAM[fukidashiId][0];
 			int result = y;
-			if (num == 1) {
+			if (mode == 1) {
 				if (time < 16) {
 					result = y - time / 4 % 2;
 				}
 			}
-			else if (num == 2) {
+			else if (mode == 2) {
 				result = y - Graph.Easing(0, 3, 3, time, 0);
 			}
-			else if (num == 3) {
+			else if (mode == 3) {
 				result = y + Graph.Easing(0, 3, 3, time, 0);
 			}
-			else if (num == 4) {
+			else if (mode == 4) {
 				result = y - time / 4 % 2;
 			}
 			return result;
@@ -828,18 +825,18 @@ namespace main {
 			font.SetSize(9, true);
 			g.SetFont(font);
 			if (fukidashiId == 12) {
-				int num4 = (font.StringWidth2(text) + resCom_.seb[130].GetBoundingRect(0)[2]) / 4;
-				if (num4 >= 16) {
-					num4 = (int)(num4 + num4 * 0.25);
+				int iconOffset = (font.StringWidth2(text) + resCom_.seb[130].GetBoundingRect(0)[2]) / 4;
+				if (iconOffset >= 16) {
+					iconOffset = (int)(iconOffset + iconOffset * 0.25);
 				}
-				else if (num4 > 12) {
-					num4 = (int)(num4 + num4 * 0.15);
+				else if (iconOffset > 12) {
+					iconOffset = (int)(iconOffset + iconOffset * 0.15);
 				}
-				else if (num4 < 12) {
-					num4 = (int)(num4 - num4 * 0.25);
+				else if (iconOffset < 12) {
+					iconOffset = (int)(iconOffset - iconOffset * 0.25);
 				}
 				if (time < 10) {
-					resCom_.DrawSeb(g, x + num4, y - 17 - Graph.Easing(0, 20, 8, time, 100), 76, 6);
+					resCom_.DrawSeb(g, x + iconOffset, y - 17 - Graph.Easing(0, 20, 8, time, 100), 76, 6);
 				}
 				else if (time >= 11) {
 					resCom_.DrawSeb(g, x + 3 + 6, y - 17 - 20 + 6, 85, ClampMax(time - 11, resCom_.seb[85].GetMaxFrame() - 1));
@@ -853,33 +850,33 @@ namespace main {
 			if (fukidashiId >= FUKIDASHITEXT.Length) {
 				return;
 			}
-			int num = FUKIDASHIPARAM[fukidashiId][0];
-			int num2 = GetFukidashiY(y, fukidashiId, time);
+			int mode = FUKIDASHIPARAM[fukidashiId][0];
+			int drawY = GetFukidashiY(y, fukidashiId, time);
 			string text = null;
 			if (text == null) {
-				resGame_.DrawSeb(g, x, num2, 4, fukidashiId);
+				resGame_.DrawSeb(g, x, drawY, 4, fukidashiId);
 			}
 			else {
 				Font font = g.GetFont(null);
-				int num3 = font.StringWidth(text);
-				DrawFukidashiWindow(g, x, num2, num3);
+				int textWidth = font.StringWidth(text);
+				DrawFukidashiWindow(g, x, drawY, textWidth);
 				g.SetColor(Graphics.GetColorOfRGB(208, 214, 192));
-				g.DrawString(FUKIDASHITEXT[fukidashiId], x, num2 - 15 + 1, 2);
+				g.DrawString(FUKIDASHITEXT[fukidashiId], x, drawY - 15 + 1, 2);
 				if (FUKIDASHIPARAM[fukidashiId][1] == 1) {
 					g.SetColor(Graphics.GetColorOfRGB(225, 55, 75));
 				}
 				else {
 					g.SetColor(Graphics.GetColorOfRGB(34, 78, 87));
 				}
-				g.DrawString(FUKIDASHITEXT[fukidashiId], x, num2 - 15, 2);
+				g.DrawString(FUKIDASHITEXT[fukidashiId], x, drawY - 15, 2);
 				if (fukidashiId == 12 || fukidashiId == 10) {
-					resGame_.DrawSeb(g, x + num3 / 2 - 9, num2 - 15 - 1, 9, 0);
+					resGame_.DrawSeb(g, x + textWidth / 2 - 9, drawY - 15 - 1, 9, 0);
 				}
 				if (fukidashiId == 13 || fukidashiId == 11) {
-					resGame_.DrawSeb(g, x + num3 / 2 - 9, num2 - 15 - 1, 9, 1);
+					resGame_.DrawSeb(g, x + textWidth / 2 - 9, drawY - 15 - 1, 9, 1);
 				}
 				if (32 <= fukidashiId && fukidashiId <= 34) {
-					resCom_.DrawSeb(g, x + num3 / 2 - 9, num2 - 15, 108, fukidashiId - 32);
+					resCom_.DrawSeb(g, x + textWidth / 2 - 9, drawY - 15, 108, fukidashiId - 32);
 				}
 			}
 			if (fukidashiId == 12) {
@@ -924,9 +921,9 @@ namespace main {
 		/// array is shared between calls.
 		/// </summary>
 		public int[] GetEvenlyDivisionArea(int left, int right, int padding, int index, int max) {
-			int num = (right - left - padding * (max - 1)) / max;
-			getEvenlyDivisionArea_tmp_[0] = left + index * (num + padding);
-			getEvenlyDivisionArea_tmp_[1] = left + index * (num + padding) + num;
+			int partWidth = (right - left - padding * (max - 1)) / max;
+			getEvenlyDivisionArea_tmp_[0] = left + index * (partWidth + padding);
+			getEvenlyDivisionArea_tmp_[1] = left + index * (partWidth + padding) + partWidth;
 			return getEvenlyDivisionArea_tmp_;
 		}
 	}
