@@ -15,27 +15,27 @@ namespace main
     {
         public Human CallBus(Human bus)
         {
-            Building building = (Building) this.maps_[1].modelTable_[0x90].FirstElement();
+            Building startBuilding = (Building) this.maps_[1].modelTable_[0x90].FirstElement();
             Building building2 = (Building) this.maps_[1].modelTable_[0x91].FirstElement();
-            Building building3 = (Building) this.maps_[1].modelTable_[0x92].FirstElement();
+            Building destBuilding = (Building) this.maps_[1].modelTable_[0x92].FirstElement();
             // Remember whether an existing bus was passed in before it is replaced by a new one;
             // this decides how the trip ends below.
-            bool flag = bus != null;
-            int[] cellCenter = this.GetCellCenter(building.mapchip_.xi_, building.mapchip_.yi_);
+            bool hadBus = bus != null;
+            int[] cellCenter = this.GetCellCenter(startBuilding.mapchip_.xi_, startBuilding.mapchip_.yi_);
             if (bus == null)
             {
                 bus = this.CreateHuman(this.maps_[1], 2, 3);
             }
             // The deck has to be set before the position, since the position is given on that
             // deck's grid.
-            bus.deck_ = building.mapchip_.deck_;
+            bus.deck_ = startBuilding.mapchip_.deck_;
             bus.SetPosition(cellCenter[0], cellCenter[1], 2);
             bus.ChangeState(0);
-            cellCenter = this.GetCellCenter(building3.mapchip_.xi_, building3.mapchip_.yi_);
+            cellCenter = this.GetCellCenter(destBuilding.mapchip_.xi_, destBuilding.mapchip_.yi_);
             bus.AddCommandMove(cellCenter[0], cellCenter[1], 0);
             // A bus that was passed in came back with passengers and drops them off; a new bus
             // gets a state command at the end of its trip.
-            if (flag)
+            if (hadBus)
             {
                 bus.AddCommandDumpPassenger(10);
                 return bus;
@@ -184,8 +184,8 @@ namespace main
         {
             // Dancer sheets are laid out in columns of 120 pixels, each holding 8 rows 29 (0x1d)
             // pixels high. Example: id 10 uses column 1, row 2, so offset (120, 58).
-            int num = (id / 8) * 120;
-            int num2 = (id % 8) * 0x1d;
+            int sheetX = (id / 8) * 120;
+            int sheetY = (id % 8) * 0x1d;
             Seb seb = this.resGame_.seb[sebNo];
             int[][] sprites = seb.GetSprites(frame);
             int index = 0;
@@ -195,14 +195,14 @@ namespace main
                 {
                     break;
                 }
-                int[] numArray2 = sprites[index];
+                int[] sprite = sprites[index];
                 // A sprite entry whose image index is negative is an empty slot and is skipped.
-                if (numArray2[1] >= 0)
+                if (sprite[1] >= 0)
                 {
-                    int drawX = x + numArray2[6];
-                    int sx = num + numArray2[2];
-                    int sy = num2 + numArray2[3];
-                    g.DrawImage(this.resGame_.img[numArray2[1]], (float) drawX, (float) (y + numArray2[7]), sx, sy, numArray2[4], numArray2[5]);
+                    int drawX = x + sprite[6];
+                    int sx = sheetX + sprite[2];
+                    int sy = sheetY + sprite[3];
+                    g.DrawImage(this.resGame_.img[sprite[1]], (float) drawX, (float) (y + sprite[7]), sx, sy, sprite[4], sprite[5]);
                 }
                 index++;
             }
@@ -212,22 +212,22 @@ namespace main
         {
             Seb seb = this.resGadget_.seb[sebNo];
             int[][] sprites = seb.GetSprites(frame);
-            int num = 0;
+            int index = 0;
             while (true)
             {
-                if (num >= sprites.Length)
+                if (index >= sprites.Length)
                 {
                     break;
                 }
-                int[] numArray2 = sprites[num];
-                if (numArray2[1] >= 0)
+                int[] sprite = sprites[index];
+                if (sprite[1] >= 0)
                 {
-                    int drawX = x + numArray2[6];
+                    int drawX = x + sprite[6];
                     // The gadget id picks the image and the sprite layout gives only the source
                     // rectangle, so all gadgets share one layout.
-                    g.DrawImage(this.resGadget_.img[id], (float) drawX, (float) (y + numArray2[7]), numArray2[2], numArray2[3], numArray2[4], numArray2[5]);
+                    g.DrawImage(this.resGadget_.img[id], (float) drawX, (float) (y + sprite[7]), sprite[2], sprite[3], sprite[4], sprite[5]);
                 }
-                num++;
+                index++;
             }
         }
 
@@ -257,8 +257,8 @@ namespace main
         {
             int x = x1;
             int y = y1;
-            int num3 = x1 + w1;
-            int num4 = y1 + h1;
+            int right = x1 + w1;
+            int bottom = y1 + h1;
             if (x2 < x)
             {
                 x = x2;
@@ -267,18 +267,18 @@ namespace main
             {
                 y = y2;
             }
-            if ((x2 + w2) > num3)
+            if ((x2 + w2) > right)
             {
-                num3 = x2 + w2;
+                right = x2 + w2;
             }
-            if ((y2 + h2) > num4)
+            if ((y2 + h2) > bottom)
             {
-                num4 = y2 + h2;
+                bottom = y2 + h2;
             }
             this.compositeRect_[0] = x;
             this.compositeRect_[1] = y;
-            this.compositeRect_[2] = num3 - x;
-            this.compositeRect_[3] = num4 - y;
+            this.compositeRect_[2] = right - x;
+            this.compositeRect_[3] = bottom - y;
             return this.compositeRect_;
         }
 
@@ -303,8 +303,8 @@ namespace main
         {
             int x = x1;
             int y = y1;
-            int num3 = x1 + w1;
-            int num4 = y1 + h1;
+            int right = x1 + w1;
+            int bottom = y1 + h1;
             if (x2 < x)
             {
                 x = x2;
@@ -313,18 +313,18 @@ namespace main
             {
                 y = y2;
             }
-            if ((x2 + w2) > num3)
+            if ((x2 + w2) > right)
             {
-                num3 = x2 + w2;
+                right = x2 + w2;
             }
-            if ((y2 + h2) > num4)
+            if ((y2 + h2) > bottom)
             {
-                num4 = y2 + h2;
+                bottom = y2 + h2;
             }
             this.compositeRectShort_[0] = (short) x;
             this.compositeRectShort_[1] = (short) y;
-            this.compositeRectShort_[2] = (short) (num3 - x);
-            this.compositeRectShort_[3] = (short) (num4 - y);
+            this.compositeRectShort_[2] = (short) (right - x);
+            this.compositeRectShort_[3] = (short) (bottom - y);
             return this.compositeRectShort_;
         }
 
@@ -342,7 +342,7 @@ namespace main
                 }
                 else
                 {
-                    this.resCom_.DrawSeb(g, (int) x, (int) y, (this.sysSave_.ints[13] == 0) ? 15 : 0x81, icon);
+                    this.resCom_.DrawSeb(g, x, y, (this.sysSave_.ints[13] == 0) ? 15 : 0x81, icon);
                 }
             }
             else
@@ -359,7 +359,7 @@ namespace main
             }
             else
             {
-                this.resCom_.DrawSeb(g, (int) x, (int) y, (this.sysSave_.ints[13] == 0) ? 15 : 0x81, 0x1b);
+                this.resCom_.DrawSeb(g, x, y, (this.sysSave_.ints[13] == 0) ? 15 : 0x81, 0x1b);
             }
             // The gadget is clipped to the 12x12 area inside the icon frame. The clip must be
             // popped on every path, or later drawing stays clipped.
@@ -415,23 +415,23 @@ namespace main
 
         public int RotaryMotion(int angle, int scale)
         {
-            float num = FastMath.Sin(angle) * scale;
+            float swing = FastMath.Sin(angle) * scale;
             // Rounds half away from zero so that positive and negative swings stay symmetric.
             // Example: 2.5 gives 3 and -2.5 gives -3.
-            if (num == 0f)
+            if (swing == 0f)
             {
                 return 0;
             }
-            float x = FastMath.Abs((float) num);
-            int num3 = (num >= 0f) ? 1 : -1;
-            return ((int) ((x + 0.5f) * num3));
+            float x = FastMath.Abs(swing);
+            int sign = (swing >= 0f) ? 1 : -1;
+            return ((int) ((x + 0.5f) * sign));
         }
 
         public int RoundFloat(float value)
         {
             float x = FastMath.Abs(value);
-            int num2 = (value >= 0f) ? 1 : -1;
-            return ((int) ((x + 0.5f) * num2));
+            int sign = (value >= 0f) ? 1 : -1;
+            return ((int) ((x + 0.5f) * sign));
         }
 
         public int GetNextPort()
@@ -439,44 +439,44 @@ namespace main
             // The next port follows the current one, found by halving the schedule index; it wraps
             // to the start of the route, and empty (-1) entries are skipped. The route needs at
             // least one entry other than -1 or the while loop never ends.
-            int num = (this.save_.ints[0x30] / 2) + 1;
-            if (num >= this.cruisePlan_.Length)
+            int planIndex = (this.save_.ints[0x30] / 2) + 1;
+            if (planIndex >= this.cruisePlan_.Length)
             {
-                num = 0;
+                planIndex = 0;
             }
-            while (this.cruisePlan_[num] == -1)
+            while (this.cruisePlan_[planIndex] == -1)
             {
-                num = (num + 1) % this.cruisePlan_.Length;
+                planIndex = (planIndex + 1) % this.cruisePlan_.Length;
             }
-            return this.cruisePlan_[num];
+            return this.cruisePlan_[planIndex];
         }
 
         public int GetNextPortProgress()
         {
-            int num2 = 0;
-            int num3 = 0;
+            int voyageLength = 0;
+            int elapsed = 0;
             // Times are seconds within a day, 0x15180 being 86400. A departure earlier than 0xE100
             // (57600, i.e. 16:00) is moved into the next day so the sum below does not go
             // negative.
-            int num4 = this.save_.ints[0x34];
-            if (num4 < 0xe100)
+            int time = this.save_.ints[0x34];
+            if (time < 0xe100)
             {
-                num4 += 0x15180;
+                time += 0x15180;
             }
             // Total voyage length: seconds left until the end of the departure day plus 0x46D0
             // (18144). Example: departure at 64800 gives 18144 + 21600 = 39744.
-            num2 = 0x46d0 + (0x15180 - num4);
-            num4 = this.GetTime();
+            voyageLength = 0x46d0 + (0x15180 - time);
+            time = this.GetTime();
             // A current time earlier than departure means the clock passed midnight, so a day is
             // added before taking the elapsed time.
-            if (num4 < this.save_.ints[0x34])
+            if (time < this.save_.ints[0x34])
             {
-                num4 += 0x15180;
+                time += 0x15180;
             }
-            num3 = num4 - this.save_.ints[0x34];
+            elapsed = time - this.save_.ints[0x34];
             // Progress is returned in thousandths (0..1000 while on schedule). Example: 19872
             // seconds elapsed of 39744 gives 500.
-            return ((num3 * 0x3e8) / num2);
+            return ((elapsed * 0x3e8) / voyageLength);
         }
 
         public int RandomChoice(int[] ratio)
@@ -485,12 +485,12 @@ namespace main
             // callers should pass non-negative ratios.
             if ((ratio != null) && (ratio.Length != 0))
             {
-                int num2 = 0;
+                int total = 0;
                 for (int j = 0; j < ratio.Length; j++)
                 {
-                    num2 += ratio[j];
+                    total += ratio[j];
                 }
-                return this.RandomChoice(ratio, num2);
+                return this.RandomChoice(ratio, total);
             }
             return -1;
         }
@@ -503,12 +503,12 @@ namespace main
                 // exceeds it. Example: weights {1,3} give index 0 for roll 0 and index 1 for rolls
                 // 1..3. Zero-weight slots are never chosen. With a total of zero, or a null or
                 // empty array, -1 is returned.
-                int num = AppData.Random(ratioTotal);
-                int num2 = 0;
+                int roll = AppData.Random(ratioTotal);
+                int sum = 0;
                 for (int j = 0; j < ratio.Length; j++)
                 {
-                    num2 += ratio[j];
-                    if (num < num2)
+                    sum += ratio[j];
+                    if (roll < sum)
                     {
                         return j;
                     }
@@ -519,36 +519,36 @@ namespace main
 
         public int GetTotalFindCountry()
         {
-            int num = 0;
+            int count = 0;
             foreach (CountryData country in this.countryData_)
             {
                 if (country.state_ == 2)
                 {
-                    num++;
+                    count++;
                 }
             }
-            return num;
+            return count;
         }
 
         public int GetTotalFindCUstomer()
         {
-            int num = 0;
+            int count = 0;
             foreach (Character character in this.characters_)
             {
                 if (character.Check(1) && (character.state_ == 2))
                 {
-                    num++;
+                    count++;
                 }
             }
-            return num;
+            return count;
         }
 
         public void DrawRankIcon(Graphics g, int x, int y, int rank)
         {
-            string[] strArray = new string[] { "Ｆ", "Ｅ", "Ｄ", "Ｃ", "Ｂ", "Ａ", "Ｓ" };
+            string[] letters = new string[] { "Ｆ", "Ｅ", "Ｄ", "Ｃ", "Ｂ", "Ａ", "Ｓ" };
             this.DrawIcon(g, x, y, 0x1b);
             g.SetColor(Graphics.GetColorOfRGB(0xff, 0xff, 0));
-            g.DrawStringBold(strArray[rank], (float) (x + 2), ((float) (y + 2)) + 1f, Graphics.GetColorOfRGB(0x80, 0x80, 0x20));
+            g.DrawStringBold(letters[rank], (float) (x + 2), ((float) (y + 2)) + 1f, Graphics.GetColorOfRGB(0x80, 0x80, 0x20));
         }
 
         public int GetVisitModelTableId(int modelId)
@@ -566,23 +566,23 @@ namespace main
 
         public int GetOpenedCountries()
         {
-            int num = 0;
+            int count = 0;
             foreach (CountryData country in this.countryData_)
             {
                 if (country.state_ == 2)
                 {
-                    num++;
+                    count++;
                 }
             }
-            return num;
+            return count;
         }
 
         public Human GetExecTourBus()
         {
-            Vector vector = this.maps_[1].humans_[2];
-            for (int i = 0; i < vector.Size(); i++)
+            Vector vehicles = this.maps_[1].humans_[2];
+            for (int i = 0; i < vehicles.Size(); i++)
             {
-                Human human = (Human) vector.ElementAt(i);
+                Human human = (Human) vehicles.ElementAt(i);
                 if (human.state_ == 11)
                 {
                     return human;
@@ -604,40 +604,40 @@ namespace main
 
         public SubForm DiplomaticRelations(CountryData country)
         {
-            Vector vector = new Vector();
+            Vector offered = new Vector();
             // Countries already in state 1 count toward the two offered, so fewer new ones are
             // opened when some are already pending.
             for (int c = 0; c < this.countryData_.Length; c++)
             {
                 if (this.countryData_[c].state_ == 1)
                 {
-                    vector.AddElement(new JInteger(c));
+                    offered.AddElement(new JInteger(c));
                 }
             }
             // Relation levels 1 to 9 are searched from closest outward. Unopened countries at each
             // level are opened at random until two are offered, so the list may end up shorter
             // than two.
-            for (int i = 1; (i < 10) && (vector.Size() < 2); i++)
+            for (int i = 1; (i < 10) && (offered.Size() < 2); i++)
             {
-                Vector vector2 = new Vector();
+                Vector candidates = new Vector();
                 for (int f = 0; f < country.diplomaticRelations_.Length; f++)
                 {
                     if ((country.diplomaticRelations_[f] == i) && (this.countryData_[f].state_ == 0))
                     {
-                        vector2.AddElement(new JInteger(f));
+                        candidates.AddElement(new JInteger(f));
                     }
                 }
-                while ((vector2.Size() > 0) && (vector.Size() < 2))
+                while ((candidates.Size() > 0) && (offered.Size() < 2))
                 {
-                    int index = AppData.Random(vector2.Size());
-                    int num3 = ((JInteger) vector2.ElementAt(index)).IntValue();
-                    this.countryData_[num3].ChangeState(1);
-                    vector.AddElement(new JInteger(num3));
-                    vector2.RemoveElementAt(index);
+                    int index = AppData.Random(candidates.Size());
+                    int picked = ((JInteger) candidates.ElementAt(index)).IntValue();
+                    this.countryData_[picked].ChangeState(1);
+                    offered.AddElement(new JInteger(picked));
+                    candidates.RemoveElementAt(index);
                 }
             }
             SubForm form = new SubForm(0x30);
-            form.list1_ = this.IntegerVectorToIntAry(vector);
+            form.list1_ = this.IntegerVectorToIntAry(offered);
             this.Push(form);
             return form;
         }
@@ -649,15 +649,15 @@ namespace main
 
         public void CreateSeaImagePattern()
         {
-            int num;
+            int i;
             if (this.imgSeaPattern_ == null)
             {
                 this.imgSeaPattern_ = new Image[3];
             }
-            for (num = 0; num < this.imgSeaPattern_.Length; num++)
+            for (i = 0; i < this.imgSeaPattern_.Length; i++)
             {
                 // All three patterns are built again here, so the old images are replaced.
-                this.imgSeaPattern_[num] = Image.CreateImage(0xb0, 0x9a, Image.Format.RGB24, Image.Filter.Default);
+                this.imgSeaPattern_[i] = Image.CreateImage(0xb0, 0x9a, Image.Format.RGB24, Image.Filter.Default);
             }
             this.RedrawSeaImagePattern();
         }
@@ -666,36 +666,36 @@ namespace main
         {
             if ((this.imgSeaPattern_ != null) && (this.imgSeaPattern_[0] != null))
             {
-                int num = 0;
+                int frame = 0;
                 // Frame 1 is the night sea, used only when time effects are on and it is night.
                 if ((this.save_.ints[0x44] == 1) && this.CheckNightTime())
                 {
-                    num = 1;
+                    frame = 1;
                 }
                 // The linear filter is turned off during the redraw and restored in finally, so an
                 // exception still leaves the setting as it was.
-                bool flag = canvas_.IsLinearFilterEnable();
+                bool linearFilter = canvas_.IsLinearFilterEnable();
                 canvas_.SetLinearFilterEnable(false);
                 try
                 {
                     int width = this.imgSeaPattern_[0].GetWidth();
-                    int num3 = this.imgSeaPattern_[0].GetHeight();
+                    int height = this.imgSeaPattern_[0].GetHeight();
                     // One pixel buffer is reused for every pattern. Each pattern fully overwrites
                     // the tiles, so pixels left from the pattern before are overdrawn.
-                    UnityEngine.Color[] c = new UnityEngine.Color[width * num3];
+                    UnityEngine.Color[] c = new UnityEngine.Color[width * height];
                     for (int i = 0; i < this.imgSeaPattern_.Length; i++)
                     {
                         Image image = this.imgSeaPattern_[i];
-                        int num5 = 0;
+                        int startX = 0;
                         // Tiles are placed 44 wide on rows 11 apart, starting at -10 so the top
                         // edge is covered. Every other row is shifted by -22 to make a staggered
                         // grid.
                         for (int j = -10; j < image.GetHeight(); j += 11)
                         {
-                            for (int k = num5; k < image.GetWidth(); k += 0x2c)
+                            for (int k = startX; k < image.GetWidth(); k += 0x2c)
                             {
                                 Seb seb = this.resChip_.seb[this.chipModels_[5].seb_];
-                                int[][] sprites = seb.GetSprites(num);
+                                int[][] sprites = seb.GetSprites(frame);
                                 int index = 0;
                                 while (true)
                                 {
@@ -703,16 +703,16 @@ namespace main
                                     {
                                         break;
                                     }
-                                    int[] numArray2 = sprites[index];
-                                    Image canvas = this.resChip_.img[numArray2[1]];
-                                    int destOffsetX = k + numArray2[6];
-                                    int destOffsetY = j + numArray2[7];
+                                    int[] sprite = sprites[index];
+                                    Image canvas = this.resChip_.img[sprite[1]];
+                                    int destOffsetX = k + sprite[6];
+                                    int destOffsetY = j + sprite[7];
                                     // Each of the three patterns reads the next frame to the right
                                     // in the source strip, giving the animation frames.
-                                    int sourceX = numArray2[2] + (i * numArray2[4]);
-                                    int sourceY = numArray2[3];
-                                    int w = numArray2[4];
-                                    int h = numArray2[5];
+                                    int sourceX = sprite[2] + (i * sprite[4]);
+                                    int sourceY = sprite[3];
+                                    int w = sprite[4];
+                                    int h = sprite[5];
                                     // Tiles are clipped to the image on all four sides, and the
                                     // source origin is moved by the same amount as the
                                     // destination.
@@ -752,22 +752,22 @@ namespace main
                                     index++;
                                 }
                             }
-                            num5 = (num5 != 0) ? 0 : -22;
+                            startX = (startX != 0) ? 0 : -22;
                         }
-                        image.SetPixels(0, 0, width, num3, c, 0);
+                        image.SetPixels(0, 0, width, height, c, 0);
                     }
                 }
                 finally
                 {
-                    canvas_.SetLinearFilterEnable(flag);
+                    canvas_.SetLinearFilterEnable(linearFilter);
                 }
             }
         }
 
         public int GetSeaColor()
         {
-            bool flag = this.CheckNightTime() && this.IsTimeEffectEnable();
-            return (flag ? Graphics.GetColorOfRGB(14, 0x39, 80) : Graphics.GetColorOfRGB(0x3b, 210, 0xfd));
+            bool night = this.CheckNightTime() && this.IsTimeEffectEnable();
+            return (night ? Graphics.GetColorOfRGB(14, 0x39, 80) : Graphics.GetColorOfRGB(0x3b, 210, 0xfd));
         }
 
         public int GetWallDirect(int frame)
@@ -833,138 +833,138 @@ namespace main
             this.InitExamData(chara, chara.id_ - CHARA_JUDGEMENTS);
             Map map = this.maps_[1];
             Human bus = this.CreateHuman(map, 2, 8);
-            Building building = (Building) map.modelTable_[0x90].FirstElement();
-            Building building2 = (Building) map.modelTable_[0x92].FirstElement();
-            int[] cellCenter = this.GetCellCenter(building.mapchip_.xi_, building.mapchip_.yi_);
-            bus.deck_ = building.mapchip_.deck_;
+            Building startBuilding = (Building) map.modelTable_[0x90].FirstElement();
+            Building destBuilding = (Building) map.modelTable_[0x92].FirstElement();
+            int[] cellCenter = this.GetCellCenter(startBuilding.mapchip_.xi_, startBuilding.mapchip_.yi_);
+            bus.deck_ = startBuilding.mapchip_.deck_;
             bus.SetPosition(cellCenter[0], cellCenter[1], 2);
             bus.ChangeState(0);
             // The stop point is 5 cells below the destination building's cell.
-            cellCenter = this.GetCellCenter(building2.mapchip_.xi_, building2.mapchip_.yi_ + 5);
+            cellCenter = this.GetCellCenter(destBuilding.mapchip_.xi_, destBuilding.mapchip_.yi_ + 5);
             bus.AddCommandMove(cellCenter[0], cellCenter[1], 0);
             bus.AddCommandDumpPassenger(10);
-            Human human2 = this.CreateHuman(map, 1, chara.id_);
-            human2.customerType_ = 0;
-            human2.vehicle_ = bus;
-            human2.deck_ = bus.deck_;
+            Human judge = this.CreateHuman(map, 1, chara.id_);
+            judge.customerType_ = 0;
+            judge.vehicle_ = bus;
+            judge.deck_ = bus.deck_;
             // The judge rides the bus as its only follower, so the drop-off command at the end of
             // the trip releases the judge.
-            human2.flag_ |= 0x100;
-            human2.ChangeState(10);
+            judge.flag_ |= 0x100;
+            judge.ChangeState(10);
             bus.followers_ = new Vector();
-            bus.followers_.AddElement(human2);
+            bus.followers_.AddElement(judge);
             this.AddPopupMessage(0, MyFormBase.LT("<co=000080><0></co>さんが向かっています", chara.name_));
         }
 
         public void JudgementGenerator(int section)
         {
-            Character character = this.characters_[CHARA_JUDGEMENTS + section];
-            int num = 0;
-            int num2 = 0;
+            Character judge = this.characters_[CHARA_JUDGEMENTS + section];
+            int headDonorCount = 0;
+            int bodyDonorCount = 0;
             for (int j = 0; j < this.characters_.Length; j++)
             {
-                Character character2 = this.characters_[j];
-                if (character2.Check(0x400))
+                Character other = this.characters_[j];
+                if (other.Check(0x400))
                 {
-                    num++;
+                    headDonorCount++;
                 }
-                if (character2.Check(0x800))
+                if (other.Check(0x800))
                 {
-                    num2++;
+                    bodyDonorCount++;
                 }
             }
             // Gender and age are drawn again until both a head donor and a body donor exist. If no
             // combination can match, this loop never ends.
             while (true)
             {
-                character.gender_ = AppData.Random(2);
-                character.age_ = AppData.Random(3);
-                Vector vector = new Vector();
+                judge.gender_ = AppData.Random(2);
+                judge.age_ = AppData.Random(3);
+                Vector headDonors = new Vector();
                 for (int index = 0; index < this.characters_.Length; index++)
                 {
-                    Character character3 = this.characters_[index];
-                    if ((character3.age_ != character.age_) || (character3.gender_ != character.gender_))
+                    Character headDonor = this.characters_[index];
+                    if ((headDonor.age_ != judge.age_) || (headDonor.gender_ != judge.gender_))
                     {
                         continue;
                     }
-                    if (!character3.Check(0x400))
+                    if (!headDonor.Check(0x400))
                     {
                         continue;
                     }
-                    bool flag2 = true;
+                    bool isNewHead = true;
                     // Donors with the same head are kept only once, so each distinct head is
                     // equally likely.
-                    for (int i = 0; (i < vector.Size()) && flag2; i++)
+                    for (int i = 0; (i < headDonors.Size()) && isNewHead; i++)
                     {
-                        int index2 = ((JInteger) vector.ElementAt(i)).IntValue();
-                        int index3 = this.characters_[index2].head_;
-                        if (character3.head_ == index3)
+                        int keptIndex = ((JInteger) headDonors.ElementAt(i)).IntValue();
+                        int keptHead = this.characters_[keptIndex].head_;
+                        if (headDonor.head_ == keptHead)
                         {
-                            flag2 = false;
+                            isNewHead = false;
                         }
                     }
-                    if (flag2)
+                    if (isNewHead)
                     {
-                        vector.AddElement(new JInteger(index));
+                        headDonors.AddElement(new JInteger(index));
                     }
                 }
-                Vector vector2 = new Vector();
-                for (int num5 = 0; num5 < this.characters_.Length; num5++)
+                Vector bodyDonors = new Vector();
+                for (int charaIndex = 0; charaIndex < this.characters_.Length; charaIndex++)
                 {
-                    Character character4 = this.characters_[num5];
-                    if (character4.gender_ != character.gender_)
+                    Character bodyDonor = this.characters_[charaIndex];
+                    if (bodyDonor.gender_ != judge.gender_)
                     {
                         continue;
                     }
-                    if (!character4.Check(0x800))
+                    if (!bodyDonor.Check(0x800))
                     {
                         continue;
                     }
-                    if ((character4.hometown_ == -1) || (this.countryData_[character4.hometown_].state_ != 2))
+                    if ((bodyDonor.hometown_ == -1) || (this.countryData_[bodyDonor.hometown_].state_ != 2))
                     {
                         continue;
                     }
                     // For section 3, body donors whose hometown is the route's second port are
                     // excluded.
-                    if ((section == 3) && (character4.hometown_ == this.cruisePlan_[1]))
+                    if ((section == 3) && (bodyDonor.hometown_ == this.cruisePlan_[1]))
                     {
                         continue;
                     }
-                    bool flag3 = true;
-                    for (int k = 0; (k < vector2.Size()) && flag3; k++)
+                    bool isNewBody = true;
+                    for (int k = 0; (k < bodyDonors.Size()) && isNewBody; k++)
                     {
-                        int index4 = ((JInteger) vector2.ElementAt(k)).IntValue();
-                        int num9 = this.characters_[index4].body_[0];
-                        if (character4.body_[0] == num9)
+                        int keptIndex = ((JInteger) bodyDonors.ElementAt(k)).IntValue();
+                        int keptBody = this.characters_[keptIndex].body_[0];
+                        if (bodyDonor.body_[0] == keptBody)
                         {
-                            flag3 = false;
+                            isNewBody = false;
                         }
                     }
-                    if (flag3)
+                    if (isNewBody)
                     {
-                        vector2.AddElement(new JInteger(num5));
+                        bodyDonors.AddElement(new JInteger(charaIndex));
                     }
                 }
-                if ((vector.Size() == 0) || (vector2.Size() == 0))
+                if ((headDonors.Size() == 0) || (bodyDonors.Size() == 0))
                 {
                     continue;
                 }
-                int index5 = -1;
-                index5 = AppData.Random(vector.Size());
-                index5 = ((JInteger) vector.ElementAt(index5)).IntValue();
-                character.head_ = this.characters_[index5].head_;
-                character.sunglasses_ = this.characters_[index5].sunglasses_;
-                index5 = AppData.Random(vector2.Size());
-                index5 = ((JInteger) vector2.ElementAt(index5)).IntValue();
-                for (int m = 0; m < character.body_.Length; m++)
+                int pick = -1;
+                pick = AppData.Random(headDonors.Size());
+                pick = ((JInteger) headDonors.ElementAt(pick)).IntValue();
+                judge.head_ = this.characters_[pick].head_;
+                judge.sunglasses_ = this.characters_[pick].sunglasses_;
+                pick = AppData.Random(bodyDonors.Size());
+                pick = ((JInteger) bodyDonors.ElementAt(pick)).IntValue();
+                for (int m = 0; m < judge.body_.Length; m++)
                 {
-                    character.body_[m] = this.characters_[index5].body_[m];
+                    judge.body_[m] = this.characters_[pick].body_[m];
                 }
-                character.hometown_ = this.characters_[index5].hometown_;
+                judge.hometown_ = this.characters_[pick].hometown_;
                 // A negative hometown is replaced by country 0.
-                if (character.hometown_ < 0)
+                if (judge.hometown_ < 0)
                 {
-                    character.hometown_ = 0;
+                    judge.hometown_ = 0;
                 }
                 break;
             }
@@ -972,14 +972,14 @@ namespace main
 
         public int GetTotalStar()
         {
-            int num = 0;
+            int total = 0;
             for (int i = 0; i < this.greatestExamRank_.Length; i++)
             {
                 // Each best exam rank adds the star count from its rank table row.
-                int[] numArray = EXAM_RANK_PARAM[this.greatestExamRank_[i]];
-                num += numArray[0];
+                int[] rankParam = EXAM_RANK_PARAM[this.greatestExamRank_[i]];
+                total += rankParam[0];
             }
-            return num;
+            return total;
         }
 
         public int GetPrizeBonus()
