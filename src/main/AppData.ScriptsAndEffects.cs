@@ -750,45 +750,45 @@ namespace main {
 		public int[][] GetDelayScript(int delayId) {
 			// Inverse of GetDelayId, e.g. 4012 gives investData_[12].investScript_; 13000 and up
 			// gives null.
-			int num = delayId % 1000;
+			int index = delayId % 1000;
 			if (delayId < 1000) {
-				return eventData_[num].execsScript_;
+				return eventData_[index].execsScript_;
 			}
 			if (delayId < 2000) {
-				return itemData_[num].execsScript_;
+				return itemData_[index].execsScript_;
 			}
 			if (delayId < 3000) {
-				return itemData_[num].purchaseScript_;
+				return itemData_[index].purchaseScript_;
 			}
 			if (delayId < 4000) {
-				return investData_[num].findScript_;
+				return investData_[index].findScript_;
 			}
 			if (delayId < 5000) {
-				return investData_[num].investScript_;
+				return investData_[index].investScript_;
 			}
 			if (delayId < 6000) {
-				return investData_[num].finishScript_;
+				return investData_[index].finishScript_;
 			}
 			if (delayId < 7000) {
-				return investData_[num].successScript_;
+				return investData_[index].successScript_;
 			}
 			if (delayId < 8000) {
-				return investData_[num].failureScript_;
+				return investData_[index].failureScript_;
 			}
 			if (delayId < 9000) {
-				return characters_[num].specialExecScript_;
+				return characters_[index].specialExecScript_;
 			}
 			if (delayId < 10000) {
-				return excursionEventData_[num].execsScript_;
+				return excursionEventData_[index].execsScript_;
 			}
 			if (delayId < 11000) {
-				return countryData_[num].portInEvent_;
+				return countryData_[index].portInEvent_;
 			}
 			if (delayId < 12000) {
-				return rankData_[num].finalScript_;
+				return rankData_[index].finalScript_;
 			}
 			if (delayId < 13000) {
-				return bonusData_[num].eventExec_;
+				return bonusData_[index].eventExec_;
 			}
 			return null;
 		}
@@ -905,8 +905,8 @@ namespace main {
 		public void DrawEffect(bririlin.unity.ui.Graphics/*Graphics*/ g, int camX, int camY) {
 			for (int i = 0; i < effect_.Size(); i++) {
 				int[] array = (int[])effect_.ElementAt(i);
-				int num = array[0];
-				if (num == 4) {
+				int type = array[0];
+				if (type == 4) {
 					Human human = SearchHumanId(maps_[0], array[1]);
 					if (human == null || !human.Visible()) {
 						continue;
@@ -917,12 +917,10 @@ namespace main {
 					if ((mapChip.viewFlag_ & 1024) == 0) {
 						continue;
 					}
-					Human human2 = human;
-					int posx = human2.drawX_ - camX;
-					Human human3 = human;
-					int posy = human3.drawY_ - human.map_.GetDeckHeight(human.deck_) - camY - 4;
+					int posx = human.drawX_ - camX;
+					int posy = human.drawY_ - human.map_.GetDeckHeight(human.deck_) - camY - 4;
 					resCom_.DrawSeb(g, posx, posy, 91, array[2]);
-				} else if (num == 5) {
+				} else if (type == 5) {
 					Human human4 = SearchHumanId(maps_[0], array[1]);
 					if (human4 == null || !human4.Visible()) {
 						continue;
@@ -931,12 +929,10 @@ namespace main {
 					if ((mapChip2.viewFlag_ & 1024) == 0) {
 						continue;
 					}
-					Human human5 = human4;
-					int posx2 = human5.drawX_ - camX - 5;
-					Human human6 = human4;
-					int posy2 = human6.drawY_ - human4.map_.GetDeckHeight(human4.deck_) - global::bririlin.unity.graph.Graph.Easing(2, 10, 4, array[2], 100) - 18 - camY - 5;
+					int posx2 = human4.drawX_ - camX - 5;
+					int posy2 = human4.drawY_ - human4.map_.GetDeckHeight(human4.deck_) - global::bririlin.unity.graph.Graph.Easing(2, 10, 4, array[2], 100) - 18 - camY - 5;
 					resCom_.DrawSeb(g, posx2, posy2, 92, 1);
-				} else if (num == 6) {
+				} else if (type == 6) {
 					Human human7 = SearchHumanId(maps_[0], array[1]);
 					if (human7 == null || !human7.Visible()) {
 						continue;
@@ -945,14 +941,12 @@ namespace main {
 					if ((mapChip3.viewFlag_ & 1024) == 0) {
 						continue;
 					}
-					Human human8 = human7;
-					int posx3 = human8.drawX_ - camX + 2;
-					Human human9 = human7;
-					int posy3 = human9.drawY_ - 22 - human7.map_.GetDeckHeight(human7.deck_) + ((array[2] - 10) * (array[2] - 10) - 100) / 10 - 10 - camY;
+					int posx3 = human7.drawX_ - camX + 2;
+					int posy3 = human7.drawY_ - 22 - human7.map_.GetDeckHeight(human7.deck_) + ((array[2] - 10) * (array[2] - 10) - 100) / 10 - 10 - camY;
 					resCom_.DrawSeb(g, posx3, posy3, 47, 0);
 				} else {
 					// Type 7 is drawn in screen space by DrawEffect2, not here.
-					if (num == 7) {
+					if (type == 7) {
 						continue;
 					}
 					game.Map mapScene = maps_[array[1]];
@@ -969,50 +963,50 @@ namespace main {
 					if ((mapChip4.viewFlag_ & 1024) == 0) {
 						continue;
 					}
-					if (num == 0) {
-						int num2 = array[8];
+					if (type == 0) {
+						int amount = array[8];
 						// With setting 13 at 1 amounts are shown in hundreds, e.g. 123400 becomes
 						// 1234.
 						if (sysSave_.ints[13] == 1) {
-							num2 /= 100;
+							amount /= 100;
 						}
-						int num3 = -1;
-						if (num2 > 0) {
-							int num4 = 100;
-							// num3 counts trailing zeros beyond the last two, up to seven
-							// positions; num5 drops those digits plus their commas, and a suffix
-							// frame num3 replaces them, e.g. 5000 gives num3 1, drops "000" with
+						int suffix = -1;
+						if (amount > 0) {
+							int divisor = 100;
+							// suffix counts trailing zeros beyond the last two, up to seven
+							// positions; cutLength drops those digits plus their commas, and a suffix
+							// frame suffix replaces them, e.g. 5000 gives suffix 1, drops "000" with
 							// one comma.
 							for (int j = 0; j < 7; j++) {
-								if (num2 % num4 == 0) {
-									num3 = j;
+								if (amount % divisor == 0) {
+									suffix = j;
 								} else {
 									break;
 								}
-								num4 *= 10;
+								divisor *= 10;
 							}
 						}
-						int num5 = 0;
-						if (num3 != -1) {
-							num5 = num3 + 2 + (num3 + 2) / 3;
+						int cutLength = 0;
+						if (suffix != -1) {
+							cutLength = suffix + 2 + (suffix + 2) / 3;
 						}
-						int num6 = 9;
-						num6 += StringEx.Length(JString.ValueOf(num2)) * 8;
-						int num7 = array[5] - num6 / 2 - camX;
-						int num8 = array[6] - global::bririlin.unity.graph.Graph.Easing(2, 10, 4, array[7], 100) - 2 - camY;
+						int width = 9;
+						width += StringEx.Length(JString.ValueOf(amount)) * 8;
+						int px = array[5] - width / 2 - camX;
+						int py = array[6] - global::bririlin.unity.graph.Graph.Easing(2, 10, 4, array[7], 100) - 2 - camY;
 						if (Language.GetLanguageCode() != "ja-JP" && Language.GetLanguageCode() != "en-US") {
-							num7 -= 9;
+							px -= 9;
 						}
-						string text = CommaSeparate(num2);
-						text = StringEx.SubstringJ(text, 0, StringEx.Length(text) - num5);
+						string text = CommaSeparate(amount);
+						text = StringEx.SubstringJ(text, 0, StringEx.Length(text) - cutLength);
 						if (Language.GetLanguageCode() != "ja-JP" && Language.GetLanguageCode() != "en-US") {
-							resCom_.seb[59].DrawFrame(g, num7 + num6 + 1, num8, resCom_.img, 13, -1);
+							resCom_.seb[59].DrawFrame(g, px + width + 1, py, resCom_.img, 13, -1);
 						} else if (sysSave_.ints[13] == 0) {
-							resCom_.seb[59].DrawFrame(g, num7, num8, resCom_.img, 11, -1);
+							resCom_.seb[59].DrawFrame(g, px, py, resCom_.img, 11, -1);
 						} else {
-							resCom_.seb[59].DrawFrame(g, num7, num8, resCom_.img, 12, -1);
+							resCom_.seb[59].DrawFrame(g, px, py, resCom_.img, 12, -1);
 						}
-						num7 += 9;
+						px += 9;
 						bool flag = false;
 						for (int j = 0; j < StringEx.Length(text); j++) {
 							char c = StringEx.CharAt(text, j);
@@ -1022,26 +1016,26 @@ namespace main {
 							}
 							// Digit frames are indexed by character code minus '0'; a comma draws
 							// no frame of its own but a mark just before the next digit.
-							resCom_.seb[59].DrawFrame(g, num7, num8, resCom_.img, c - 48, -1);
+							resCom_.seb[59].DrawFrame(g, px, py, resCom_.img, c - 48, -1);
 							if (flag) {
-								resCom_.seb[59].DrawFrame(g, num7 - 2, num8, resCom_.img, 10, -1);
+								resCom_.seb[59].DrawFrame(g, px - 2, py, resCom_.img, 10, -1);
 								flag = false;
 							}
-							num7 += 8;
+							px += 8;
 						}
-						if (num3 != -1) {
-							resCom_.seb[60].DrawFrame(g, num7, num8, resCom_.img, num3, -1);
+						if (suffix != -1) {
+							resCom_.seb[60].DrawFrame(g, px, py, resCom_.img, suffix, -1);
 						}
-					} else if (num == 1) {
-						int num9 = array[5] - camX;
-						int num10 = array[6] - global::bririlin.unity.graph.Graph.Easing(2, 10, 4, array[7], 100) - 2 - camY;
-						resCom_.DrawSeb(g, num9 - 4 - 1, num10 + 6, 30, 0);
-						DrawNumImage(g, 11, array[8], num9 + 2, num10);
-					} else if (num == 2) {
+					} else if (type == 1) {
+						int px = array[5] - camX;
+						int py = array[6] - global::bririlin.unity.graph.Graph.Easing(2, 10, 4, array[7], 100) - 2 - camY;
+						resCom_.DrawSeb(g, px - 4 - 1, py + 6, 30, 0);
+						DrawNumImage(g, 11, array[8], px + 2, py);
+					} else if (type == 2) {
 						int posx4 = array[5] / 1000 - camX;
 						int posy4 = array[6] / 1000 - camY;
 						resGame_.DrawSeb(g, posx4, posy4, 78, array[8]);
-					} else if (num == 3) {
+					} else if (type == 3) {
 						int posx5 = array[5] - camX;
 						int posy5 = array[6] - camY;
 						resGame_.DrawSeb(g, posx5, posy5, 81, array[7] / 2);
@@ -1053,13 +1047,13 @@ namespace main {
 		public void DrawEffect2(bririlin.unity.ui.Graphics/*Graphics*/ g) {
 			for (int i = 0; i < effect_.Size(); i++) {
 				int[] array = (int[])effect_.ElementAt(i);
-				int num = array[0];
+				int type = array[0];
 				// Negative timers are not drawn yet.
-				if (num == 7 && array[2] >= 0) {
+				if (type == 7 && array[2] >= 0) {
 					surface.GameView instance = surface.GameView.GetInstance();
-					int num2 = instance.GetGameWidth() - 6;
-					int num3 = instance.GetGameHeight() - 4 - global::bririlin.unity.graph.Graph.Easing(0, 6, 4, array[2], 100) - 2;
-					DrawNumImage(g, 11, JString.ValueOf(array[1]), num2, num3, 0, 68);
+					int px = instance.GetGameWidth() - 6;
+					int py = instance.GetGameHeight() - 4 - global::bririlin.unity.graph.Graph.Easing(0, 6, 4, array[2], 100) - 2;
+					DrawNumImage(g, 11, JString.ValueOf(array[1]), px, py, 0, 68);
 				}
 			}
 		}
