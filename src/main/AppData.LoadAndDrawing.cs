@@ -80,8 +80,8 @@ public void LoadGame(int slot, bool auto ){
         // An empty bins[14] means no string table, and strTable_ stays an empty Vector.
         if( save_.bins[14].Length > 0 ){
             bais = new ByteArrayInputStream(save_.bins[14]);
-            int num = StreamUtil.ReadInt(bais);
-            for(int loop = 0; loop < num; loop++){
+            int strCount = StreamUtil.ReadInt(bais);
+            for(int loop = 0; loop < strCount; loop++){
                 strTable_.AddElement(StreamUtil.ReadString(bais));
             }
             bais.Close();
@@ -92,8 +92,8 @@ public void LoadGame(int slot, bool auto ){
         popupScriptBuffer_ = new Vector();
         
         //ポップアップスクリプトのバッファをロード
-        int num0		= StreamUtil.ReadInt( bais );
-        for( int i = 0; i < num0; i ++ ){
+        int count		= StreamUtil.ReadInt( bais );
+        for( int i = 0; i < count; i ++ ){
             // Each popup entry's int count is stored as a single byte, followed by the speed and
             // the text. They must be read in that order.
             int[] data	= new int[ StreamUtil.ReadByte( bais ) ];
@@ -133,9 +133,9 @@ public void LoadGame(int slot, bool auto ){
         //7
         bais			= new ByteArrayInputStream( save_.bins[7]) ;
 		
-        num0			= StreamUtil.ReadInt( bais );
+        count			= StreamUtil.ReadInt( bais );
         customerTask_	= new Vector();
-        for( int i = 0; i < num0; i ++ ){
+        for( int i = 0; i < count; i ++ ){
             // Every task record is exactly five ints, so the stream has to hold count × 5 ints
             // after the count.
             int[] data	= new int[5];
@@ -193,11 +193,11 @@ public void LoadGame(int slot, bool auto ){
         }
 		
         bais			= new ByteArrayInputStream( save_.bins[5]) ;
-        num0			= StreamUtil.ReadInt( bais );
+        count			= StreamUtil.ReadInt( bais );
 		
         // The saved count and the table size both bound this loop. Extra saved records are left
         // unread, and extra table entries keep their defaults.
-        for( int i = 0; i < num0&& i < itemData_.Length; i ++ ){
+        for( int i = 0; i < count&& i < itemData_.Length; i ++ ){
             itemData_[i].Deserialize( bais );
         }
 		
@@ -205,10 +205,10 @@ public void LoadGame(int slot, bool auto ){
         
         //投資情報
         bais			= new ByteArrayInputStream( save_.bins[10]) ;
-        num0			= StreamUtil.ReadInt( bais );
+        count			= StreamUtil.ReadInt( bais );
 		
         // The same bound as for items: the shorter of the saved count and investData_.Length.
-        for( int i = 0; i < num0&& i < investData_.Length; i ++ ){
+        for( int i = 0; i < count&& i < investData_.Length; i ++ ){
             investData_[i].Deserialize( bais );
         }
 		
@@ -218,8 +218,8 @@ public void LoadGame(int slot, bool auto ){
         delayEvents_				= new Vector();
         bais			= new ByteArrayInputStream( save_.bins[0] ) ;
         
-        int num1 		= StreamUtil.ReadInt(bais);
-        for(int i = 0; i < num1; i++){
+        int delayCount 		= StreamUtil.ReadInt(bais);
+        for(int i = 0; i < delayCount; i++){
             DelayEvent de	= new DelayEvent();
             de.Deserialize( bais );
             delayEvents_.AddElement(de);
@@ -293,9 +293,9 @@ public void LoadGame(int slot, bool auto ){
         if(  save_.bins[13].Length > 0 ){
             bais		= new ByteArrayInputStream( save_.bins[13]) ;
             
-            int num	= StreamUtil.ReadByte( bais );
+            int logCount	= StreamUtil.ReadByte( bais );
             
-            for( int i = 0; i < num; i ++ ){
+            for( int i = 0; i < logCount; i ++ ){
                 int[] rec	= new int[ 4 ];
 				
                 for( int j = 0; j < rec.Length; j ++ ){
@@ -310,8 +310,8 @@ public void LoadGame(int slot, bool auto ){
         //クルージング
         bais			= new ByteArrayInputStream( save_.bins[17]) ;
         // Both the cruise plan length and its entries are single bytes.
-        num0			= StreamUtil.ReadByte( bais );
-        cruisePlan_		= new int[num0];
+        count			= StreamUtil.ReadByte( bais );
+        cruisePlan_		= new int[count];
         for( int i = 0; i < cruisePlan_.Length; i ++ ){
             cruisePlan_[i]		= StreamUtil.ReadByte( bais );
         }
@@ -321,8 +321,8 @@ public void LoadGame(int slot, bool auto ){
         bais		= new ByteArrayInputStream( save_.bins[18]);
         
         // A byte count bounded by the excursion table size, as with the items.
-        num0 		= StreamUtil.ReadByte( bais );
-        for( int i = 0; i < num0&& i < excursionEventData_.Length; i ++ ){
+        count 		= StreamUtil.ReadByte( bais );
+        for( int i = 0; i < count&& i < excursionEventData_.Length; i ++ ){
             excursionEventData_[i].Deserialize(bais);
         }
         bais.Close();
