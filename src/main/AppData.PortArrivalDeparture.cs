@@ -343,16 +343,16 @@ public partial class AppData
 					// A random 40–59% of the booked passengers are placed directly on the pier. On
 					// the first port call, or when re-entering the same port, the share is a
 					// third. It is raised to at least 5, but never above the booking count.
-					int num = reserveNum * (40 + AppData.Random(20)) / 100;
+					int placeCount = reserveNum * (40 + AppData.Random(20)) / 100;
 					if (this.save_.ints[58] == 0 || lastVisitPortId == id)
 					{
-						num = reserveNum / 3;
+						placeCount = reserveNum / 3;
 					}
-					if (num < 5)
+					if (placeCount < 5)
 					{
-						num = AppData.ClampMax(5, reserveNum);
+						placeCount = AppData.ClampMax(5, reserveNum);
 					}
-					if (num > 0)
+					if (placeCount > 0)
 					{
 						int si = map1.portRect_[0];
 						int sj = map1.portRect_[1];
@@ -419,8 +419,8 @@ public partial class AppData
 						// Never tries to place more people than there are free tiles. This matters
 						// because the first placement loop below retries until it finds a free
 						// tile.
-						num = AppData.ClampMax(num, walkCount);
-						while (num > 0)
+						placeCount = AppData.ClampMax(placeCount, walkCount);
+						while (placeCount > 0)
 						{
 							int index = AppData.Random(cs.Size());
 							data.Character c = (data.Character)cs.ElementAt(index);
@@ -463,7 +463,7 @@ public partial class AppData
 							}
 							if (wpt == null)
 							{
-								num = 0;
+								placeCount = 0;
 								break;
 							}
 							game.Human h = this.CreateHuman(map1, 1, c.id_);
@@ -492,7 +492,7 @@ public partial class AppData
 									}
 								}
 							}
-							num--;
+							placeCount--;
 							// Removes a character from the pool once every booking it holds has
 							// been placed. Each draw is uniform across characters, not across
 							// bookings.
@@ -947,7 +947,7 @@ public partial class AppData
 			}
 			int totalMax = 400;
 			int point = 0;
-			int num = totalPt;
+			int passengerCount = totalPt;
 			// Here every 400 points adds a passenger with no growing step. The remainder is the
 			// percent chance of one more.
 			while (attendancePoint > 0)
@@ -960,16 +960,16 @@ public partial class AppData
 				else
 				{
 					attendancePoint -= totalMax;
-					num++;
+					passengerCount++;
 				}
 			}
 			if (AppData.Random(100) < point)
 			{
-				num++;
+				passengerCount++;
 			}
 			if (bririlin.common.cfg.Config.PRINT)
 			{
-				bririlin.unity.util.Log.Info("[旅客] " + cd.name_ + ": " + num + "人 (人気=" + this.GetShipPopularity(cd.id_) + ")", null);
+				bririlin.unity.util.Log.Info("[旅客] " + cd.name_ + ": " + passengerCount + "人 (人気=" + this.GetShipPopularity(cd.id_) + ")", null);
 			}
 			Vector usableid = new Vector();
 			for (int i = 0; i < cd.people_.Length; i++)
@@ -992,7 +992,7 @@ public partial class AppData
 			{
 				return 0;
 			}
-			for (int i = 0; i < num; i++)
+			for (int i = 0; i < passengerCount; i++)
 			{
 				int rand = this.RandomChoice(p, p_total);
 				this.characters_[ids[rand]].reserve_++;
