@@ -1244,18 +1244,18 @@ namespace main
 	    /// </summary>
 	    public void SetFindItem(int item, bool popup)
 	    {
-		    ItemData obj = this.itemData_[item];
-		    if(obj.state_ == 1) {
+		    ItemData itemData = this.itemData_[item];
+		    if(itemData.state_ == 1) {
 			    return;
 		    }
-		    obj.ChangeState(1);
-		    this.ExecuteScript(obj.execsScript_, true);
+		    itemData.ChangeState(1);
+		    this.ExecuteScript(itemData.execsScript_, true);
 		    
-		    if(popup && obj.saleNum_ > 0 && obj.CheckCategory(1) && BitUtil.Check(save_.ints[6], 2)) {
-		        if(obj.Check(1)) {
-		            AddPopupMessage(2, MyFormBase.LT("『<co=000080><0></co>』を入荷", obj.name_));
+		    if(popup && itemData.saleNum_ > 0 && itemData.CheckCategory(1) && BitUtil.Check(save_.ints[6], 2)) {
+		        if(itemData.Check(1)) {
+		            AddPopupMessage(2, MyFormBase.LT("『<co=000080><0></co>』を入荷", itemData.name_));
 		        }else{
-		            AddPopupMessage(2, MyFormBase.LT("『<co=000080><0></co>』が新発売", obj.name_));
+		            AddPopupMessage(2, MyFormBase.LT("『<co=000080><0></co>』が新発売", itemData.name_));
 		        }
 		    }
 	    }
