@@ -358,7 +358,7 @@ namespace main
         /// </summary>
         public int GetLodgingCustomersNum()
         {
-            int num = 0;
+            int count = 0;
             for (int j = 0; j < maps_[0].humans_[1].Size(); j++)
             {
                 Human h = (Human)maps_[0].humans_[1].ElementAt(j);
@@ -368,7 +368,7 @@ namespace main
                     continue;
                 }
 
-                num++;
+                count++;
             }
 
             if (maps_[1] != null)
@@ -379,7 +379,7 @@ namespace main
                         Human h = (Human)maps_[1].humans_[1].ElementAt(j);
                         if (h.home_ != null)
                         {
-                            num++;
+                            count++;
                         }
                         else
                         {
@@ -387,13 +387,13 @@ namespace main
                             {
                                 if (h.lodgingDays_ > 0)
                                 {
-                                    num++;
+                                    count++;
                                 }
                             }
                         }
                     }
                 }
-            return num;
+            return count;
         }
 
         /// <summary>
