@@ -285,16 +285,16 @@ namespace main
 			}
 			// Digits are walked from the right, with a comma before every third. For example,
 			// -1234567 gives "-1,234,567".
-			string num = "" + value;
+			string digits = "" + value;
 			string ret = "";
 		int keta = 0;
-			for (int i = StringEx.Length(num) - 1; i >= 0; i--)
+			for (int i = StringEx.Length(digits) - 1; i >= 0; i--)
 			{
 				if (keta > 0 && keta % 3 == 0)
 				{
 					ret = ',' + ret;
 				}
-				ret = StringEx.CharAt(num, i) + ret;
+				ret = StringEx.CharAt(digits, i) + ret;
 				keta++;
 			}
 			if (isNegative)
