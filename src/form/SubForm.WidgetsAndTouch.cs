@@ -13,23 +13,23 @@ namespace form
 		/// scrolls the window so the selection stays visible. With no rows the selection is left
 		/// unchanged.
 		/// </summary>
-		private void  ScrollControl(int  num, int  showMax) 
+		private void  ScrollControl(int  count, int  showMax) 
 		{	
-			if(num <= 0) 
+			if(count <= 0) 
 			{
 				return;
 			}
 			if(canvas_.CheckKeyRepeat(131072)) 
 			{
-				// Adding num before the modulo keeps the result non-negative, so with 5 rows going
+				// Adding count before the modulo keeps the result non-negative, so with 5 rows going
 				// up from 0 gives (0-1+5)%5 = 4.
-				select_ = (select_ - 1 + num) % num;
+				select_ = (select_ - 1 + count) % count;
 			} 
 			else if(canvas_.CheckKeyRepeat(524288)) 
 			{
-				select_ = (select_ + 1) % num;
+				select_ = (select_ + 1) % count;
 			}
-			ScrollUpdate(num, showMax);
+			ScrollUpdate(count, showMax);
 		}
 		public void  ScrollUpdate(int  num, int  showMax) 
 		{
@@ -62,17 +62,17 @@ namespace form
 				scrollValue_--;
 			}
 		}
-		private void  DrawScroll(bririlin.unity.ui.Graphics  g, int[]  wnd, int  num, int  showMax, int  expand = 0, int  selectValueType = 131072) 
+		private void  DrawScroll(bririlin.unity.ui.Graphics  g, int[]  wnd, int  count, int  showMax, int  expand = 0, int  selectValueType = 131072) 
 		{
 			// Adds a touch strip 3 pixels wide just right of the box. Its tag 262144 matches the
 			// scroll case in GetTouchValue and SetTouchValue, and the option carries the row
 			// count, page size and value type.
-			surface.GameView.AddTouch(g, 12, wnd[MyFormBase.WNDRET_BOX_RIGHT] + 2, wnd[MyFormBase.WNDRET_BOX_TOP] + 1, 3, wnd[MyFormBase.WNDRET_BOX_BOTTOM] - wnd[MyFormBase.WNDRET_BOX_TOP] - 2 + expand, 262144, bririlin.unity.surface.TouchOption.Create(new int[] { num, showMax, selectValueType }));
+			surface.GameView.AddTouch(g, 12, wnd[MyFormBase.WNDRET_BOX_RIGHT] + 2, wnd[MyFormBase.WNDRET_BOX_TOP] + 1, 3, wnd[MyFormBase.WNDRET_BOX_BOTTOM] - wnd[MyFormBase.WNDRET_BOX_TOP] - 2 + expand, 262144, bririlin.unity.surface.TouchOption.Create(new int[] { count, showMax, selectValueType }));
 		}
-		private void  DrawHorizontalScroll(bririlin.unity.ui.Graphics  g, int[]  wnd, int  y, int  num, int  showMax) 
+		private void  DrawHorizontalScroll(bririlin.unity.ui.Graphics  g, int[]  wnd, int  y, int  count, int  showMax) 
 		{
-			// The maximum passed is num - 1, the last row index, and not the row count.
-			apdat_.DrawHorizontallScroll(g, wnd[MyFormBase.WNDRET_BOX_LEFT] + 3, y, wnd[MyFormBase.WNDRET_BOX_RIGHT] - 3 - (wnd[MyFormBase.WNDRET_BOX_LEFT] + 3), 3, scrollValue_, num - 1, showMax);
+			// The maximum passed is count - 1, the last row index, and not the row count.
+			apdat_.DrawHorizontallScroll(g, wnd[MyFormBase.WNDRET_BOX_LEFT] + 3, y, wnd[MyFormBase.WNDRET_BOX_RIGHT] - 3 - (wnd[MyFormBase.WNDRET_BOX_LEFT] + 3), 3, scrollValue_, count - 1, showMax);
 		}
 		/// <summary>
 		/// Appends one {menuId, state} pair by copying into an array one longer. This is linear per
