@@ -680,7 +680,7 @@ namespace form
                     g.DrawString(LF("10,,+1"), name, x, y);
 
 
-                    int num = 0;
+                    int count = 0;
                     int profit = 0;
                     if (model == null)
                     {
@@ -691,18 +691,18 @@ namespace form
                             {
                                 continue;
                             }
-                            num += apdat_.maps_[0].modelTable_[id].Size();
+                            count += apdat_.maps_[0].modelTable_[id].Size();
                             profit += apdat_.chipModels_[id].lastMonthProfit_;
                         }
                     }
                     else
                     {
-                        num = apdat_.maps_[0].modelTable_[model.id_].Size();
+                        count = apdat_.maps_[0].modelTable_[model.id_].Size();
                         profit = model.lastMonthProfit_;
                     }
 
                     g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
-                    g.DrawString(LF("10,,+1"), LT("<0>", num), rect[WNDRET_BOX_RIGHT] - 90, y, 4);
+                    g.DrawString(LF("10,,+1"), LT("<0>", count), rect[WNDRET_BOX_RIGHT] - 90, y, 4);
 
                     if (profit < 0)
                     {
@@ -925,15 +925,15 @@ namespace form
                 g.DrawString("合計", x, y);
 
                 
-                int num = 0;
+                int total = 0;
                 for (int i = 0; i < list1_.Length; ++i)
                 {
-                    num += list2_[i];
+                    total += list2_[i];
                 }
 
                 g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
                 g.DrawString(LT("<0>種類", list1_.Length), x + 65, y, 4);
-                g.DrawString(LT("<0>", num), rect[WNDRET_BOX_RIGHT] - 10, y, 4);
+                g.DrawString(LT("<0>", total), rect[WNDRET_BOX_RIGHT] - 10, y, 4);
 
             }
             else if (type_ == TYPE_LODGING_LIST)
