@@ -194,22 +194,22 @@ namespace form {
                 //説明文
                 y = box[WNDRET_BOX_BOTTOM] - 5 - 16 - 16;
                 g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
-                string text0 = string.Empty;
+                string description = string.Empty;
                 // A missing start takes priority. The sightseeing message appears when any stop
                 // named in the caption below is unset.
                 if (this.apdat_.cruisePlan_[0] == -1) {
-                    text0 = "<po=cm>スタート地点が未設定です</co>";
+                    description = "<po=cm>スタート地点が未設定です</co>";
                 } else if (this.apdat_.cruisePlan_[1] == -1 || (this.apdat_.cruisePlan_.Length > 2 && this.apdat_.cruisePlan_[2] == -1)) {
-                    text0 = "<po=cm>観光先が未設定です</co>";
+                    description = "<po=cm>観光先が未設定です</co>";
                 } else if (this.apdat_.cruisePlan_.Length == 2) {
                     // With more than two stops only stops 0, 1 and 2 are named, so further stops
                     // never appear in the caption. Unset named stops are caught by the branch
                     // above.
-                    text0 = LT("<co=3c64c8><0></co>の住民を乗せて<co=3c64c8><1></co>を巡るﾌﾟﾗﾝです", this.apdat_.countryData_[this.apdat_.cruisePlan_[0]].name_ + "\t<co=3c64c8>" + this.apdat_.countryData_[this.apdat_.cruisePlan_[1]].name_);    
+                    description = LT("<co=3c64c8><0></co>の住民を乗せて<co=3c64c8><1></co>を巡るﾌﾟﾗﾝです", this.apdat_.countryData_[this.apdat_.cruisePlan_[0]].name_ + "\t<co=3c64c8>" + this.apdat_.countryData_[this.apdat_.cruisePlan_[1]].name_);    
                 } else if(this.apdat_.cruisePlan_.Length > 2){
-                    text0 = LT("<co=3c64c8><0></co>の住民を乗せて<co=3c64c8><1></co>と<co=3c64c8><2></co>を巡るﾌﾟﾗﾝです", this.apdat_.countryData_[this.apdat_.cruisePlan_[0]].name_ + "\t" + this.apdat_.countryData_[this.apdat_.cruisePlan_[1]].name_ + "\t" + this.apdat_.countryData_[this.apdat_.cruisePlan_[2]].name_);
+                    description = LT("<co=3c64c8><0></co>の住民を乗せて<co=3c64c8><1></co>と<co=3c64c8><2></co>を巡るﾌﾟﾗﾝです", this.apdat_.countryData_[this.apdat_.cruisePlan_[0]].name_ + "\t" + this.apdat_.countryData_[this.apdat_.cruisePlan_[1]].name_ + "\t" + this.apdat_.countryData_[this.apdat_.cruisePlan_[2]].name_);
                 }
-                TextLayout.Draw(g, text0, box[WNDRET_BOX_LEFT] + 10, y, box[WNDRET_BOX_RIGHT] - box[WNDRET_BOX_LEFT] - 20, 32, Graphics.GetColorOfRGB(30, 30, 30), 6, 0);
+                TextLayout.Draw(g, description, box[WNDRET_BOX_LEFT] + 10, y, box[WNDRET_BOX_RIGHT] - box[WNDRET_BOX_LEFT] - 20, 32, Graphics.GetColorOfRGB(30, 30, 30), 6, 0);
 
 
                 y = GetBoxFooterY(box[WNDRET_BOX_BOTTOM]);
