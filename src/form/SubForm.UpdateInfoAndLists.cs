@@ -617,9 +617,9 @@ public partial class SubForm : MyFormBase {
 						}
 						// list2_[key] is the direction: 0 sorts descending, 1 ascending.
 						if ((list2_[sortKey] == 0 && upperValue < lowerValue) || (list2_[sortKey] == 1 && upperValue > lowerValue)) {
-							object obj = ary1_.ElementAt(j - 1);
+							object entry = ary1_.ElementAt(j - 1);
 							ary1_.SetElementAt(ary1_.ElementAt(j), j - 1);
-							ary1_.SetElementAt(obj, j);
+							ary1_.SetElementAt(entry, j);
 							if (selectList_ != null) {
 								bool selected = selectList_[j - 1];
 								selectList_[j - 1] = selectList_[j];
