@@ -2209,19 +2209,19 @@ namespace game
 					// A chip whose own model differs from its building's model counts for both.
 					if (building2 != null && building2.model_ != model)
 					{
-						bool flag2 = true;
+						bool toCount = true;
 						if (excludeDouble)
 						{
 							if (buildDouble.IndexOf(building2) != -1)
 							{
-								flag2 = false;
+								toCount = false;
 							}
 							else
 							{
 								buildDouble.AddElement(building2);
 							}
 						}
-						if (flag2)
+						if (toCount)
 						{
 							getAroundChips_tmp[building2.model_.id_]++;
 						}
@@ -2239,7 +2239,7 @@ namespace game
 		/** 記録数を返すよ */
 		public int GetVisitorRecordNum()
 		{
-			int num = 0;
+			int count = 0;
 			
 			if (visitorRecord_ != null)
 			{
@@ -2247,11 +2247,11 @@ namespace game
 				{
 					if (visitorRecord_[i] != null)
 					{
-						num += visitorRecord_[i].Size();
+						count += visitorRecord_[i].Size();
 					}
 				}
 			}
-			return num;
+			return count;
 		}
 
 		private void UpdateLinkInfo()
