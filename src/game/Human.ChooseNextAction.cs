@@ -276,11 +276,11 @@ public partial class Human
 				int max = 0;
 				int[] bw = new int[gc];
 				for (int i = 0; i < gc; i++) {
-					int num = ((java.lang.JInteger)((object[])v.ElementAt(i))[0]).IntValue();
+					int point = ((java.lang.JInteger)((object[])v.ElementAt(i))[0]).IntValue();
 					// Weight is 101 minus the point clamped to 0..100. Point 0 gives weight 101
 					// and point 100 or more gives weight 1, so even poor candidates keep a small
 					// chance of being picked.
-					bw[i] = 101 - main.AppData.Clamp(num, 0, 100);
+					bw[i] = 101 - main.AppData.Clamp(point, 0, 100);
 					max += bw[i];
 				}
 				int s = main.AppData.Random(max);
