@@ -864,7 +864,7 @@ namespace main {
 			});
 		}
 
-		public void AddEffectKirakira(Human/*Human*/ human) {
+		public void AddEffectKirakira(Human human) {
 			// Human-bound effects store only the human id and a timer; the human is looked up on
 			// each draw and skipped if gone or hidden.
 			effect_.AddElement(new int[3]
@@ -875,7 +875,7 @@ namespace main {
 			});
 		}
 
-		public void AddEffectExchange(Human/*Human*/ human) {
+		public void AddEffectExchange(Human human) {
 			effect_.AddElement(new int[3]
 			{
 				5,
@@ -884,7 +884,7 @@ namespace main {
 			});
 		}
 
-		public void AddEffectLevelUp(Human/*Human*/ human) {
+		public void AddEffectLevelUp(Human human) {
 			effect_.AddElement(new int[3]
 			{
 				6,
@@ -902,7 +902,7 @@ namespace main {
 			});
 		}
 
-		public void DrawEffect(bririlin.unity.ui.Graphics/*Graphics*/ g, int camX, int camY) {
+		public void DrawEffect(bririlin.unity.ui.Graphics g, int camX, int camY) {
 			for (int i = 0; i < effect_.Size(); i++) {
 				int[] array = (int[])effect_.ElementAt(i);
 				int type = array[0];
@@ -974,8 +974,8 @@ namespace main {
 						if (amount > 0) {
 							int divisor = 100;
 							// suffix counts trailing zeros beyond the last two, up to seven
-							// positions; cutLength drops those digits plus their commas, and a suffix
-							// frame suffix replaces them, e.g. 5000 gives suffix 1, drops "000" with
+							// positions; cutLength drops those digits plus their commas, and the
+							// suffix's frame replaces them, e.g. 5000 gives suffix 1, drops "000" with
 							// one comma.
 							for (int j = 0; j < 7; j++) {
 								if (amount % divisor == 0) {
@@ -1044,7 +1044,7 @@ namespace main {
 			}
 		}
 
-		public void DrawEffect2(bririlin.unity.ui.Graphics/*Graphics*/ g) {
+		public void DrawEffect2(bririlin.unity.ui.Graphics g) {
 			for (int i = 0; i < effect_.Size(); i++) {
 				int[] array = (int[])effect_.ElementAt(i);
 				int type = array[0];
