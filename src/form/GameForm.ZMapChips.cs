@@ -23,12 +23,12 @@ namespace form
             bool night = apdat_.CheckNightTime() && apdat_.IsTimeEffectEnable();
             bool publicInDisp = apdat_.save_.ints[10] == 1;
 
-            int[] intArray13 = map.GetOffset();
+            int[] mapOffset = map.GetOffset();
             if (frontClips != null) {
                 // Converts the camera position into map-local pixels by removing the map's view
                 // origin and its offset. The bucket indices below are computed from this position.
-                int num8 = this.camX_ - map.viewX_ - intArray13[0];
-                int num9 = this.camY_ - map.viewY_ - intArray13[1];
+                int num8 = this.camX_ - map.viewX_ - mapOffset[0];
+                int num9 = this.camY_ - map.viewY_ - mapOffset[1];
                 // Buckets are 44 pixels wide (5*2*4+4) and 36 pixels tall. For example, num8 = 100
                 // gives column 2. Clamping keeps the start and end indices inside bspList_ even
                 // when the camera is past the map edge.
@@ -67,8 +67,8 @@ namespace form
                 this.drawMapChipCount_ = map.drawMapChipCount_;
                 Array.Copy(map.drawMapChips_, this.drawMapChips_, this.drawMapChipCount_);
             }
-            int drawXOffset = 0 - this.camX_ + intArray13[0];
-            int drawYOffset = GameForm.VIEW_Y - this.camY_ + intArray13[1];
+            int drawXOffset = 0 - this.camX_ + mapOffset[0];
+            int drawYOffset = GameForm.VIEW_Y - this.camY_ + mapOffset[1];
             // Without clip rectangles the chips are queued in map-local coordinates, so no camera
             // offset is applied.
             if (frontClips == null) {
@@ -78,27 +78,27 @@ namespace form
             int drawMapChipCount = this.drawMapChipCount_;
             for (int l = 0; l < drawMapChipCount; l++) {
                 MapChip mapChip = mapChips[l];
-                int num15 = mapChip.drawX_ + drawXOffset;
-                int num16 = mapChip.drawY_ + drawYOffset;
-                int offsetNormalMode2 = 0;
-                // View flag bit 512 marks chips that have a night variant. offsetNormalMode2 = 1
+                int px = mapChip.drawX_ + drawXOffset;
+                int py = mapChip.drawY_ + drawYOffset;
+                int offsetNormalMode = 0;
+                // View flag bit 512 marks chips that have a night variant. offsetNormalMode = 1
                 // selects that variant only while night time and time effects are both on.
                 if (night && (mapChip.viewFlag_ & 512) != 0) {
-                    offsetNormalMode2 = 1;
+                    offsetNormalMode = 1;
                 }
                 // Bit 16 means the chip has its own ground tile, drawn underneath whatever stands
                 // on it. Finished chips only; chips under construction are handled in the branch
                 // below.
                 if (!mapChip.IsConstructing() && (mapChip.viewFlag_ & 16) != 0) {
                     int num17 = 4;
-                    int[] array2 = apdat_.GetBRectSeb(GetChipSeb(apdat_.chipModels_[(int)mapChip.groundModel_]), num15, num16, (int)mapChip.groundFrame_);
+                    int[] array2 = apdat_.GetBRectSeb(GetChipSeb(apdat_.chipModels_[(int)mapChip.groundModel_]), px, py, (int)mapChip.groundFrame_);
                     int frontListBits3 = GetZListBits(frontClips, num17, array2);
                     if (frontListBits3 != 0) {
                         // The ground depth is the map type's base plus the deck's base, minus
                         // DLGID_TESTLIMIT. This places all ground below every other object on the
                         // same deck. The sort key leads with the ground model id so that ties stay
                         // stable.
-                        InsertGameObject(frontListBits3, 10, (int)mapChip.groundModel_ * 10000 + mapChip.yi_ * DLGID_TESTLIMIT + mapChip.xi_, mapChip.map_.type_* 1000000000 + (int)mapChip.deck_* 50000000 - DLGID_TESTLIMIT, apdat_.chipModels_[(int)mapChip.groundModel_].seb_, (int)mapChip.groundFrame_, num15, num16, offsetNormalMode2);
+                        InsertGameObject(frontListBits3, 10, (int)mapChip.groundModel_ * 10000 + mapChip.yi_ * DLGID_TESTLIMIT + mapChip.xi_, mapChip.map_.type_* 1000000000 + (int)mapChip.deck_* 50000000 - DLGID_TESTLIMIT, apdat_.chipModels_[(int)mapChip.groundModel_].seb_, (int)mapChip.groundFrame_, px, py, offsetNormalMode);
                     }
                     // If neither view bit 2 nor bit 4 is set, the chip has nothing above its
                     // ground, and the rest of the work for it is skipped.
@@ -131,11 +131,11 @@ namespace form
                             MapChip chip = mapChip.map_.deck_[(int)mapChip.deck_].mapchips_[mapChip.yi_ - ((int)chipModel.sizeHeight_ - 1) + m][mapChip.xi_ - ((int)chipModel.sizeWidth_ - 1) + n];
                             // Each footprint cell uses its own screen position, so the scaffold
                             // tiles line up with the grid.
-                            num15 = chip.drawX_ + drawXOffset;
-                            num16 = chip.drawY_ + drawYOffset;
+                            px = chip.drawX_ + drawXOffset;
+                            py = chip.drawY_ + drawYOffset;
                             // Every construction cell uses chip model 8's sprite set, whatever
                             // model is being built. The frame comes from the build progress.
-                            int[] array3 = apdat_.GetBRectSeb(apdat_.resChip_.seb[apdat_.chipModels_[8].seb_], num15, num16, buildFrame);
+                            int[] array3 = apdat_.GetBRectSeb(apdat_.resChip_.seb[apdat_.chipModels_[8].seb_], px, py, buildFrame);
                             int frontListBits4 = GetZListBits(frontClips, viewFlag, array3);
                             if (frontListBits4 != 0) {
                                 // num19 is 20000 * height * width. For a 2x2 model it is 80000, so
@@ -143,7 +143,7 @@ namespace form
                                 // sort in front of earlier ones.
                                 int num19 = 40000 * (int)chipModel.sizeHeight_ * (int)chipModel.sizeWidth_ / 2;
                                 int depth2 = mapChip.depth_ + m * (num19 / (int)chipModel.sizeWidth_) + n * (num19 % (int)chipModel.sizeWidth_) / (int)chipModel.sizeWidth_;
-                                InsertGameObject(frontListBits4, 3, chipModel.id_ * 10000 + yi * DLGID_TESTLIMIT + xi, depth2, apdat_.chipModels_[8].seb_, buildFrame, num15, num16, offsetNormalMode2);
+                                InsertGameObject(frontListBits4, 3, chipModel.id_ * 10000 + yi * DLGID_TESTLIMIT + xi, depth2, apdat_.chipModels_[8].seb_, buildFrame, px, py, offsetNormalMode);
                             }
                         }
                     }
@@ -170,10 +170,10 @@ namespace form
 					}};
                     for (int i = 0; i < array4.Length; i++) {
                         if ((mapChip.viewFlag_ & (ushort)array4[i][0]) != 0) {
-                            int[] rect3 = apdat_.GetBRectSeb(apdat_.resGame_.seb[49], num15, num16, i);
+                            int[] rect3 = apdat_.GetBRectSeb(apdat_.resGame_.seb[49], px, py, i);
                             int frontListBits5 = GetZListBits(frontClips, 4, rect3);
                             if (frontListBits5 != 0) {
-                                InsertGameObject(frontListBits5, 4, yi * DLGID_TESTLIMIT + xi, mapChip.depth_ + array4[i][1] * DLGID_TESTLIMIT, 49, i, num15, num16, offsetNormalMode2);
+                                InsertGameObject(frontListBits5, 4, yi * DLGID_TESTLIMIT + xi, mapChip.depth_ + array4[i][1] * DLGID_TESTLIMIT, 49, i, px, py, offsetNormalMode);
                             }
                         }
                     }
@@ -181,15 +181,15 @@ namespace form
                     // Models with flag 8192, and model 61 at frame 1 or above, never use the night
                     // variant.
                     if (chipModel.Check(8192) || (chipModel.id_ == 61 && mapChip.GetFrame() >= 1)) {
-                        offsetNormalMode2 = BitUtil.Off(offsetNormalMode2, 1);
+                        offsetNormalMode = BitUtil.Off(offsetNormalMode, 1);
                     }
                     // Type-0 rooms whose first guest is in state 5 are forced onto the night
                     // variant whenever time effects are on, even during the day.
                     if (chipModel.type_ == 0 && apdat_.IsTimeEffectEnable() && building.humans_.Size() > 0 && ((Human)building.humans_.FirstElement()).state_ == 5) {
-                        offsetNormalMode2 |= 1;
+                        offsetNormalMode |= 1;
                     }
                     Seb chipSeb = null;
-                    int[] rect4 = null;
+                    int[] rect = null;
                     chipSeb = GetChipSeb(chipModel);
                     int depth = mapChip.depth_;
                     // Bit 2 on the chip flattens its depth to the deck's base, so it sorts under
@@ -198,53 +198,53 @@ namespace form
                     if (mapChip.Check(2) && ((chipModel.id_ != 121 || publicInDisp) && chipModel.id_ != 124 && chipModel.id_ != 123)) {
                         depth = mapChip.map_.type_ * 1000000000 + (int)mapChip.deck_ * 50000000;
                     }
-                    int num20 = mapChip.GetFrame();
+                    int frameNo = mapChip.GetFrame();
                     // Background frames on indoor cells are always drawn with the normal variant.
-                    if (chipModel.CheckBackground(num20) && mapChip.map_.deck_[(int)mapChip.deck_].CheckShipIndoor2(mapChip.xi_, mapChip.yi_)) {
-                        offsetNormalMode2 = 0;
+                    if (chipModel.CheckBackground(frameNo) && mapChip.map_.deck_[(int)mapChip.deck_].CheckShipIndoor2(mapChip.xi_, mapChip.yi_)) {
+                        offsetNormalMode = 0;
                     }
-                    rect4 = apdat_.GetBRectSeb(chipSeb, num15, num16, num20);
-                    int num21 = 0;
+                    rect = apdat_.GetBRectSeb(chipSeb, px, py, frameNo);
+                    int bodyListBits = 0;
                     // Type-0 models draw their body through list bit 2, and all other models
-                    // through list bit 4. frontListBits6 uses the chip's own view flags with bit 4
+                    // through list bit 4. viewListBits uses the chip's own view flags with bit 4
                     // replaced by 2, and it feeds the overlays queued later.
                     if (chipModel.type_ == 0) {
-                        num21 = GetZListBits(frontClips, 2, rect4);
+                        bodyListBits = GetZListBits(frontClips, 2, rect);
                     } else {
-                        num21 = GetZListBits(frontClips, 4, rect4);
+                        bodyListBits = GetZListBits(frontClips, 4, rect);
                     }
-                    int frontListBits6 = GetZListBits(frontClips, BitUtil.Off(mapChip.viewFlag_, 4) | 2, rect4);
+                    int viewListBits = GetZListBits(frontClips, BitUtil.Off(mapChip.viewFlag_, 4) | 2, rect);
                     // If neither list overlaps a clip, the body is skipped. The overlay blocks
                     // below still run, each checking its own bits.
-                    bool flag2 = num21 != 0 || frontListBits6 != 0;
+                    bool flag2 = bodyListBits != 0 || viewListBits != 0;
                     if (flag2) {
                         if (chipModel.type_ == 0) {
                             // data_[0] == 0 means a single sprite. Otherwise the model is split
                             // into layers 0 and 1 at two depths, so objects between them can sort
                             // correctly.
                             if (chipModel.data_[0] == 0) {
-                                InsertGameObject(num21, 3, chipModel.id_ * 10000 + yi * DLGID_TESTLIMIT + xi, depth, chipModel.seb_, num20, num15, num16, offsetNormalMode2);
+                                InsertGameObject(bodyListBits, 3, chipModel.id_ * 10000 + yi * DLGID_TESTLIMIT + xi, depth, chipModel.seb_, frameNo, px, py, offsetNormalMode);
                             } else {
-                                InsertGameObjectLayer(num21, 3, chipModel.id_ * 10000 + yi * DLGID_TESTLIMIT + xi, depth, chipModel.seb_, num20, num15, num16, offsetNormalMode2, 0);
+                                InsertGameObjectLayer(bodyListBits, 3, chipModel.id_ * 10000 + yi * DLGID_TESTLIMIT + xi, depth, chipModel.seb_, frameNo, px, py, offsetNormalMode, 0);
                                 // Layer 1 is omitted when the cell one model-width to the left
                                 // holds model 115. That neighbour's index must stay inside the
                                 // row.
                                 if (mapChip.map_.deck_[(int)mapChip.deck_].mapchips_[(int)mapChip.yi_][(int)(mapChip.xi_ - chipModel.sizeWidth_)].GetModelId() != 115) {
-                                    InsertGameObjectLayer(num21, 3, chipModel.id_ * 10000 + yi * DLGID_TESTLIMIT + xi, depth + DLGID_TESTLIMIT, chipModel.seb_, num20, num15, num16, offsetNormalMode2, 1);
+                                    InsertGameObjectLayer(bodyListBits, 3, chipModel.id_ * 10000 + yi * DLGID_TESTLIMIT + xi, depth + DLGID_TESTLIMIT, chipModel.seb_, frameNo, px, py, offsetNormalMode, 1);
                                 }
                             }
                         } else {
                             // Model 136 shows frame 1 while its building has any queued task.
                             if (chipModel.id_ == 136 && building.GetTaskSize() > 0) {
-                                num20 = 1;
+                                frameNo = 1;
                             }
                             if (chipModel.Check(524288)) {
                                 // With public display off, model 160 frame 2 is swapped for frame
                                 // 8. The model whose id equals DLGID_TESTLIMIT is not drawn at
                                 // all.
                                 if (!publicInDisp) {
-                                    if (num20 == 2 && chipModel.id_ == 160) {
-                                        num20 = 8;
+                                    if (frameNo == 2 && chipModel.id_ == 160) {
+                                        frameNo = 8;
                                     }
                                     if (chipModel.id_ == DLGID_TESTLIMIT) {
                                         // This continue also skips every overlay further down for
@@ -252,114 +252,114 @@ namespace form
                                         continue;
                                     }
                                 }
-                                InsertGameObject(frontListBits6, MINI_SIZE_W, chipModel.id_ * 10000 + yi * DLGID_TESTLIMIT + xi, depth, chipModel.seb_, num20, num15, num16, offsetNormalMode2);
+                                InsertGameObject(viewListBits, MINI_SIZE_W, chipModel.id_ * 10000 + yi * DLGID_TESTLIMIT + xi, depth, chipModel.seb_, frameNo, px, py, offsetNormalMode);
                             } else {
                                 // Model 108 at night with save int 68 == 1 is remapped onto night
                                 // frames 29, 30, 38, 39, 40 and 41. The tests run in sequence, so
                                 // a frame already remapped is not matched again, because all
                                 // target numbers lie outside the source set.
                                 if (chipModel.id_ == 108 && apdat_.CheckNightTime() && apdat_.save_.ints[68] == 1) {
-                                    int num22 = num20;
-                                    if (num20 == 7) {
-                                        num20 = 29;
+                                    int num22 = frameNo;
+                                    if (frameNo == 7) {
+                                        frameNo = 29;
                                     }
-                                    if (num20 == MINI_SIZE_W) {
-                                        num20 = 30;
+                                    if (frameNo == MINI_SIZE_W) {
+                                        frameNo = 30;
                                     }
-                                    if (num20 == 1) {
-                                        num20 = 38;
+                                    if (frameNo == 1) {
+                                        frameNo = 38;
                                     }
                                     // Some source frames first queue their original frame as layer
                                     // 1, then switch to the night frame. The layer drawn above the
                                     // night frame is the original frame.
-                                    if (num20 == 26) {
-                                        InsertGameObjectLayer(num21, 3, chipModel.id_ * 10000 + yi * DLGID_TESTLIMIT + xi, depth, chipModel.seb_, num20, num15, num16, offsetNormalMode2, 1);
-                                        num20 = 38;
+                                    if (frameNo == 26) {
+                                        InsertGameObjectLayer(bodyListBits, 3, chipModel.id_ * 10000 + yi * DLGID_TESTLIMIT + xi, depth, chipModel.seb_, frameNo, px, py, offsetNormalMode, 1);
+                                        frameNo = 38;
                                     }
-                                    if (num20 == 2) {
-                                        num20 = 39;
+                                    if (frameNo == 2) {
+                                        frameNo = 39;
                                     }
-                                    if (num20 == 3) {
-                                        num20 = 39;
+                                    if (frameNo == 3) {
+                                        frameNo = 39;
                                     }
-                                    if (num20 == BOTTOM_INFO_BAR) {
-                                        InsertGameObjectLayer(num21, 3, chipModel.id_ * 10000 + yi * DLGID_TESTLIMIT + xi, depth, chipModel.seb_, num20, num15, num16, offsetNormalMode2, 1);
-                                        num20 = 39;
+                                    if (frameNo == BOTTOM_INFO_BAR) {
+                                        InsertGameObjectLayer(bodyListBits, 3, chipModel.id_ * 10000 + yi * DLGID_TESTLIMIT + xi, depth, chipModel.seb_, frameNo, px, py, offsetNormalMode, 1);
+                                        frameNo = 39;
                                     }
-                                    if (num20 == 27 || num20 == 28) {
-                                        InsertGameObjectLayer(num21, 3, chipModel.id_ * 10000 + yi * DLGID_TESTLIMIT + xi, depth, chipModel.seb_, num20, num15, num16, offsetNormalMode2, 1);
-                                        num20 = 39;
+                                    if (frameNo == 27 || frameNo == 28) {
+                                        InsertGameObjectLayer(bodyListBits, 3, chipModel.id_ * 10000 + yi * DLGID_TESTLIMIT + xi, depth, chipModel.seb_, frameNo, px, py, offsetNormalMode, 1);
+                                        frameNo = 39;
                                     }
-                                    if (num20 == 32) {
-                                        num20 = 40;
+                                    if (frameNo == 32) {
+                                        frameNo = 40;
                                     }
-                                    if (num20 == 33) {
-                                        InsertGameObjectLayer(num21, 3, chipModel.id_ * 10000 + yi * DLGID_TESTLIMIT + xi, depth, chipModel.seb_, num20, num15, num16, offsetNormalMode2, 1);
-                                        num20 = 40;
+                                    if (frameNo == 33) {
+                                        InsertGameObjectLayer(bodyListBits, 3, chipModel.id_ * 10000 + yi * DLGID_TESTLIMIT + xi, depth, chipModel.seb_, frameNo, px, py, offsetNormalMode, 1);
+                                        frameNo = 40;
                                     }
-                                    if (num20 == 9) {
-                                        num20 = 41;
+                                    if (frameNo == 9) {
+                                        frameNo = 41;
                                     }
-                                    if (num20 == 23) {
-                                        InsertGameObjectLayer(num21, 3, chipModel.id_ * 10000 + yi * DLGID_TESTLIMIT + xi, depth, chipModel.seb_, num20, num15, num16, offsetNormalMode2, 1);
-                                        num20 = 41;
+                                    if (frameNo == 23) {
+                                        InsertGameObjectLayer(bodyListBits, 3, chipModel.id_ * 10000 + yi * DLGID_TESTLIMIT + xi, depth, chipModel.seb_, frameNo, px, py, offsetNormalMode, 1);
+                                        frameNo = 41;
                                     }
-                                    if (num20 == VIEW_Y) {
-                                        InsertGameObjectLayer(num21, 3, chipModel.id_ * 10000 + yi * DLGID_TESTLIMIT + xi, depth, chipModel.seb_, num20, num15, num16, offsetNormalMode2, 1);
-                                        num20 = 41;
+                                    if (frameNo == VIEW_Y) {
+                                        InsertGameObjectLayer(bodyListBits, 3, chipModel.id_ * 10000 + yi * DLGID_TESTLIMIT + xi, depth, chipModel.seb_, frameNo, px, py, offsetNormalMode, 1);
+                                        frameNo = 41;
                                     }
                                     // When a remap happened, the night offset is cleared. The
                                     // remapped frame is then drawn with offset 0.
-                                    if (num22 != num20) {
-                                        offsetNormalMode2 = 0;
+                                    if (num22 != frameNo) {
+                                        offsetNormalMode = 0;
                                     }
                                 }
                                 // Frame 23 of model 108 is drawn a second time as layer 1, just
                                 // above the upper-right neighbour. This only happens when that
                                 // neighbour is deeper, so the layer covers it. Needs yi >= 1 and a
                                 // cell to the right.
-                                if (chipModel.id_ == 108 && num20 == 23) {
+                                if (chipModel.id_ == 108 && frameNo == 23) {
                                     MapChip mapchip2 = mapChip.map_.deck_[(int)mapChip.deck_].mapchips_[mapChip.yi_ - 1][mapChip.xi_ + 1];
                                     if (mapChip.depth_ < mapchip2.depth_) {
-                                        InsertGameObjectLayer(num21, 3, chipModel.id_ * 10000 + yi * DLGID_TESTLIMIT + xi, mapchip2.depth_ + DLGID_TESTLIMIT, chipModel.seb_, num20, num15, num16, offsetNormalMode2, 1);
+                                        InsertGameObjectLayer(bodyListBits, 3, chipModel.id_ * 10000 + yi * DLGID_TESTLIMIT + xi, mapchip2.depth_ + DLGID_TESTLIMIT, chipModel.seb_, frameNo, px, py, offsetNormalMode, 1);
                                     }
                                 }
                                 // Flagged models on outdoor cells, and models 45 and 61, use the
                                 // chip's own view-flag list instead of the body list.
                                 bool flag6 = ((chipModel.flag_ & 16777216) != 0 && mapChip.CheckOutdoor()) || chipModel.id_ == 45 || chipModel.id_ == 61;
-                                InsertGameObject((flag6 ? frontListBits6 : num21), 3, chipModel.id_ * 10000 + yi * DLGID_TESTLIMIT + xi, depth, chipModel.seb_, num20, num15, num16, offsetNormalMode2);
+                                InsertGameObject((flag6 ? viewListBits : bodyListBits), 3, chipModel.id_ * 10000 + yi * DLGID_TESTLIMIT + xi, depth, chipModel.seb_, frameNo, px, py, offsetNormalMode);
                             }
                         }
                     }
                     // The overlays start again from the chip's real depth, not the flattened one
                     // from bit 2.
                     depth = mapChip.depth_;
-                    int[] array5 = null;
-                    int num23 = 0;
+                    int[] task = null;
+                    int timer = 0;
                     // The first task supplies the animation timer (element 0), a duration (element
                     // 1) and a direction (element 2). A negative timer counts as having no task,
-                    // but num23 keeps that negative value.
+                    // but timer keeps that negative value.
                     if (building != null && building.task_ != null && building.GetTaskSize() > 0) {
-                        array5 = (int[])building.task_.FirstElement();
-                        num23 = array5[0];
-                        if (num23 < 0) {
-                            array5 = null;
+                        task = (int[])building.task_.FirstElement();
+                        timer = task[0];
+                        if (timer < 0) {
+                            task = null;
                         }
                     }
-                    if (chipModel.id_ == 116 && num21 != 0) {
-                        this.DrawLayout(mapChip, num21, num15, num16, 48, 0, offsetNormalMode2);
+                    if (chipModel.id_ == 116 && bodyListBits != 0) {
+                        this.DrawLayout(mapChip, bodyListBits, px, py, 48, 0, offsetNormalMode);
                     }
-                    if (chipModel.id_ == 117 && num21 != 0) {
-                        InsertGameObject(num21, 4, yi * DLGID_TESTLIMIT + xi, mapChip.depth_, 123, 0, num15, num16, offsetNormalMode2);
-                        InsertGameObject(num21, 4, yi * DLGID_TESTLIMIT + xi, mapChip.depth_ + 25000000, 123, 1, num15, num16, offsetNormalMode2);
-                        this.DrawLayout(mapChip, num21, num15, num16, 124, 0, offsetNormalMode2);
-                        this.DrawLayout(mapChip, num21, num15, num16, 124, 1, offsetNormalMode2, 25000000);
+                    if (chipModel.id_ == 117 && bodyListBits != 0) {
+                        InsertGameObject(bodyListBits, 4, yi * DLGID_TESTLIMIT + xi, mapChip.depth_, 123, 0, px, py, offsetNormalMode);
+                        InsertGameObject(bodyListBits, 4, yi * DLGID_TESTLIMIT + xi, mapChip.depth_ + 25000000, 123, 1, px, py, offsetNormalMode);
+                        this.DrawLayout(mapChip, bodyListBits, px, py, 124, 0, offsetNormalMode);
+                        this.DrawLayout(mapChip, bodyListBits, px, py, 124, 1, offsetNormalMode, 25000000);
                     }
                     // Only even frames of model 1 draw an overlay, and only while public display
                     // is on or the chip's deck equals save int 37. The overlay is drawn on the
                     // right-hand neighbour's cell.
                     if (chipModel.id_ == 1 && mapChip.GetFrame() % 2 == 0 && (publicInDisp || (int)mapChip.deck_ == apdat_.save_.ints[37])) {
-                        int frontListBits7 = GetZListBits(frontClips, 4, rect4);
+                        int frontListBits7 = GetZListBits(frontClips, 4, rect);
                         if (frontListBits7 != 0) {
                             MapChip chip2 = mapChip.map_.deck_[(int)mapChip.deck_].mapchips_[(int)mapChip.yi_][(int)(mapChip.xi_ + 1)];
                             int num24 = chip2.drawX_ + drawXOffset;
@@ -369,13 +369,13 @@ namespace form
                             // 1.
                             MapChip mapchip3 = mapChip.map_.deck_[(int)(mapChip.deck_ - 1)].mapchips_[(int)mapChip.yi_][(int)(mapChip.xi_ + 1)];
                             if (mapchip3.GetModelId() == 117) {
-                                this.DrawLayout(chip2, frontListBits7, num24, num25, 48, 2, offsetNormalMode2);
+                                this.DrawLayout(chip2, frontListBits7, num24, num25, 48, 2, offsetNormalMode);
                             } else {
-                                this.DrawLayout(chip2, frontListBits7, num24, num25, 48, 1, offsetNormalMode2);
+                                this.DrawLayout(chip2, frontListBits7, num24, num25, 48, 1, offsetNormalMode);
                             }
                         }
                     }
-                    if (chipModel.id_ == 110 && frontListBits6 != 0) {
+                    if (chipModel.id_ == 110 && viewListBits != 0) {
                         bool flag7 = false;
                         // Scans every human on the map for one standing on this cell and deck. The
                         // cost grows with the population on each chip of this model.
@@ -399,74 +399,74 @@ namespace form
                         // range. The drawing then uses the normal variant offset.
                         if (apdat_.CheckNightTime() && apdat_.save_.ints[68] == 1) {
                             num27 = 4;
-                            offsetNormalMode2 = 0;
+                            offsetNormalMode = 0;
                         }
                         if (flag7) {
-                            InsertGameObject(frontListBits6, 4, yi * DLGID_TESTLIMIT + xi, apdat_.GetSebDepth(mapChip, apdat_.resGame_.seb[spno], 1, 0), spno, num27 + 1, num15, num16, offsetNormalMode2);
-                            InsertGameObject(frontListBits6, 4, yi * DLGID_TESTLIMIT + xi, apdat_.GetSebDepth(mapChip, apdat_.resGame_.seb[spno], 2, 0), spno, num27 + 2, num15, num16, offsetNormalMode2);
+                            InsertGameObject(viewListBits, 4, yi * DLGID_TESTLIMIT + xi, apdat_.GetSebDepth(mapChip, apdat_.resGame_.seb[spno], 1, 0), spno, num27 + 1, px, py, offsetNormalMode);
+                            InsertGameObject(viewListBits, 4, yi * DLGID_TESTLIMIT + xi, apdat_.GetSebDepth(mapChip, apdat_.resGame_.seb[spno], 2, 0), spno, num27 + 2, px, py, offsetNormalMode);
                             // The third occupied part is drawn only on decks numbered below save
                             // int 37.
                             if ((int)mapChip.deck_ < apdat_.save_.ints[37]) {
-                                InsertGameObject(frontListBits6, 4, yi * DLGID_TESTLIMIT + xi, apdat_.GetSebDepth(mapChip, apdat_.resGame_.seb[spno], 3, 0), spno, num27 + 3, num15, num16, offsetNormalMode2);
+                                InsertGameObject(viewListBits, 4, yi * DLGID_TESTLIMIT + xi, apdat_.GetSebDepth(mapChip, apdat_.resGame_.seb[spno], 3, 0), spno, num27 + 3, px, py, offsetNormalMode);
                             }
                         } else {
-                            InsertGameObject(frontListBits6, 4, yi * DLGID_TESTLIMIT + xi, apdat_.GetSebDepth(mapChip, apdat_.resGame_.seb[spno], 0, 0), spno, num27, num15, num16, offsetNormalMode2);
+                            InsertGameObject(viewListBits, 4, yi * DLGID_TESTLIMIT + xi, apdat_.GetSebDepth(mapChip, apdat_.resGame_.seb[spno], 0, 0), spno, num27, px, py, offsetNormalMode);
                         }
                     }
                     // Only frame 0 of model 115 gets the two set-51 pieces, and only on decks
                     // below save int 37. Their depth is pulled back by 40000, one row's worth.
-                    if (chipModel.id_ == 115 && num21 != 0 && mapChip.GetFrame() == 0 && (int)mapChip.deck_ < apdat_.save_.ints[37]) {
-                        int x = num15 + 4;
-                        int y = num16 + 2;
+                    if (chipModel.id_ == 115 && bodyListBits != 0 && mapChip.GetFrame() == 0 && (int)mapChip.deck_ < apdat_.save_.ints[37]) {
+                        int x = px + 4;
+                        int y = py + 2;
                         int num28 = 0;
                         if (apdat_.CheckNightTime() && apdat_.save_.ints[68] == 1) {
                             num28 = 2;
-                            offsetNormalMode2 = 0;
+                            offsetNormalMode = 0;
                         }
-                        InsertGameObject(num21, 4, yi * DLGID_TESTLIMIT + xi, apdat_.GetSebDepth(mapChip, apdat_.resGame_.seb[51], 0, 0) - 40000, 51, num28, x, y, offsetNormalMode2);
+                        InsertGameObject(bodyListBits, 4, yi * DLGID_TESTLIMIT + xi, apdat_.GetSebDepth(mapChip, apdat_.resGame_.seb[51], 0, 0) - 40000, 51, num28, x, y, offsetNormalMode);
                         // The second piece is the first one shifted by (BOTTOM_INFO_BAR,
                         // -MINI_SIZE_W). The extra -11 passed to GetSebDepth adjusts its depth for
                         // that shift.
-                        InsertGameObject(num21, 4, yi * DLGID_TESTLIMIT + xi, apdat_.GetSebDepth(mapChip, apdat_.resGame_.seb[51], 0, 0, -11) - 40000, 51, num28, x + BOTTOM_INFO_BAR, y - MINI_SIZE_W, offsetNormalMode2);
+                        InsertGameObject(bodyListBits, 4, yi * DLGID_TESTLIMIT + xi, apdat_.GetSebDepth(mapChip, apdat_.resGame_.seb[51], 0, 0, -11) - 40000, 51, num28, x + BOTTOM_INFO_BAR, y - MINI_SIZE_W, offsetNormalMode);
                     }
                     if (chipModel.id_ == 77) {
-                        if (num21 != 0) {
-                            this.DrawLayout(mapChip, num21, num15, num16, 54, 0, offsetNormalMode2);
+                        if (bodyListBits != 0) {
+                            this.DrawLayout(mapChip, bodyListBits, px, py, 54, 0, offsetNormalMode);
                         }
-                        if (frontListBits6 != 0) {
+                        if (viewListBits != 0) {
                             int num29 = building.GetQuality();
                             // Quality picks one of three sets: 90, 91 or 92. For example, quality
                             // 170 gives 170/80 = 2, which selects set 92. The clamp caps larger
                             // values at 92.
-                            this.DrawLayout(mapChip, frontListBits6, num15, num16, 90 + AppData.Clamp(num29 / 80, 0, 2), 0, offsetNormalMode2);
-                            int X = num15;
-                            int Y = num16;
-                            if (array5 != null) {
+                            this.DrawLayout(mapChip, viewListBits, px, py, 90 + AppData.Clamp(num29 / 80, 0, 2), 0, offsetNormalMode);
+                            int X = px;
+                            int Y = py;
+                            if (task != null) {
                                 int num30 = 3;
                                 // Until 8 ticks before the task ends, num30 toggles between frames
                                 // 1 and 2 every 2 ticks. For example, timer 6 gives 1 + 3%2 = 2.
                                 // In the last 8 ticks it stays at 3.
-                                if (num23 < array5[1] - 8) {
-                                    num30 = 1 + num23 / 2 % 2;
+                                if (timer < task[1] - 8) {
+                                    num30 = 1 + timer / 2 % 2;
                                 }
                                 // Task direction 0 or 1 moves the worker sprite. Any other value
                                 // keeps it at the chip origin.
-                                if (array5[2] == 0) {
-                                    X = num15 + 6;
-                                    Y = num16 - 3;
-                                } else if (array5[2] == 1) {
-                                    X = num15 - 4;
-                                    Y = num16 + 2;
+                                if (task[2] == 0) {
+                                    X = px + 6;
+                                    Y = py - 3;
+                                } else if (task[2] == 1) {
+                                    X = px - 4;
+                                    Y = py + 2;
                                 }
-                                this.DrawLayout(mapChip, frontListBits6, X, Y, 29, num30, offsetNormalMode2);
+                                this.DrawLayout(mapChip, viewListBits, X, Y, 29, num30, offsetNormalMode);
                             } else {
-                                this.DrawLayout(mapChip, frontListBits6, X, Y, 29, 0, offsetNormalMode2);
+                                this.DrawLayout(mapChip, viewListBits, X, Y, 29, 0, offsetNormalMode);
                             }
                             // specialSetting_ -1 means none. Any other value indexes itemData_,
                             // and the item's first datum offsets the set from 90.
                             if (building.specialSetting_ != -1) {
                                 ItemData itemData = apdat_.itemData_[building.specialSetting_];
-                                this.DrawLayout(mapChip, frontListBits6, num15, num16, 90 + itemData.data_[0][0], 0, offsetNormalMode2);
+                                this.DrawLayout(mapChip, viewListBits, px, py, 90 + itemData.data_[0][0], 0, offsetNormalMode);
                             }
                             // One entry per node in nodeTable_[0]. nodeArgs_ must have at least
                             // that many entries. An empty entry, or an item of -1, draws nothing.
@@ -476,48 +476,48 @@ namespace form
                                     int num33 = building.nodeArgs_[num31][1];
                                     if (num32 != -1) {
                                         ItemData itemData2 = apdat_.itemData_[num32];
-                                        X = num15 + chipModel.nodeTable_[0][num31][2] - 7;
-                                        Y = num16 + chipModel.nodeTable_[0][num31][3] - 9;
+                                        X = px + chipModel.nodeTable_[0][num31][2] - 7;
+                                        Y = py + chipModel.nodeTable_[0][num31][3] - 9;
                                         // The depth is taken from the item's own screen row,
                                         // converted back to local coordinates by removing
                                         // drawYOffset, so items sort against people on that row.
                                         // Argument 1 selects frame 0, any other value frame 1.
-                                        InsertGameObject(frontListBits6, 15, itemData2.data_[0][0], mapChip.GetDepth(mapChip.ScreenToLocalY(Y - drawYOffset)), 0, (num33 == 1) ? 0 : 1, X, Y, offsetNormalMode2);
+                                        InsertGameObject(viewListBits, 15, itemData2.data_[0][0], mapChip.GetDepth(mapChip.ScreenToLocalY(Y - drawYOffset)), 0, (num33 == 1) ? 0 : 1, X, Y, offsetNormalMode);
                                     }
                                 }
                             }
                         }
                     }
                     if (chipModel.id_ == 56) {
-                        if (num21 != 0) {
-                            this.DrawLayout(mapChip, num21, num15, num16, 116, 0, offsetNormalMode2);
+                        if (bodyListBits != 0) {
+                            this.DrawLayout(mapChip, bodyListBits, px, py, 116, 0, offsetNormalMode);
                         }
-                        if (frontListBits6 != 0) {
-                            int X = num15;
-                            int Y = num16;
-                            if (array5 != null) {
+                        if (viewListBits != 0) {
+                            int X = px;
+                            int Y = py;
+                            if (task != null) {
                                 int num34;
                                 // The timer picks frame 1 only between 5 and 14. All other values
                                 // give frame 0.
-                                if (array5[0] < 5) {
+                                if (task[0] < 5) {
                                     num34 = 0;
-                                } else if (array5[0] < 15) {
+                                } else if (task[0] < 15) {
                                     num34 = 1;
-                                } else if (array5[0] < 20) {
+                                } else if (task[0] < 20) {
                                     num34 = 0;
                                 } else {
                                     num34 = 0;
                                 }
-                                if (array5[2] == 0) {
-                                    X = num15 - 10;
-                                    Y = num16 - 5;
-                                } else if (array5[2] == 1) {
-                                    X = num15 + 4;
-                                    Y = num16 + 2;
+                                if (task[2] == 0) {
+                                    X = px - 10;
+                                    Y = py - 5;
+                                } else if (task[2] == 1) {
+                                    X = px + 4;
+                                    Y = py + 2;
                                 }
-                                this.DrawLayout(mapChip, frontListBits6, X, Y, 117, num34, offsetNormalMode2);
+                                this.DrawLayout(mapChip, viewListBits, X, Y, 117, num34, offsetNormalMode);
                             } else {
-                                this.DrawLayout(mapChip, frontListBits6, X, Y, 117, 0, offsetNormalMode2);
+                                this.DrawLayout(mapChip, viewListBits, X, Y, 117, 0, offsetNormalMode);
                             }
                             // The Jp() layout draws set 118 behind each item, one row closer
                             // (depth from row - 1). It shows the item only when the argument is 1.
@@ -530,11 +530,11 @@ namespace form
                                         int num37 = building.nodeArgs_[num35][1];
                                         if (num36 != -1) {
                                             ItemData itemData3 = apdat_.itemData_[num36];
-                                            X = num15 + chipModel.nodeTable_[0][num35][2] + 10 + 2;
-                                            Y = num16 + chipModel.nodeTable_[0][num35][3] - 5 + 1;
-                                            InsertGameObject(frontListBits6, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(Y - drawYOffset) - 1), 118, 0, X, Y - 4, offsetNormalMode2);
+                                            X = px + chipModel.nodeTable_[0][num35][2] + 10 + 2;
+                                            Y = py + chipModel.nodeTable_[0][num35][3] - 5 + 1;
+                                            InsertGameObject(viewListBits, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(Y - drawYOffset) - 1), 118, 0, X, Y - 4, offsetNormalMode);
                                             if (num37 == 1) {
-                                                InsertGameObject(frontListBits6, 15, itemData3.data_[0][0], mapChip.GetDepth(mapChip.ScreenToLocalY(Y - drawYOffset)), 0, 0, X, Y - 4, offsetNormalMode2);
+                                                InsertGameObject(viewListBits, 15, itemData3.data_[0][0], mapChip.GetDepth(mapChip.ScreenToLocalY(Y - drawYOffset)), 0, 0, X, Y - 4, offsetNormalMode);
                                             }
                                         }
                                     }
@@ -546,23 +546,23 @@ namespace form
                                         int num37 = building.nodeArgs_[num35][1];
                                         if (num36 != -1) {
                                             ItemData itemData4 = apdat_.itemData_[num36];
-                                            X = num15 + chipModel.nodeTable_[0][num35][2] + 10;
-                                            Y = num16 + chipModel.nodeTable_[0][num35][3] - 5;
-                                            InsertGameObject(frontListBits6, 15, itemData4.data_[0][0], mapChip.GetDepth(mapChip.ScreenToLocalY(Y - drawYOffset)), 0, (num37 == 1) ? 0 : 1, X + 1, Y - 4, offsetNormalMode2);
+                                            X = px + chipModel.nodeTable_[0][num35][2] + 10;
+                                            Y = py + chipModel.nodeTable_[0][num35][3] - 5;
+                                            InsertGameObject(viewListBits, 15, itemData4.data_[0][0], mapChip.GetDepth(mapChip.ScreenToLocalY(Y - drawYOffset)), 0, (num37 == 1) ? 0 : 1, X + 1, Y - 4, offsetNormalMode);
                                         }
                                     }
                                 }
                             }
                         }
                     }
-                    if (chipModel.id_ == 53 && frontListBits6 != 0) {
+                    if (chipModel.id_ == 53 && viewListBits != 0) {
                         for (int num38 = 0; num38 < chipModel.nodeTable_[0].Length; num38++) {
                             if (building.nodeArgs_[num38].Length != 0) {
                                 int[] array6 = building.nodeArgs_[num38];
                                 int num39 = array6[0];
                                 int num40 = array6[1];
-                                int x = num15 + chipModel.nodeTable_[0][num38][2];
-                                int y = num16 + chipModel.nodeTable_[0][num38][3];
+                                int x = px + chipModel.nodeTable_[0][num38][2];
+                                int y = py + chipModel.nodeTable_[0][num38][3];
                                 // The base offset moves 8 px right. Argument 1 is in thousandths
                                 // and moves along the slope at 2:1. For example, 3000 moves the
                                 // sprite 6 px right and 3 px up.
@@ -570,16 +570,16 @@ namespace form
                                 y += 0;
                                 x += num40 * 2 / 1000;
                                 y -= num40 * 1 / 1000;
-                                InsertGameObject(frontListBits6, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(y - drawYOffset - 2)), 115, 1, x, y, offsetNormalMode2);
+                                InsertGameObject(viewListBits, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(y - drawYOffset - 2)), 115, 1, x, y, offsetNormalMode);
                                 // Argument 0, also in thousandths, lifts the upper part above its
                                 // base. The base is sorted 2 px lower on screen so it stays
                                 // behind.
                                 y -= num39 / 1000;
-                                InsertGameObject(frontListBits6, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(y - drawYOffset)), 115, 0, x, y, offsetNormalMode2);
+                                InsertGameObject(viewListBits, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(y - drawYOffset)), 115, 0, x, y, offsetNormalMode);
                             }
                         }
                     }
-                    if (chipModel.id_ == 31 && frontListBits6 != 0) {
+                    if (chipModel.id_ == 31 && viewListBits != 0) {
                         for (int num38 = 0; num38 < chipModel.nodeTable_[0].Length; num38++) {
                             if (building.nodeArgs_[num38].Length != 0) {
                                 int[] array7 = building.nodeArgs_[num38];
@@ -593,60 +593,60 @@ namespace form
                                     num41 *= -1;
                                     num43 *= -1;
                                 }
-                                int x = num15 + chipModel.nodeTable_[0][num44][2];
-                                int y = num16 + chipModel.nodeTable_[0][num44][3];
+                                int x = px + chipModel.nodeTable_[0][num44][2];
+                                int y = py + chipModel.nodeTable_[0][num44][3];
                                 // Horizontal offsets move 2 px per 1000 and vertical offsets 1 px
                                 // per 1000, keeping the 2:1 tile slope.
                                 x = x + num41 * 2 / 1000 - num43 * 2 / 1000;
                                 y = y - num41 * 1 / 1000 - num43 * 1 / 1000;
-                                InsertGameObject(frontListBits6, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(y - drawYOffset - 2)), 115, 1, x, y, offsetNormalMode2);
+                                InsertGameObject(viewListBits, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(y - drawYOffset - 2)), 115, 1, x, y, offsetNormalMode);
                                 y -= num42 / 1000;
-                                InsertGameObject(frontListBits6, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(y - drawYOffset)), 115, 0, x, y, offsetNormalMode2);
+                                InsertGameObject(viewListBits, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(y - drawYOffset)), 115, 0, x, y, offsetNormalMode);
                             }
                         }
                     }
-                    if (chipModel.id_ == 16 && frontListBits6 != 0) {
-                        this.DrawLayout(mapChip, frontListBits6, num15, num16, 53, 0, offsetNormalMode2);
-                        int num45 = num15 + 12;
-                        int num46 = num16 - 8;
-                        if (array5 != null) {
+                    if (chipModel.id_ == 16 && viewListBits != 0) {
+                        this.DrawLayout(mapChip, viewListBits, px, py, 53, 0, offsetNormalMode);
+                        int num45 = px + 12;
+                        int num46 = py - 8;
+                        if (task != null) {
                             int num47 = 0;
-                            ItemData itemData5 = apdat_.itemData_[array5[3]];
+                            ItemData itemData5 = apdat_.itemData_[task[3]];
                             // Category 4 items use data_[0][0] with three display stages. Other
                             // items use data_[0][1] with their own stage table.
                             if (itemData5.category_ == 4) {
-                                if (num23 < 5) {
+                                if (timer < 5) {
                                     num47 = 0;
-                                } else if (num23 < 15) {
+                                } else if (timer < 15) {
                                     num47 = 1;
-                                } else if (num23 < 19) {
+                                } else if (timer < 19) {
                                     num47 = 2;
                                 } else {
                                     num47 = 3;
                                 }
-                                if (array5[2] == 0) {
+                                if (task[2] == 0) {
                                     num45 += 2;
                                     num46 += -1;
-                                } else if (array5[2] == 1) {
+                                } else if (task[2] == 1) {
                                     num45 += -8;
                                     num46 += 5;
                                 }
                                 // Stage 0 shows the item only once the timer reaches 2.
-                                if (num47 == 0 && 2 <= num23) {
-                                    InsertGameObject(frontListBits6, 15, itemData5.data_[0][0], mapChip.GetDepth(mapChip.ScreenToLocalY(num46 - drawYOffset)) + DLGID_TESTLIMIT, 0, 0, num45 - 9 + 1, num46 - 9, offsetNormalMode2);
+                                if (num47 == 0 && 2 <= timer) {
+                                    InsertGameObject(viewListBits, 15, itemData5.data_[0][0], mapChip.GetDepth(mapChip.ScreenToLocalY(num46 - drawYOffset)) + DLGID_TESTLIMIT, 0, 0, num45 - 9 + 1, num46 - 9, offsetNormalMode);
                                 }
                                 if (num47 == 1) {
-                                    InsertGameObject(frontListBits6, 15, itemData5.data_[0][0], mapChip.GetDepth(mapChip.ScreenToLocalY(num46 - drawYOffset)) + DLGID_TESTLIMIT, 0, 0, num45 - 9 + 1, num46 - 10, offsetNormalMode2);
+                                    InsertGameObject(viewListBits, 15, itemData5.data_[0][0], mapChip.GetDepth(mapChip.ScreenToLocalY(num46 - drawYOffset)) + DLGID_TESTLIMIT, 0, 0, num45 - 9 + 1, num46 - 10, offsetNormalMode);
                                 }
                                 if (num47 == 2) {
                                     int num48 = 0;
-                                    if (num23 == 16) {
+                                    if (timer == 16) {
                                         num48 = 1;
                                     }
-                                    if (num23 == 17) {
+                                    if (timer == 17) {
                                         num48 = 2;
                                     }
-                                    if (num23 >= 18) {
+                                    if (timer >= 18) {
                                         num48 = 3;
                                     }
                                     // Stage 2 slides the item 2 px right and 1 px down per tick:
@@ -654,60 +654,60 @@ namespace form
                                     int num49 = num45 + 2 * num48 + MINI_SIZE_W;
                                     int num50 = num46 + 1 * num48 - 6;
                                     int num51 = mapChip.GetDepth(mapChip.ScreenToLocalY(num50 - drawYOffset));
-                                    if (array5[2] == 0) {
+                                    if (task[2] == 0) {
                                         // 16003 and 12002 are the same per-mille to depth
                                         // conversion used below: 2000 and 1500 times 40000/4999.
                                         num51 += 16003;
                                     } else {
                                         num51 += 12002;
                                     }
-                                    InsertGameObject(frontListBits6, 4, 0, num51, 89, 0, num49, num50, offsetNormalMode2);
-                                    InsertGameObject(frontListBits6, 15, itemData5.data_[0][0], num51 + DLGID_TESTLIMIT, 0, 0, num49 + 1, num50, offsetNormalMode2);
+                                    InsertGameObject(viewListBits, 4, 0, num51, 89, 0, num49, num50, offsetNormalMode);
+                                    InsertGameObject(viewListBits, 15, itemData5.data_[0][0], num51 + DLGID_TESTLIMIT, 0, 0, num49 + 1, num50, offsetNormalMode);
                                 }
                             } else {
-                                if (num23 < 5) {
+                                if (timer < 5) {
                                     num47 = 0;
-                                } else if (num23 < 10) {
+                                } else if (timer < 10) {
                                     num47 = 1;
-                                } else if (num23 < 13) {
+                                } else if (timer < 13) {
                                     num47 = 3;
-                                } else if (num23 < 15) {
+                                } else if (timer < 15) {
                                     num47 = 4;
-                                } else if (num23 < BOTTOM_INFO_BAR) {
+                                } else if (timer < BOTTOM_INFO_BAR) {
                                     num47 = 5;
                                 } else {
                                     num47 = 3;
                                 }
                                 num46 += 2;
-                                if (array5[2] == 0) {
+                                if (task[2] == 0) {
                                     num45 += 6;
                                     num46 += -3;
-                                } else if (array5[2] == 1) {
+                                } else if (task[2] == 1) {
                                     num45 += -5;
                                     num46 += 6;
                                 }
                                 // The item floats 500 plus DLGID_TESTLIMIT in front of the row it
                                 // sits on, so it covers the sprite at the same position.
                                 int num51 = mapChip.GetDepth(mapChip.ScreenToLocalY(num46 - drawYOffset)) + 500 + DLGID_TESTLIMIT;
-                                if (num47 == 0 && 2 <= num23) {
-                                    InsertGameObject(frontListBits6, 15, itemData5.data_[0][1], num51, 0, 0, num45 - 9 + 1, num46 - 9, offsetNormalMode2);
+                                if (num47 == 0 && 2 <= timer) {
+                                    InsertGameObject(viewListBits, 15, itemData5.data_[0][1], num51, 0, 0, num45 - 9 + 1, num46 - 9, offsetNormalMode);
                                 }
                                 if (num47 == 1) {
-                                    InsertGameObject(frontListBits6, 15, itemData5.data_[0][1], num51, 0, 0, num45 - 9 + 1, num46 - 10, offsetNormalMode2);
+                                    InsertGameObject(viewListBits, 15, itemData5.data_[0][1], num51, 0, 0, num45 - 9 + 1, num46 - 10, offsetNormalMode);
                                 }
                                 if (num47 == 3) {
-                                    InsertGameObject(frontListBits6, 15, itemData5.data_[0][1], num51, 0, 1, num45 + 8, num46 - 8, offsetNormalMode2);
+                                    InsertGameObject(viewListBits, 15, itemData5.data_[0][1], num51, 0, 1, num45 + 8, num46 - 8, offsetNormalMode);
                                 }
                                 if (num47 == 4) {
-                                    InsertGameObject(frontListBits6, 15, itemData5.data_[0][1], num51, 0, 2, num45 + 8, num46 - 9, offsetNormalMode2);
+                                    InsertGameObject(viewListBits, 15, itemData5.data_[0][1], num51, 0, 2, num45 + 8, num46 - 9, offsetNormalMode);
                                 }
                                 if (num47 == 5) {
-                                    InsertGameObject(frontListBits6, 15, itemData5.data_[0][1], num51, 0, 2, num45 + 8, num46 - 10, offsetNormalMode2);
+                                    InsertGameObject(viewListBits, 15, itemData5.data_[0][1], num51, 0, 2, num45 + 8, num46 - 10, offsetNormalMode);
                                 }
                             }
-                            InsertGameObject(frontListBits6, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(num46 - drawYOffset)), 88, num47, num45, num46, offsetNormalMode2);
+                            InsertGameObject(viewListBits, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(num46 - drawYOffset)), 88, num47, num45, num46, offsetNormalMode);
                         } else {
-                            InsertGameObject(frontListBits6, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(num46 - drawYOffset)), 88, 0, num45, num46, offsetNormalMode2);
+                            InsertGameObject(viewListBits, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(num46 - drawYOffset)), 88, 0, num45, num46, offsetNormalMode);
                         }
                         for (int num35 = 0; num35 < chipModel.nodeTable_[0].Length; num35++) {
                             if (building.nodeArgs_[num35].Length != 0) {
@@ -715,8 +715,8 @@ namespace form
                                 int num37 = building.nodeArgs_[num35][1];
                                 if (num36 != -1) {
                                     ItemData itemData6 = apdat_.itemData_[num36];
-                                    num45 = num15 + chipModel.nodeTable_[0][num35][2] + chipModel.nodeTable_[0][num35][5];
-                                    num46 = num16 + chipModel.nodeTable_[0][num35][3] + chipModel.nodeTable_[0][num35][6];
+                                    num45 = px + chipModel.nodeTable_[0][num35][2] + chipModel.nodeTable_[0][num35][5];
+                                    num46 = py + chipModel.nodeTable_[0][num35][3] + chipModel.nodeTable_[0][num35][6];
                                     int spdepth = 0;
                                     if (chipModel.id_ == 16) {
                                         // Each row holds an x offset, a y offset and a depth in
@@ -749,72 +749,72 @@ namespace form
                                     // Category-4 items get a set-89 sprite one DLGID_TESTLIMIT
                                     // behind them.
                                     if (itemData6.category_ == 4) {
-                                        InsertGameObject(frontListBits6, 4, 0, spdepth - DLGID_TESTLIMIT, 89, 0, num45, num46, offsetNormalMode2);
+                                        InsertGameObject(viewListBits, 4, 0, spdepth - DLGID_TESTLIMIT, 89, 0, num45, num46, offsetNormalMode);
                                     }
-                                    InsertGameObject(frontListBits6, 15, itemData6.data_[0][0], spdepth, 0, (num37 == 1) ? 0 : 1, num45 + 1, num46, offsetNormalMode2);
+                                    InsertGameObject(viewListBits, 15, itemData6.data_[0][0], spdepth, 0, (num37 == 1) ? 0 : 1, num45 + 1, num46, offsetNormalMode);
                                 }
                             }
                         }
                     }
                     if (chipModel.id_ == 4) {
-                        if (num21 != 0) {
-                            this.DrawLayout(mapChip, num21, num15, num16, 82, 0, offsetNormalMode2);
+                        if (bodyListBits != 0) {
+                            this.DrawLayout(mapChip, bodyListBits, px, py, 82, 0, offsetNormalMode);
                         }
-                        if (frontListBits6 != 0) {
+                        if (viewListBits != 0) {
                             // Model 4 reloads the task itself, so a task with a negative timer is
                             // still used here.
                             if (building.GetTaskSize() > 0) {
-                                array5 = (int[])building.task_.FirstElement();
-                                num23 = array5[0];
+                                task = (int[])building.task_.FirstElement();
+                                timer = task[0];
                             }
-                            int num52 = num15 + 17;
-                            int num53 = num16 - 16;
-                            if (array5 == null || num23 < 2) {
-                                InsertGameObject(frontListBits6, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(num53 - drawYOffset)), 83, 0, num52, num53, offsetNormalMode2);
-                            } else if (num23 < 10) {
-                                InsertGameObject(frontListBits6, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(num53 - drawYOffset)), 83, 3, num52, num53, offsetNormalMode2);
-                            } else if (num23 < 15) {
-                                InsertGameObject(frontListBits6, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(num53 - drawYOffset)), 83, 0, num52, num53, offsetNormalMode2);
-                            } else if (num23 < 30) {
+                            int num52 = px + 17;
+                            int num53 = py - 16;
+                            if (task == null || timer < 2) {
+                                InsertGameObject(viewListBits, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(num53 - drawYOffset)), 83, 0, num52, num53, offsetNormalMode);
+                            } else if (timer < 10) {
+                                InsertGameObject(viewListBits, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(num53 - drawYOffset)), 83, 3, num52, num53, offsetNormalMode);
+                            } else if (timer < 15) {
+                                InsertGameObject(viewListBits, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(num53 - drawYOffset)), 83, 0, num52, num53, offsetNormalMode);
+                            } else if (timer < 30) {
                                 // Between timer values 15 and 29 the frame toggles between 1 and 2
                                 // every 3 ticks. For example, timer 21 gives 1 + 7%2 = 2.
-                                InsertGameObject(frontListBits6, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(num53 - drawYOffset)), 83, 1 + num23 / 3 % 2, num52, num53, offsetNormalMode2);
-                            } else if (num23 < 35) {
-                                InsertGameObject(frontListBits6, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(num53 - drawYOffset)), 83, 0, num52, num53, offsetNormalMode2);
-                            } else if (num23 < 42) {
+                                InsertGameObject(viewListBits, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(num53 - drawYOffset)), 83, 1 + timer / 3 % 2, num52, num53, offsetNormalMode);
+                            } else if (timer < 35) {
+                                InsertGameObject(viewListBits, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(num53 - drawYOffset)), 83, 0, num52, num53, offsetNormalMode);
+                            } else if (timer < 42) {
                                 int num54 = mapChip.GetDepth(mapChip.ScreenToLocalY(num53 - drawYOffset));
-                                InsertGameObject(frontListBits6, 4, 0, num54, 83, 3, num52, num53, offsetNormalMode2);
+                                InsertGameObject(viewListBits, 4, 0, num54, 83, 3, num52, num53, offsetNormalMode);
                                 // Set 84 is placed 500 in front of the base and offset by (7, -4).
-                                InsertGameObject(frontListBits6, 4, 0, num54 + 500, 84, 0, num52 + 7, num53 - 4, offsetNormalMode2);
-                            } else if (num23 < 47) {
-                                InsertGameObject(frontListBits6, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(num53 - drawYOffset)), 83, 0, num52, num53, offsetNormalMode2);
+                                InsertGameObject(viewListBits, 4, 0, num54 + 500, 84, 0, num52 + 7, num53 - 4, offsetNormalMode);
+                            } else if (timer < 47) {
+                                InsertGameObject(viewListBits, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(num53 - drawYOffset)), 83, 0, num52, num53, offsetNormalMode);
                             } else {
-                                InsertGameObject(frontListBits6, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(num53 - drawYOffset)), 83, 4, num52, num53, offsetNormalMode2);
+                                InsertGameObject(viewListBits, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(num53 - drawYOffset)), 83, 4, num52, num53, offsetNormalMode);
                             }
                         }
                     }
-                    if (chipModel.id_ == 133 && frontListBits6 != 0) {
+                    if (chipModel.id_ == 133 && viewListBits != 0) {
                         int num55 = 0;
                         if (building.GetTaskSize() > 0) {
-                            array5 = (int[])building.task_.FirstElement();
-                            num23 = array5[0];
+                            task = (int[])building.task_.FirstElement();
+                            timer = task[0];
                             // Set 52 alternates frames 1 and 2 every 6 ticks. Without a task it
                             // stays at 0.
-                            num55 = 1 + num23 / 6 % 2;
+                            num55 = 1 + timer / 6 % 2;
                         }
-                        this.DrawLayout(mapChip, frontListBits6, num15, num16, 52, num55, offsetNormalMode2);
+                        this.DrawLayout(mapChip, viewListBits, px, py, 52, num55, offsetNormalMode);
                     }
-                    if (chipModel.id_ == 58 && frontListBits6 != 0) {
+                    if (chipModel.id_ == 58 && viewListBits != 0) {
                         int frame = 0;
                         int num56 = 0;
-                        if (array5 != null) {
-                            if (num23 < 10) {
+                        if (task != null) {
+                            if (timer < 10) {
                                 num56 = 0;
-                            } else if (num23 < 12) {
+                            } else if (timer < 12) {
                                 num56 = 1;
-                            } else if (num23 < 20) {
+                            } else if (timer < 20) {
                                 num56 = 2;
-                            } else if (num23 < VIEW_Y) {
+                            } else if (timer < VIEW_Y) {
                                 num56 = 3;
                             } else {
                                 num56 = 0;
@@ -822,45 +822,45 @@ namespace form
                             // Element 1 is the task's end time. After timer 10 the lid toggles
                             // every 3 ticks, holds at 0, toggles every 2 ticks, then holds at 1
                             // until the end. At or past the end it stays 0.
-                            if (10 <= num23) {
-                                int num57 = array5[1];
-                                if (num23 < num57 - 21) {
-                                    frame = ((num23 - 10) / 3 + 1) % 2;
-                                } else if (num23 < num57 - 18) {
+                            if (10 <= timer) {
+                                int num57 = task[1];
+                                if (timer < num57 - 21) {
+                                    frame = ((timer - 10) / 3 + 1) % 2;
+                                } else if (timer < num57 - 18) {
                                     frame = 0;
-                                } else if (num23 < num57 - 9) {
-                                    frame = ((num23 - (num57 - 18)) / 2 + 1) % 2;
-                                } else if (num23 < num57) {
+                                } else if (timer < num57 - 9) {
+                                    frame = ((timer - (num57 - 18)) / 2 + 1) % 2;
+                                } else if (timer < num57) {
                                     frame = 1;
                                 }
                             }
                         }
-                        this.DrawLayout(mapChip, frontListBits6, num15, num16, 108, frame, offsetNormalMode2);
-                        this.DrawLayout(mapChip, frontListBits6, num15, num16, 109, num56, offsetNormalMode2);
+                        this.DrawLayout(mapChip, viewListBits, px, py, 108, frame, offsetNormalMode);
+                        this.DrawLayout(mapChip, viewListBits, px, py, 109, num56, offsetNormalMode);
                     }
                     if (chipModel.id_ == 59) {
-                        if (num21 != 0) {
-                            this.DrawLayout(mapChip, num21, num15, num16, 111, 0, offsetNormalMode2);
+                        if (bodyListBits != 0) {
+                            this.DrawLayout(mapChip, bodyListBits, px, py, 111, 0, offsetNormalMode);
                         }
-                        if (frontListBits6 != 0) {
-                            int x = num15;
-                            int y = num16;
-                            if (array5 != null) {
+                        if (viewListBits != 0) {
+                            int x = px;
+                            int y = py;
+                            if (task != null) {
                                 int num58;
                                 // Frames follow timer bands: 0-4 gives 1, 5-9 gives 2, 10-14 gives
                                 // 1, and 15 or more gives 0.
-                                if (array5[0] < 5) {
+                                if (task[0] < 5) {
                                     num58 = 1;
-                                } else if (array5[0] < 10) {
+                                } else if (task[0] < 10) {
                                     num58 = 2;
-                                } else if (array5[0] < 15) {
+                                } else if (task[0] < 15) {
                                     num58 = 1;
                                 } else {
                                     num58 = 0;
                                 }
-                                this.DrawLayout(mapChip, frontListBits6, num15, num16, 112, num58, offsetNormalMode2);
+                                this.DrawLayout(mapChip, viewListBits, px, py, 112, num58, offsetNormalMode);
                             } else {
-                                this.DrawLayout(mapChip, frontListBits6, num15, num16, 112, 0, offsetNormalMode2);
+                                this.DrawLayout(mapChip, viewListBits, px, py, 112, 0, offsetNormalMode);
                             }
                             // A set-119 marker is drawn for every node holding an item, one row in
                             // front.
@@ -868,62 +868,62 @@ namespace form
                                 if (building.nodeArgs_[num59].Length != 0) {
                                     int num60 = building.nodeArgs_[num59][0];
                                     if (num60 != -1) {
-                                        x = num15 + chipModel.nodeTable_[0][num59][2] + 14 - 4;
-                                        y = num16 + chipModel.nodeTable_[0][num59][3] - 7 - 2;
-                                        InsertGameObject(frontListBits6, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(y - drawYOffset) - 1), 119, 0, x, y - 4, offsetNormalMode2);
+                                        x = px + chipModel.nodeTable_[0][num59][2] + 14 - 4;
+                                        y = py + chipModel.nodeTable_[0][num59][3] - 7 - 2;
+                                        InsertGameObject(viewListBits, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(y - drawYOffset) - 1), 119, 0, x, y - 4, offsetNormalMode);
                                     }
                                 }
                             }
                         }
                     }
-                    if (chipModel.id_ == 60 && frontListBits6 != 0) {
-                        int x = num15;
-                        int y = num16;
-                        if (array5 != null) {
+                    if (chipModel.id_ == 60 && viewListBits != 0) {
+                        int x = px;
+                        int y = py;
+                        if (task != null) {
                             int num61;
                             // Eleven timer bands map onto frames 1 to 10 of set 114. The
                             // thresholds must stay in ascending order for the else-if chain.
-                            if (array5[0] < 10) {
+                            if (task[0] < 10) {
                                 num61 = 1;
-                            } else if (array5[0] < 20) {
+                            } else if (task[0] < 20) {
                                 num61 = 2;
-                            } else if (array5[0] < BOTTOM_INFO_BAR) {
+                            } else if (task[0] < BOTTOM_INFO_BAR) {
                                 num61 = 3;
-                            } else if (array5[0] < VIEW_Y) {
+                            } else if (task[0] < VIEW_Y) {
                                 num61 = 4;
-                            } else if (array5[0] < 26) {
+                            } else if (task[0] < 26) {
                                 num61 = 5;
-                            } else if (array5[0] < 28) {
+                            } else if (task[0] < 28) {
                                 num61 = 6;
-                            } else if (array5[0] < 30) {
+                            } else if (task[0] < 30) {
                                 num61 = 7;
-                            } else if (array5[0] < 32) {
+                            } else if (task[0] < 32) {
                                 num61 = 8;
-                            } else if (array5[0] < 34) {
+                            } else if (task[0] < 34) {
                                 num61 = 9;
                             } else {
                                 num61 = 10;
                             }
-                            this.DrawLayout(mapChip, frontListBits6, num15, num16, 114, num61, offsetNormalMode2);
+                            this.DrawLayout(mapChip, viewListBits, px, py, 114, num61, offsetNormalMode);
                             // From timer 34 on, element 3 is used as an angle. It sweeps set 121
                             // around an ellipse 8 px wide and 3 px tall.
-                            if (34 <= array5[0]) {
-                                float num62 = FastMath.Sin(array5[3]);
-                                float num63 = FastMath.Cos(array5[3]);
-                                int x2 = num15 + 9 + apdat_.RoundFloat(num62 * 8f);
-                                int y2 = num16 - 5 - apdat_.RoundFloat(num63 * 3f);
-                                InsertGameObject(frontListBits6, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(y2 - drawYOffset)), 121, 0, x2, y2 - 4, offsetNormalMode2);
+                            if (34 <= task[0]) {
+                                float num62 = FastMath.Sin(task[3]);
+                                float num63 = FastMath.Cos(task[3]);
+                                int x2 = px + 9 + apdat_.RoundFloat(num62 * 8f);
+                                int y2 = py - 5 - apdat_.RoundFloat(num63 * 3f);
+                                InsertGameObject(viewListBits, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(y2 - drawYOffset)), 121, 0, x2, y2 - 4, offsetNormalMode);
                             }
                             num61 = 0;
-                            if (10 <= array5[0]) {
+                            if (10 <= task[0]) {
                                 // From timer 10 on, set 113 alternates between frames 1 and 2,
                                 // depending on element 4 divided by DLGID_TESTLIMIT.
-                                num61 = 1 + array5[4] / DLGID_TESTLIMIT % 2;
+                                num61 = 1 + task[4] / DLGID_TESTLIMIT % 2;
                             }
-                            this.DrawLayout(mapChip, frontListBits6, num15, num16, 113, num61, offsetNormalMode2);
+                            this.DrawLayout(mapChip, viewListBits, px, py, 113, num61, offsetNormalMode);
                         } else {
-                            this.DrawLayout(mapChip, frontListBits6, num15, num16, 113, 0, offsetNormalMode2);
-                            this.DrawLayout(mapChip, frontListBits6, num15, num16, 114, 0, offsetNormalMode2);
+                            this.DrawLayout(mapChip, viewListBits, px, py, 113, 0, offsetNormalMode);
+                            this.DrawLayout(mapChip, viewListBits, px, py, 114, 0, offsetNormalMode);
                         }
                         for (int num59 = 0; num59 < chipModel.nodeTable_[0].Length; num59++) {
                             if (building.nodeArgs_[num59].Length != 0) {
@@ -932,54 +932,54 @@ namespace form
                                 // Set 120 is drawn only for nodes whose item is set and whose
                                 // second argument is not 0.
                                 if (num60 != -1 && num64 != 0) {
-                                    x = num15 + chipModel.nodeTable_[0][num59][2] - 16 + 8 - 3;
-                                    y = num16 + chipModel.nodeTable_[0][num59][3] - 8 - 3;
-                                    InsertGameObject(frontListBits6, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(y - drawYOffset) - 1), 120, 0, x, y - 4, offsetNormalMode2);
+                                    x = px + chipModel.nodeTable_[0][num59][2] - 16 + 8 - 3;
+                                    y = py + chipModel.nodeTable_[0][num59][3] - 8 - 3;
+                                    InsertGameObject(viewListBits, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(y - drawYOffset) - 1), 120, 0, x, y - 4, offsetNormalMode);
                                 }
                             }
                         }
                     }
-                    if (chipModel.id_ == 136 && num21 != 0) {
-                        this.DrawLayout(mapChip, num21, num15, num16, 63, 0, offsetNormalMode2);
+                    if (chipModel.id_ == 136 && bodyListBits != 0) {
+                        this.DrawLayout(mapChip, bodyListBits, px, py, 63, 0, offsetNormalMode);
                     }
-                    if (chipModel.id_ == 54 && num21 != 0) {
-                        this.DrawLayout(mapChip, num21, num15, num16, 18, 0, offsetNormalMode2);
+                    if (chipModel.id_ == 54 && bodyListBits != 0) {
+                        this.DrawLayout(mapChip, bodyListBits, px, py, 18, 0, offsetNormalMode);
                     }
                     if (chipModel.id_ == 3) {
-                        if (num21 != 0) {
-                            this.DrawLayout(mapChip, num21, num15, num16, 79, 0, offsetNormalMode2);
+                        if (bodyListBits != 0) {
+                            this.DrawLayout(mapChip, bodyListBits, px, py, 79, 0, offsetNormalMode);
                         }
-                        if (frontListBits6 != 0) {
-                            int num65 = num15;
-                            int num66 = num16;
+                        if (viewListBits != 0) {
+                            int num65 = px;
+                            int num66 = py;
                             if (building.GetTaskSize() > 0) {
-                                array5 = (int[])building.task_.FirstElement();
-                                num23 = array5[0];
+                                task = (int[])building.task_.FirstElement();
+                                timer = task[0];
                             }
                             // Without a task, or before timer 5, the idle pose is drawn at (+20,
                             // +10).
-                            if (array5 == null || num23 < 5) {
+                            if (task == null || timer < 5) {
                                 num65 += 20;
                                 num66 += 10;
-                                InsertGameObject(frontListBits6, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(num66 - drawYOffset)), 80, 0, num65, num66, offsetNormalMode2);
+                                InsertGameObject(viewListBits, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(num66 - drawYOffset)), 80, 0, num65, num66, offsetNormalMode);
                             } else {
                                 // After timer 5 the pose changes every 5 ticks over a cycle of 8.
                                 // For example, timer 27 gives 22/5 = 4, so frame 3 is drawn at the
                                 // second position.
-                                num23 = (num23 - 5) / 5 % 8;
-                                if (num23 < 4) {
+                                timer = (timer - 5) / 5 % 8;
+                                if (timer < 4) {
                                     num65 += 10;
                                     num66 += -1;
-                                    InsertGameObject(frontListBits6, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(num66 - drawYOffset)), 80, 1 + num23 % 2, num65, num66, offsetNormalMode2);
+                                    InsertGameObject(viewListBits, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(num66 - drawYOffset)), 80, 1 + timer % 2, num65, num66, offsetNormalMode);
                                 } else {
                                     num65 += 6;
                                     num66 += 8;
-                                    InsertGameObject(frontListBits6, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(num66 - drawYOffset)), 80, 3 + num23 % 2, num65, num66, offsetNormalMode2);
+                                    InsertGameObject(viewListBits, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(num66 - drawYOffset)), 80, 3 + timer % 2, num65, num66, offsetNormalMode);
                                 }
                             }
                         }
                     }
-                    if (chipModel.id_ == 65 && frontListBits6 != 0) {
+                    if (chipModel.id_ == 65 && viewListBits != 0) {
                         Human nodeHuman = apdat_.GetNodeHuman(building, 0);
                         int num67 = 0;
                         // The node human's state 3 picks frame 1. Characters 14 and 15 use frames
@@ -993,61 +993,61 @@ namespace form
                                 num67 = 3;
                             }
                         }
-                        this.DrawLayout(mapChip, frontListBits6, num15, num16, 20, num67, offsetNormalMode2);
-                        int num65 = num15;
-                        int num66 = num16;
+                        this.DrawLayout(mapChip, viewListBits, px, py, 20, num67, offsetNormalMode);
+                        int num65 = px;
+                        int num66 = py;
                         if (building.GetTaskSize() > 0) {
-                            array5 = (int[])building.task_.FirstElement();
-                            num23 = array5[0];
+                            task = (int[])building.task_.FirstElement();
+                            timer = task[0];
                         }
                         int spno2 = 0;
-                        if (array5 == null || num23 < 5) {
+                        if (task == null || timer < 5) {
                             num65 += 48;
                             num66 = num66;
                         } else {
                             // After timer 5 the step changes every 6 ticks. For example, timer 35
                             // gives 30/6 = 5, so frame 4 is drawn at (+21, +3). Step 12 and above
                             // falls back to the idle spot.
-                            num23 -= 5;
-                            num23 /= 6;
-                            if (num23 < 4) {
+                            timer -= 5;
+                            timer /= 6;
+                            if (timer < 4) {
                                 num65 += 48;
                                 num66 = num66;
-                                spno2 = 1 + num23 % 2;
-                            } else if (num23 < 8) {
+                                spno2 = 1 + timer % 2;
+                            } else if (timer < 8) {
                                 num65 += 21;
                                 num66 += 3;
-                                spno2 = 3 + num23 % 2;
-                            } else if (num23 < 12) {
+                                spno2 = 3 + timer % 2;
+                            } else if (timer < 12) {
                                 num65 += 20;
                                 num66 += 13;
-                                spno2 = 5 + num23 % 2;
+                                spno2 = 5 + timer % 2;
                             } else {
                                 num65 += 48;
                                 num66 = num66;
                             }
                         }
-                        InsertGameObject(frontListBits6, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(num66 - drawYOffset)), 21, spno2, num65, num66, offsetNormalMode2);
+                        InsertGameObject(viewListBits, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(num66 - drawYOffset)), 21, spno2, num65, num66, offsetNormalMode);
                     }
-                    if (chipModel.type_ == 0 && frontListBits6 != 0) {
+                    if (chipModel.type_ == 0 && viewListBits != 0) {
                         // Type-0 rooms draw their decoration from set 55 + data_[0] and their bed
                         // parts from set 59 + data_[0]. data_[0] must index BEDS and TRUNK_POS.
-                        this.DrawLayout(mapChip, frontListBits6, num15, num16, 55 + chipModel.data_[0], 0, offsetNormalMode2, 1);
+                        this.DrawLayout(mapChip, viewListBits, px, py, 55 + chipModel.data_[0], 0, offsetNormalMode, 1);
                         int[][] bed = ChipModel.BEDS[chipModel.data_[0]];
                         int num68 = 59 + chipModel.data_[0];
                         for (int num69 = 0; num69 < bed.Length; num69++) {
-                            num20 = 0;
+                            frameNo = 0;
                             if (building.humans_.Size() > 0) {
                                 Human human2 = (Human)building.humans_.FirstElement();
                                 if (human2.state_ == 5) {
                                     // While the first guest is in state 5, every bed part toggles
                                     // between frames 1 and 2 every 16 ticks of visitTime_.
-                                    num20 = 1 + human2.visitTime_ / 16 % 2;
+                                    frameNo = 1 + human2.visitTime_ / 16 % 2;
                                 }
                             }
                             // The beds sit 1100 in front of the room, so they are drawn over the
                             // room's back layer.
-                            InsertGameObjectLayer(frontListBits6, 4, yi * DLGID_TESTLIMIT + xi, mapChip.depth_ + 1100, num68, num20, num15 + bed[num69][0], num16 + bed[num69][1], offsetNormalMode2, 1);
+                            InsertGameObjectLayer(viewListBits, 4, yi * DLGID_TESTLIMIT + xi, mapChip.depth_ + 1100, num68, frameNo, px + bed[num69][0], py + bed[num69][1], offsetNormalMode, 1);
                         }
                         bool flag8 = false;
                         Vector vector4 = building.humans_;
@@ -1061,7 +1061,7 @@ namespace form
                         }
                         if (flag8) {
                             int[] array10 = Human.TRUNK_POS[chipModel.data_[0]];
-                            InsertGameObjectLayer(frontListBits6, 4, yi * DLGID_TESTLIMIT + xi, apdat_.GetSebDepth(mapChip, apdat_.resGame_.seb[71], 0, 0, array10[1]) - DLGID_TESTLIMIT, 71, 0, num15 + array10[0], num16 + array10[1], offsetNormalMode2, 1);
+                            InsertGameObjectLayer(viewListBits, 4, yi * DLGID_TESTLIMIT + xi, apdat_.GetSebDepth(mapChip, apdat_.resGame_.seb[71], 0, 0, array10[1]) - DLGID_TESTLIMIT, 71, 0, px + array10[0], py + array10[1], offsetNormalMode, 1);
                         }
                         // In scene mode the guest indicators are skipped, and so is every later
                         // block for this chip.
@@ -1071,8 +1071,8 @@ namespace form
                         // int.MaxValue in checkInFrame_ means no check-in animation. Any smaller
                         // value is used as the frame of set 40.
                         if (building.checkInFrame_ < int.MaxValue) {
-                            int x3 = num15;
-                            int y3 = num16 - MINI_SIZE_W;
+                            int x3 = px;
+                            int y3 = py - MINI_SIZE_W;
                             if (chipModel.id_ == 2) {
                                 x3 += BOTTOM_INFO_BAR;
                                 y3 += MINI_SIZE_W;
@@ -1089,34 +1089,34 @@ namespace form
                             // Over the first (max frame - 10) frames, the marker eases 15 px
                             // upward. The final argument 50 is passed on to Easing.
                             y3 = Graph.Easing(y3, y3 - 15, apdat_.resGame_.seb[40].GetMaxFrame() - 10, checkInFrame, 50);
-                            InsertGameObject(frontListBits6, 4, yi * DLGID_TESTLIMIT + xi, mapChip.depth_ + 40000, 40, checkInFrame, x3, y3);
+                            InsertGameObject(viewListBits, 4, yi * DLGID_TESTLIMIT + xi, mapChip.depth_ + 40000, 40, checkInFrame, x3, y3);
                         }
                         if (building.inviteInvestId_ != -1) {
-                            int spno3 = num16 - 25;
+                            int spno3 = py - 25;
                             // The icon is raised 1 px for part of each 30-tick cycle, making it
                             // bob.
                             if (this.loopCounter_ % 30 < VIEW_Y) {
                                 spno3--;
                             }
-                            InsertGameObject(frontListBits6, 5, yi * DLGID_TESTLIMIT + xi, mapChip.depth_ + 40000 - 1000, 86, 0, num15 + BOTTOM_INFO_BAR, spno3);
+                            InsertGameObject(viewListBits, 5, yi * DLGID_TESTLIMIT + xi, mapChip.depth_ + 40000 - 1000, 86, 0, px + BOTTOM_INFO_BAR, spno3);
                         }
                     }
-                    if (chipModel.id_ == 143 && num21 != 0) {
-                        this.DrawLayout(mapChip, num21, num15, num16, 64, 0, offsetNormalMode2);
+                    if (chipModel.id_ == 143 && bodyListBits != 0) {
+                        this.DrawLayout(mapChip, bodyListBits, px, py, 64, 0, offsetNormalMode);
                     }
                     // Model 45 gets set 97 only on outdoor cells during the day.
-                    if (chipModel.id_ == 45 && num21 != 0 && !mapChip.map_.deck_[(int)mapChip.deck_].CheckShipIndoor(mapChip.xi_, mapChip.yi_) && !apdat_.CheckNightTime()) {
-                        InsertGameObject(num21, 4, 0, mapChip.depth_ + DLGID_TESTLIMIT, 97, 0, num15, num16, offsetNormalMode2);
+                    if (chipModel.id_ == 45 && bodyListBits != 0 && !mapChip.map_.deck_[(int)mapChip.deck_].CheckShipIndoor(mapChip.xi_, mapChip.yi_) && !apdat_.CheckNightTime()) {
+                        InsertGameObject(bodyListBits, 4, 0, mapChip.depth_ + DLGID_TESTLIMIT, 97, 0, px, py, offsetNormalMode);
                     }
-                    if (chipModel.id_ == 137 && mapChip.GetFrame() > 0 && num21 != 0) {
-                        this.DrawLayout(mapChip, num21, num15, num16, 12, 0, offsetNormalMode2);
+                    if (chipModel.id_ == 137 && mapChip.GetFrame() > 0 && bodyListBits != 0) {
+                        this.DrawLayout(mapChip, bodyListBits, px, py, 12, 0, offsetNormalMode);
                     }
                     if (chipModel.id_ == 138) {
                         int specialSetting3 = building.specialSetting_;
-                        if (num21 != 0) {
-                            this.DrawLayout(mapChip, num21, num15, num16, 74, 0, offsetNormalMode2);
+                        if (bodyListBits != 0) {
+                            this.DrawLayout(mapChip, bodyListBits, px, py, 74, 0, offsetNormalMode);
                         }
-                        if (frontListBits6 != 0) {
+                        if (viewListBits != 0) {
                             int[][] array11 = null;
                             ItemData itemData7 = null;
                             if (specialSetting3 != -1) {
@@ -1124,81 +1124,81 @@ namespace form
                                 array11 = ChipModel.THEATER_DANCERS_PARAM[itemData7.data_[0][0]];
                             }
                             // x4 and y4 are the origin the dancer offsets are added to.
-                            int x4 = num15 + BOTTOM_INFO_BAR - 4 - GameForm.VIEW_Y;
-                            int y4 = num16 + MINI_SIZE_W - 42 + 2 + 8;
+                            int x4 = px + BOTTOM_INFO_BAR - 4 - GameForm.VIEW_Y;
+                            int y4 = py + MINI_SIZE_W - 42 + 2 + 8;
                             int num69 = 72;
                             int frame3 = 0;
                             // With no task or no show item, the curtains (set 75) are drawn closed
                             // at the chip origin.
-                            if (array5 == null || itemData7 == null) {
-                                this.DrawLayout(mapChip, frontListBits6, num15, num16, 76, 0, offsetNormalMode2);
-                                InsertGameObject(frontListBits6, 14, num15, mapChip.depth_ + 8001, 75, 0, num15, num16, offsetNormalMode2);
-                                InsertGameObject(frontListBits6, 14, num15, mapChip.depth_ + 8001, 75, 1, num15, num16, offsetNormalMode2);
-                            } else if (array5[0] < 20) {
-                                this.DrawLayout(mapChip, frontListBits6, num15, num16, 76, 0, offsetNormalMode2);
+                            if (task == null || itemData7 == null) {
+                                this.DrawLayout(mapChip, viewListBits, px, py, 76, 0, offsetNormalMode);
+                                InsertGameObject(viewListBits, 14, px, mapChip.depth_ + 8001, 75, 0, px, py, offsetNormalMode);
+                                InsertGameObject(viewListBits, 14, px, mapChip.depth_ + 8001, 75, 1, px, py, offsetNormalMode);
+                            } else if (task[0] < 20) {
+                                this.DrawLayout(mapChip, viewListBits, px, py, 76, 0, offsetNormalMode);
                                 num69 = 73;
                                 frame3 = 1;
                                 int num70 = 0;
-                                if (5 < array5[0]) {
+                                if (5 < task[0]) {
                                     // From timer 6 on, the curtains open 3 units per tick along
                                     // the 2:1 slope. For example, timer 9 moves each half 24 px
                                     // sideways and 12 px vertically.
-                                    num70 = (array5[0] - 5) * 3;
+                                    num70 = (task[0] - 5) * 3;
                                 }
-                                InsertGameObject(frontListBits6, 14, num15, mapChip.depth_ + 8001, 75, 0, num15 - num70 * 2, num16 - num70, offsetNormalMode2);
-                                InsertGameObject(frontListBits6, 14, num15, mapChip.depth_ + 8001, 75, 1, num15 + num70 * 2, num16 + num70, offsetNormalMode2);
-                            } else if (array5[0] > chipModel.useTime_ - 30) {
-                                if (array5[0] > chipModel.useTime_ - 10) {
-                                    this.DrawLayout(mapChip, frontListBits6, num15, num16, 76, 0, offsetNormalMode2);
+                                InsertGameObject(viewListBits, 14, px, mapChip.depth_ + 8001, 75, 0, px - num70 * 2, py - num70, offsetNormalMode);
+                                InsertGameObject(viewListBits, 14, px, mapChip.depth_ + 8001, 75, 1, px + num70 * 2, py + num70, offsetNormalMode);
+                            } else if (task[0] > chipModel.useTime_ - 30) {
+                                if (task[0] > chipModel.useTime_ - 10) {
+                                    this.DrawLayout(mapChip, viewListBits, px, py, 76, 0, offsetNormalMode);
                                 } else {
-                                    this.DrawLayout(mapChip, frontListBits6, num15, num16, 76, 1, offsetNormalMode2);
+                                    this.DrawLayout(mapChip, viewListBits, px, py, 76, 1, offsetNormalMode);
                                 }
                                 num69 = 73;
                                 frame3 = 1;
                                 int num71 = 18;
-                                if (array5[0] > chipModel.useTime_ - 20) {
+                                if (task[0] > chipModel.useTime_ - 20) {
                                     // In the last 20 ticks the gap shrinks by 3 per tick from 18
                                     // down to 0, so the curtains close again.
-                                    num71 = AppData.ClampMin(18 - (array5[0] - (chipModel.useTime_ - 20)) * 3, 0);
+                                    num71 = AppData.ClampMin(18 - (task[0] - (chipModel.useTime_ - 20)) * 3, 0);
                                 }
-                                InsertGameObject(frontListBits6, 14, num15, mapChip.depth_ + 8001, 75, 0, num15 - num71 * 2, num16 - num71, offsetNormalMode2);
-                                InsertGameObject(frontListBits6, 14, num15, mapChip.depth_ + 8001, 75, 1, num15 + num71 * 2, num16 + num71, offsetNormalMode2);
+                                InsertGameObject(viewListBits, 14, px, mapChip.depth_ + 8001, 75, 0, px - num71 * 2, py - num71, offsetNormalMode);
+                                InsertGameObject(viewListBits, 14, px, mapChip.depth_ + 8001, 75, 1, px + num71 * 2, py + num71, offsetNormalMode);
                             } else {
-                                this.DrawLayout(mapChip, frontListBits6, num15, num16, 76, 1, offsetNormalMode2);
+                                this.DrawLayout(mapChip, viewListBits, px, py, 76, 1, offsetNormalMode);
                                 num69 = 73;
-                                if (array11 != null && array5[0] >= 25) {
+                                if (array11 != null && task[0] >= 25) {
                                     // The dancer frame advances once every array11[0][0] ticks
                                     // from timer 25 and wraps at set 73's frame count. Row 0 of
                                     // the parameters is a header, so the dancers start at row 1.
-                                    frame3 = (array5[0] - 25) / array11[0][0] % apdat_.resGame_.seb[num69].GetMaxFrame();
+                                    frame3 = (task[0] - 25) / array11[0][0] % apdat_.resGame_.seb[num69].GetMaxFrame();
                                 }
                             }
                             if (array11 != null) {
                                 for (int num72 = 1; num72 < array11.Length; num72++) {
                                     int[] array12 = array11[num72];
-                                    InsertGameObject(frontListBits6, 13, array12[2], mapChip.depth_ + num72 * DLGID_TESTLIMIT, num69, frame3, x4 + array12[0], y4 + array12[1], offsetNormalMode2);
+                                    InsertGameObject(viewListBits, 13, array12[2], mapChip.depth_ + num72 * DLGID_TESTLIMIT, num69, frame3, x4 + array12[0], y4 + array12[1], offsetNormalMode);
                                 }
                             }
                         }
                     }
-                    if (chipModel.id_ == 30 && num21 != 0) {
-                        this.DrawLayout(mapChip, num21, num15, num16, 94, 0, offsetNormalMode2);
+                    if (chipModel.id_ == 30 && bodyListBits != 0) {
+                        this.DrawLayout(mapChip, bodyListBits, px, py, 94, 0, offsetNormalMode);
                     }
-                    if (chipModel.id_ == 128 && num21 != 0) {
+                    if (chipModel.id_ == 128 && bodyListBits != 0) {
                         // Save int 41 picks the frame. The position comes from elements 6 and 7 of
                         // sprite 0's data, shifted 7 px left.
-                        InsertGameObject(num21, 12, yi * DLGID_TESTLIMIT + xi, apdat_.GetSebDepth(mapChip, chipSeb, 0, 0), 0, apdat_.save_.ints[41], num15 + (int)chipSeb.GetSprite(0, 0)[6] - 7, num16 + (int)chipSeb.GetSprite(0, 0)[7], offsetNormalMode2);
+                        InsertGameObject(bodyListBits, 12, yi * DLGID_TESTLIMIT + xi, apdat_.GetSebDepth(mapChip, chipSeb, 0, 0), 0, apdat_.save_.ints[41], px + (int)chipSeb.GetSprite(0, 0)[6] - 7, py + (int)chipSeb.GetSprite(0, 0)[7], offsetNormalMode);
                     }
                     if (mapChip.groundModel_ == 126 && publicInDisp && apdat_.save_.ints[40] != -1) {
                         // Ground model 126 switches to frames 7 higher on alternating periods of
                         // save int 40 / DLGID_TESTLIMIT. Save int 40 == -1 turns this off.
                         int frame4 = (int)mapChip.groundFrame_ + apdat_.save_.ints[40] / DLGID_TESTLIMIT % 2 * 7;
-                        rect4 = apdat_.GetBRectSeb(this.GetChipSeb(apdat_.chipModels_[(int)mapChip.groundModel_]), num15, num16, frame4);
+                        rect = apdat_.GetBRectSeb(this.GetChipSeb(apdat_.chipModels_[(int)mapChip.groundModel_]), px, py, frame4);
                         // Uses a direct rectangle overlap test instead of list bits. With null
                         // frontClips nothing is drawn. The result sits 400000 in front of the
                         // chip's depth.
-                        if (frontClips != null && frontClips[0] <= rect4[0] + rect4[2] && frontClips[1] <= rect4[1] + rect4[3] && frontClips[0] + frontClips[2] >= rect4[0] && frontClips[1] + frontClips[3] >= rect4[1]) {
-                            apdat_.InsertGameObject(0, 3, -1, depth + 400000, apdat_.chipModels_[(int)mapChip.groundModel_].seb_, frame4, num15, num16, offsetNormalMode2);
+                        if (frontClips != null && frontClips[0] <= rect[0] + rect[2] && frontClips[1] <= rect[1] + rect[3] && frontClips[0] + frontClips[2] >= rect[0] && frontClips[1] + frontClips[3] >= rect[1]) {
+                            apdat_.InsertGameObject(0, 3, -1, depth + 400000, apdat_.chipModels_[(int)mapChip.groundModel_].seb_, frame4, px, py, offsetNormalMode);
                         }
                     }
                 }
