@@ -27,25 +27,25 @@ namespace form
             if (frontClips != null) {
                 // Converts the camera position into map-local pixels by removing the map's view
                 // origin and its offset. The bucket indices below are computed from this position.
-                int num8 = this.camX_ - map.viewX_ - mapOffset[0];
-                int num9 = this.camY_ - map.viewY_ - mapOffset[1];
-                // Buckets are 44 pixels wide (5*2*4+4) and 36 pixels tall. For example, num8 = 100
+                int camLocalX = this.camX_ - map.viewX_ - mapOffset[0];
+                int camLocalY = this.camY_ - map.viewY_ - mapOffset[1];
+                // Buckets are 44 pixels wide (5*2*4+4) and 36 pixels tall. For example, camLocalX = 100
                 // gives column 2. Clamping keeps the start and end indices inside bspList_ even
                 // when the camera is past the map edge.
-                int startX = AppData.Clamp(num8 / (5 * 2 * 4 + 4), 0, map.bspList_[0].Length - 1);
-                int startY = AppData.Clamp(num9 / 36, 0, map.bspList_.Length - 1);
-                int endX = AppData.Clamp((num8 + VIEW_W) / (5 * 2 * 4 + 4), 0, map.bspList_[0].Length - 1);
-                int endY = AppData.Clamp((num9 + VIEW_H) / 36, 0, map.bspList_.Length - 1);
+                int startX = AppData.Clamp(camLocalX / (5 * 2 * 4 + 4), 0, map.bspList_[0].Length - 1);
+                int startY = AppData.Clamp(camLocalY / 36, 0, map.bspList_.Length - 1);
+                int endX = AppData.Clamp((camLocalX + VIEW_W) / (5 * 2 * 4 + 4), 0, map.bspList_[0].Length - 1);
+                int endY = AppData.Clamp((camLocalY + VIEW_H) / 36, 0, map.bspList_.Length - 1);
                 // The count is restarted here, so drawMapChips_ is refilled from index 0 on every
                 // call.
                 this.drawMapChipCount_ = 0;
                 for (int i = startY; i <= endY; i++) {
                     for (int j = startX; j <= endX; j++) {
-                        Vector vector = map.bspList_[i][j];
+                        Vector bucket = map.bspList_[i][j];
                         // A chip larger than one bucket is listed in several buckets. The
                         // inserted_ flag makes sure each chip is added only once.
-                        for (int k = 0; k < vector.Size(); k++) {
-                            MapChip mapchip = (MapChip)vector.ElementAt(k);
+                        for (int k = 0; k < bucket.Size(); k++) {
+                            MapChip mapchip = (MapChip)bucket.ElementAt(k);
                             if (mapchip != null && !mapchip.inserted_) {
                                 this.drawMapChips_[this.drawMapChipCount_] = mapchip;
                                 this.drawMapChipCount_ += 1;
@@ -90,15 +90,14 @@ namespace form
                 // on it. Finished chips only; chips under construction are handled in the branch
                 // below.
                 if (!mapChip.IsConstructing() && (mapChip.viewFlag_ & 16) != 0) {
-                    int num17 = 4;
-                    int[] array2 = apdat_.GetBRectSeb(GetChipSeb(apdat_.chipModels_[(int)mapChip.groundModel_]), px, py, (int)mapChip.groundFrame_);
-                    int frontListBits3 = GetZListBits(frontClips, num17, array2);
-                    if (frontListBits3 != 0) {
+                    int[] groundRect = apdat_.GetBRectSeb(GetChipSeb(apdat_.chipModels_[(int)mapChip.groundModel_]), px, py, (int)mapChip.groundFrame_);
+                    int groundListBits = GetZListBits(frontClips, 4, groundRect);
+                    if (groundListBits != 0) {
                         // The ground depth is the map type's base plus the deck's base, minus
                         // DLGID_TESTLIMIT. This places all ground below every other object on the
                         // same deck. The sort key leads with the ground model id so that ties stay
                         // stable.
-                        InsertGameObject(frontListBits3, 10, (int)mapChip.groundModel_ * 10000 + mapChip.yi_ * DLGID_TESTLIMIT + mapChip.xi_, mapChip.map_.type_* 1000000000 + (int)mapChip.deck_* 50000000 - DLGID_TESTLIMIT, apdat_.chipModels_[(int)mapChip.groundModel_].seb_, (int)mapChip.groundFrame_, px, py, offsetNormalMode);
+                        InsertGameObject(groundListBits, 10, (int)mapChip.groundModel_ * 10000 + mapChip.yi_ * DLGID_TESTLIMIT + mapChip.xi_, mapChip.map_.type_* 1000000000 + (int)mapChip.deck_* 50000000 - DLGID_TESTLIMIT, apdat_.chipModels_[(int)mapChip.groundModel_].seb_, (int)mapChip.groundFrame_, px, py, offsetNormalMode);
                     }
                     // If neither view bit 2 nor bit 4 is set, the chip has nothing above its
                     // ground, and the rest of the work for it is skipped.
@@ -117,33 +116,33 @@ namespace form
                 int yi = mapChip.yi_;
                 if (mapChip.IsConstructing()) {
                     int buildFrame = mapChip.GetBuildFrame();
-                    int viewFlag = (int)mapChip.viewFlag_;
+                    int viewFlag = mapChip.viewFlag_;
                     // The construction frame is drawn into the list selected by bit 2 instead of
                     // bit 4.
                     if (BitUtil.Check(viewFlag, 4)) {
                         viewFlag = BitUtil.Off(viewFlag, 4) | 2;
                     }
-                    for (int m = 0; m < (int)chipModel.sizeHeight_; m++) {
-                        for (int n = 0; n < (int)chipModel.sizeWidth_; n++) {
+                    for (int m = 0; m < chipModel.sizeHeight_; m++) {
+                        for (int n = 0; n < chipModel.sizeWidth_; n++) {
                             // The parent chip is the bottom-right cell of its footprint. The row
                             // index is yi - (height-1) + m, so with height 3 the loop reads rows
                             // yi-2, yi-1 and yi.
-                            MapChip chip = mapChip.map_.deck_[(int)mapChip.deck_].mapchips_[mapChip.yi_ - ((int)chipModel.sizeHeight_ - 1) + m][mapChip.xi_ - ((int)chipModel.sizeWidth_ - 1) + n];
+                            MapChip chip = mapChip.map_.deck_[(int)mapChip.deck_].mapchips_[mapChip.yi_ - (chipModel.sizeHeight_ - 1) + m][mapChip.xi_ - (chipModel.sizeWidth_ - 1) + n];
                             // Each footprint cell uses its own screen position, so the scaffold
                             // tiles line up with the grid.
                             px = chip.drawX_ + drawXOffset;
                             py = chip.drawY_ + drawYOffset;
                             // Every construction cell uses chip model 8's sprite set, whatever
                             // model is being built. The frame comes from the build progress.
-                            int[] array3 = apdat_.GetBRectSeb(apdat_.resChip_.seb[apdat_.chipModels_[8].seb_], px, py, buildFrame);
-                            int frontListBits4 = GetZListBits(frontClips, viewFlag, array3);
-                            if (frontListBits4 != 0) {
-                                // num19 is 20000 * height * width. For a 2x2 model it is 80000, so
+                            int[] scaffoldRect = apdat_.GetBRectSeb(apdat_.resChip_.seb[apdat_.chipModels_[8].seb_], px, py, buildFrame);
+                            int scaffoldListBits = GetZListBits(frontClips, viewFlag, scaffoldRect);
+                            if (scaffoldListBits != 0) {
+                                // footprintDepth is 20000 * height * width. For a 2x2 model it is 80000, so
                                 // each footprint row adds 40000 to the depth. Later rows therefore
                                 // sort in front of earlier ones.
-                                int num19 = 40000 * (int)chipModel.sizeHeight_ * (int)chipModel.sizeWidth_ / 2;
-                                int depth2 = mapChip.depth_ + m * (num19 / (int)chipModel.sizeWidth_) + n * (num19 % (int)chipModel.sizeWidth_) / (int)chipModel.sizeWidth_;
-                                InsertGameObject(frontListBits4, 3, chipModel.id_ * 10000 + yi * DLGID_TESTLIMIT + xi, depth2, apdat_.chipModels_[8].seb_, buildFrame, px, py, offsetNormalMode);
+                                int footprintDepth = 40000 * chipModel.sizeHeight_ * chipModel.sizeWidth_ / 2;
+                                int cellDepth = mapChip.depth_ + m * (footprintDepth / chipModel.sizeWidth_) + n * (footprintDepth % chipModel.sizeWidth_) / chipModel.sizeWidth_;
+                                InsertGameObject(scaffoldListBits, 3, chipModel.id_ * 10000 + yi * DLGID_TESTLIMIT + xi, cellDepth, apdat_.chipModels_[8].seb_, buildFrame, px, py, offsetNormalMode);
                             }
                         }
                     }
@@ -151,7 +150,7 @@ namespace form
                     // Each row pairs a view-flag bit with an extra depth step. The row index
                     // doubles as the frame of resGame_ sprite set 49. Rows with step 1 are pushed
                     // one DLGID_TESTLIMIT deeper so they sort in front.
-                    int[][] array4 = new int[][]{new int[]
+                    int[][] flagSteps = new int[][]{new int[]
 					{
 						256,
 						0
@@ -168,12 +167,12 @@ namespace form
 						64,
 						1
 					}};
-                    for (int i = 0; i < array4.Length; i++) {
-                        if ((mapChip.viewFlag_ & (ushort)array4[i][0]) != 0) {
-                            int[] rect3 = apdat_.GetBRectSeb(apdat_.resGame_.seb[49], px, py, i);
-                            int frontListBits5 = GetZListBits(frontClips, 4, rect3);
-                            if (frontListBits5 != 0) {
-                                InsertGameObject(frontListBits5, 4, yi * DLGID_TESTLIMIT + xi, mapChip.depth_ + array4[i][1] * DLGID_TESTLIMIT, 49, i, px, py, offsetNormalMode);
+                    for (int i = 0; i < flagSteps.Length; i++) {
+                        if ((mapChip.viewFlag_ & (ushort)flagSteps[i][0]) != 0) {
+                            int[] pieceRect = apdat_.GetBRectSeb(apdat_.resGame_.seb[49], px, py, i);
+                            int pieceListBits = GetZListBits(frontClips, 4, pieceRect);
+                            if (pieceListBits != 0) {
+                                InsertGameObject(pieceListBits, 4, yi * DLGID_TESTLIMIT + xi, mapChip.depth_ + flagSteps[i][1] * DLGID_TESTLIMIT, 49, i, px, py, offsetNormalMode);
                             }
                         }
                     }
