@@ -215,8 +215,8 @@ namespace form
                     int viewListBits = GetZListBits(frontClips, BitUtil.Off(mapChip.viewFlag_, 4) | 2, rect);
                     // If neither list overlaps a clip, the body is skipped. The overlay blocks
                     // below still run, each checking its own bits.
-                    bool flag2 = bodyListBits != 0 || viewListBits != 0;
-                    if (flag2) {
+                    bool bodyVisible = bodyListBits != 0 || viewListBits != 0;
+                    if (bodyVisible) {
                         if (chipModel.type_ == 0) {
                             // data_[0] == 0 means a single sprite. Otherwise the model is split
                             // into layers 0 and 1 at two depths, so objects between them can sort
@@ -228,7 +228,7 @@ namespace form
                                 // Layer 1 is omitted when the cell one model-width to the left
                                 // holds model 115. That neighbour's index must stay inside the
                                 // row.
-                                if (mapChip.map_.deck_[(int)mapChip.deck_].mapchips_[(int)mapChip.yi_][(int)(mapChip.xi_ - chipModel.sizeWidth_)].GetModelId() != 115) {
+                                if (mapChip.map_.deck_[(int)mapChip.deck_].mapchips_[mapChip.yi_][mapChip.xi_ - chipModel.sizeWidth_].GetModelId() != 115) {
                                     InsertGameObjectLayer(bodyListBits, 3, chipModel.id_ * 10000 + yi * DLGID_TESTLIMIT + xi, depth + DLGID_TESTLIMIT, chipModel.seb_, frameNo, px, py, offsetNormalMode, 1);
                                 }
                             }
@@ -258,7 +258,7 @@ namespace form
                                 // a frame already remapped is not matched again, because all
                                 // target numbers lie outside the source set.
                                 if (chipModel.id_ == 108 && apdat_.CheckNightTime() && apdat_.save_.ints[68] == 1) {
-                                    int num22 = frameNo;
+                                    int sourceFrame = frameNo;
                                     if (frameNo == 7) {
                                         frameNo = 29;
                                     }
@@ -309,7 +309,7 @@ namespace form
                                     }
                                     // When a remap happened, the night offset is cleared. The
                                     // remapped frame is then drawn with offset 0.
-                                    if (num22 != frameNo) {
+                                    if (sourceFrame != frameNo) {
                                         offsetNormalMode = 0;
                                     }
                                 }
@@ -318,15 +318,15 @@ namespace form
                                 // neighbour is deeper, so the layer covers it. Needs yi >= 1 and a
                                 // cell to the right.
                                 if (chipModel.id_ == 108 && frameNo == 23) {
-                                    MapChip mapchip2 = mapChip.map_.deck_[(int)mapChip.deck_].mapchips_[mapChip.yi_ - 1][mapChip.xi_ + 1];
-                                    if (mapChip.depth_ < mapchip2.depth_) {
-                                        InsertGameObjectLayer(bodyListBits, 3, chipModel.id_ * 10000 + yi * DLGID_TESTLIMIT + xi, mapchip2.depth_ + DLGID_TESTLIMIT, chipModel.seb_, frameNo, px, py, offsetNormalMode, 1);
+                                    MapChip upperRight = mapChip.map_.deck_[(int)mapChip.deck_].mapchips_[mapChip.yi_ - 1][mapChip.xi_ + 1];
+                                    if (mapChip.depth_ < upperRight.depth_) {
+                                        InsertGameObjectLayer(bodyListBits, 3, chipModel.id_ * 10000 + yi * DLGID_TESTLIMIT + xi, upperRight.depth_ + DLGID_TESTLIMIT, chipModel.seb_, frameNo, px, py, offsetNormalMode, 1);
                                     }
                                 }
                                 // Flagged models on outdoor cells, and models 45 and 61, use the
                                 // chip's own view-flag list instead of the body list.
-                                bool flag6 = ((chipModel.flag_ & 16777216) != 0 && mapChip.CheckOutdoor()) || chipModel.id_ == 45 || chipModel.id_ == 61;
-                                InsertGameObject((flag6 ? viewListBits : bodyListBits), 3, chipModel.id_ * 10000 + yi * DLGID_TESTLIMIT + xi, depth, chipModel.seb_, frameNo, px, py, offsetNormalMode);
+                                bool useViewList = ((chipModel.flag_ & 16777216) != 0 && mapChip.CheckOutdoor()) || chipModel.id_ == 45 || chipModel.id_ == 61;
+                                InsertGameObject((useViewList ? viewListBits : bodyListBits), 3, chipModel.id_ * 10000 + yi * DLGID_TESTLIMIT + xi, depth, chipModel.seb_, frameNo, px, py, offsetNormalMode);
                             }
                         }
                     }
