@@ -358,32 +358,32 @@ namespace form
                     // is on or the chip's deck equals save int 37. The overlay is drawn on the
                     // right-hand neighbour's cell.
                     if (chipModel.id_ == 1 && mapChip.GetFrame() % 2 == 0 && (publicInDisp || (int)mapChip.deck_ == apdat_.save_.ints[37])) {
-                        int frontListBits7 = GetZListBits(frontClips, 4, rect);
-                        if (frontListBits7 != 0) {
-                            MapChip chip2 = mapChip.map_.deck_[(int)mapChip.deck_].mapchips_[(int)mapChip.yi_][(int)(mapChip.xi_ + 1)];
-                            int num24 = chip2.drawX_ + drawXOffset;
-                            int num25 = chip2.drawY_ + drawYOffset;
+                        int overlayListBits = GetZListBits(frontClips, 4, rect);
+                        if (overlayListBits != 0) {
+                            MapChip rightChip = mapChip.map_.deck_[(int)mapChip.deck_].mapchips_[mapChip.yi_][mapChip.xi_ + 1];
+                            int rightX = rightChip.drawX_ + drawXOffset;
+                            int rightY = rightChip.drawY_ + drawYOffset;
                             // Reads the deck below (deck_ - 1), which needs deck_ >= 1. Model 117
                             // below selects frame 2 of sprite set 48; anything else selects frame
                             // 1.
-                            MapChip mapchip3 = mapChip.map_.deck_[(int)(mapChip.deck_ - 1)].mapchips_[(int)mapChip.yi_][(int)(mapChip.xi_ + 1)];
-                            if (mapchip3.GetModelId() == 117) {
-                                this.DrawLayout(chip2, frontListBits7, num24, num25, 48, 2, offsetNormalMode);
+                            MapChip belowChip = mapChip.map_.deck_[mapChip.deck_ - 1].mapchips_[mapChip.yi_][mapChip.xi_ + 1];
+                            if (belowChip.GetModelId() == 117) {
+                                this.DrawLayout(rightChip, overlayListBits, rightX, rightY, 48, 2, offsetNormalMode);
                             } else {
-                                this.DrawLayout(chip2, frontListBits7, num24, num25, 48, 1, offsetNormalMode);
+                                this.DrawLayout(rightChip, overlayListBits, rightX, rightY, 48, 1, offsetNormalMode);
                             }
                         }
                     }
                     if (chipModel.id_ == 110 && viewListBits != 0) {
-                        bool flag7 = false;
+                        bool occupied = false;
                         // Scans every human on the map for one standing on this cell and deck. The
                         // cost grows with the population on each chip of this model.
-                        for (int num26 = 0; num26 < mapChip.map_.allHumans_.Size(); num26++) {
-                            Human human = (Human)mapChip.map_.allHumans_.ElementAt(num26);
+                        for (int humanIndex = 0; humanIndex < mapChip.map_.allHumans_.Size(); humanIndex++) {
+                            Human human = (Human)mapChip.map_.allHumans_.ElementAt(humanIndex);
                             if (human.deck_ == mapChip.deck_) {
                                 int[] cellLocation = mapChip.map_.GetCellLocation((int)human.x_, (int)human.y_);
                                 if (mapChip.xi_ == cellLocation[0] && mapChip.yi_ == cellLocation[1]) {
-                                    flag7 = true;
+                                    occupied = true;
                                     break;
                                 }
                             }
@@ -393,23 +393,23 @@ namespace form
                         if (mapChip.GetFrame() == 1) {
                             spno = MINI_SIZE_W;
                         }
-                        int num27 = 0;
+                        int nightShift = 0;
                         // At night with save int 68 == 1, all frames shift by 4 into the night
                         // range. The drawing then uses the normal variant offset.
                         if (apdat_.CheckNightTime() && apdat_.save_.ints[68] == 1) {
-                            num27 = 4;
+                            nightShift = 4;
                             offsetNormalMode = 0;
                         }
-                        if (flag7) {
-                            InsertGameObject(viewListBits, 4, yi * DLGID_TESTLIMIT + xi, apdat_.GetSebDepth(mapChip, apdat_.resGame_.seb[spno], 1, 0), spno, num27 + 1, px, py, offsetNormalMode);
-                            InsertGameObject(viewListBits, 4, yi * DLGID_TESTLIMIT + xi, apdat_.GetSebDepth(mapChip, apdat_.resGame_.seb[spno], 2, 0), spno, num27 + 2, px, py, offsetNormalMode);
+                        if (occupied) {
+                            InsertGameObject(viewListBits, 4, yi * DLGID_TESTLIMIT + xi, apdat_.GetSebDepth(mapChip, apdat_.resGame_.seb[spno], 1, 0), spno, nightShift + 1, px, py, offsetNormalMode);
+                            InsertGameObject(viewListBits, 4, yi * DLGID_TESTLIMIT + xi, apdat_.GetSebDepth(mapChip, apdat_.resGame_.seb[spno], 2, 0), spno, nightShift + 2, px, py, offsetNormalMode);
                             // The third occupied part is drawn only on decks numbered below save
                             // int 37.
                             if ((int)mapChip.deck_ < apdat_.save_.ints[37]) {
-                                InsertGameObject(viewListBits, 4, yi * DLGID_TESTLIMIT + xi, apdat_.GetSebDepth(mapChip, apdat_.resGame_.seb[spno], 3, 0), spno, num27 + 3, px, py, offsetNormalMode);
+                                InsertGameObject(viewListBits, 4, yi * DLGID_TESTLIMIT + xi, apdat_.GetSebDepth(mapChip, apdat_.resGame_.seb[spno], 3, 0), spno, nightShift + 3, px, py, offsetNormalMode);
                             }
                         } else {
-                            InsertGameObject(viewListBits, 4, yi * DLGID_TESTLIMIT + xi, apdat_.GetSebDepth(mapChip, apdat_.resGame_.seb[spno], 0, 0), spno, num27, px, py, offsetNormalMode);
+                            InsertGameObject(viewListBits, 4, yi * DLGID_TESTLIMIT + xi, apdat_.GetSebDepth(mapChip, apdat_.resGame_.seb[spno], 0, 0), spno, nightShift, px, py, offsetNormalMode);
                         }
                     }
                     // Only frame 0 of model 115 gets the two set-51 pieces, and only on decks
@@ -417,36 +417,36 @@ namespace form
                     if (chipModel.id_ == 115 && bodyListBits != 0 && mapChip.GetFrame() == 0 && (int)mapChip.deck_ < apdat_.save_.ints[37]) {
                         int x = px + 4;
                         int y = py + 2;
-                        int num28 = 0;
+                        int nightShift = 0;
                         if (apdat_.CheckNightTime() && apdat_.save_.ints[68] == 1) {
-                            num28 = 2;
+                            nightShift = 2;
                             offsetNormalMode = 0;
                         }
-                        InsertGameObject(bodyListBits, 4, yi * DLGID_TESTLIMIT + xi, apdat_.GetSebDepth(mapChip, apdat_.resGame_.seb[51], 0, 0) - 40000, 51, num28, x, y, offsetNormalMode);
+                        InsertGameObject(bodyListBits, 4, yi * DLGID_TESTLIMIT + xi, apdat_.GetSebDepth(mapChip, apdat_.resGame_.seb[51], 0, 0) - 40000, 51, nightShift, x, y, offsetNormalMode);
                         // The second piece is the first one shifted by (BOTTOM_INFO_BAR,
                         // -MINI_SIZE_W). The extra -11 passed to GetSebDepth adjusts its depth for
                         // that shift.
-                        InsertGameObject(bodyListBits, 4, yi * DLGID_TESTLIMIT + xi, apdat_.GetSebDepth(mapChip, apdat_.resGame_.seb[51], 0, 0, -11) - 40000, 51, num28, x + BOTTOM_INFO_BAR, y - MINI_SIZE_W, offsetNormalMode);
+                        InsertGameObject(bodyListBits, 4, yi * DLGID_TESTLIMIT + xi, apdat_.GetSebDepth(mapChip, apdat_.resGame_.seb[51], 0, 0, -11) - 40000, 51, nightShift, x + BOTTOM_INFO_BAR, y - MINI_SIZE_W, offsetNormalMode);
                     }
                     if (chipModel.id_ == 77) {
                         if (bodyListBits != 0) {
                             this.DrawLayout(mapChip, bodyListBits, px, py, 54, 0, offsetNormalMode);
                         }
                         if (viewListBits != 0) {
-                            int num29 = building.GetQuality();
+                            int quality = building.GetQuality();
                             // Quality picks one of three sets: 90, 91 or 92. For example, quality
                             // 170 gives 170/80 = 2, which selects set 92. The clamp caps larger
                             // values at 92.
-                            this.DrawLayout(mapChip, viewListBits, px, py, 90 + AppData.Clamp(num29 / 80, 0, 2), 0, offsetNormalMode);
+                            this.DrawLayout(mapChip, viewListBits, px, py, 90 + AppData.Clamp(quality / 80, 0, 2), 0, offsetNormalMode);
                             int X = px;
                             int Y = py;
                             if (task != null) {
-                                int num30 = 3;
-                                // Until 8 ticks before the task ends, num30 toggles between frames
+                                int workerFrame = 3;
+                                // Until 8 ticks before the task ends, workerFrame toggles between frames
                                 // 1 and 2 every 2 ticks. For example, timer 6 gives 1 + 3%2 = 2.
                                 // In the last 8 ticks it stays at 3.
                                 if (timer < task[1] - 8) {
-                                    num30 = 1 + timer / 2 % 2;
+                                    workerFrame = 1 + timer / 2 % 2;
                                 }
                                 // Task direction 0 or 1 moves the worker sprite. Any other value
                                 // keeps it at the chip origin.
@@ -457,7 +457,7 @@ namespace form
                                     X = px - 4;
                                     Y = py + 2;
                                 }
-                                this.DrawLayout(mapChip, viewListBits, X, Y, 29, num30, offsetNormalMode);
+                                this.DrawLayout(mapChip, viewListBits, X, Y, 29, workerFrame, offsetNormalMode);
                             } else {
                                 this.DrawLayout(mapChip, viewListBits, X, Y, 29, 0, offsetNormalMode);
                             }
@@ -469,19 +469,19 @@ namespace form
                             }
                             // One entry per node in nodeTable_[0]. nodeArgs_ must have at least
                             // that many entries. An empty entry, or an item of -1, draws nothing.
-                            for (int num31 = 0; num31 < chipModel.nodeTable_[0].Length; num31++) {
-                                if (building.nodeArgs_[num31].Length != 0) {
-                                    int num32 = building.nodeArgs_[num31][0];
-                                    int num33 = building.nodeArgs_[num31][1];
-                                    if (num32 != -1) {
-                                        ItemData itemData2 = apdat_.itemData_[num32];
-                                        X = px + chipModel.nodeTable_[0][num31][2] - 7;
-                                        Y = py + chipModel.nodeTable_[0][num31][3] - 9;
+                            for (int nodeIndex = 0; nodeIndex < chipModel.nodeTable_[0].Length; nodeIndex++) {
+                                if (building.nodeArgs_[nodeIndex].Length != 0) {
+                                    int itemId = building.nodeArgs_[nodeIndex][0];
+                                    int arg1 = building.nodeArgs_[nodeIndex][1];
+                                    if (itemId != -1) {
+                                        ItemData nodeItem = apdat_.itemData_[itemId];
+                                        X = px + chipModel.nodeTable_[0][nodeIndex][2] - 7;
+                                        Y = py + chipModel.nodeTable_[0][nodeIndex][3] - 9;
                                         // The depth is taken from the item's own screen row,
                                         // converted back to local coordinates by removing
                                         // drawYOffset, so items sort against people on that row.
                                         // Argument 1 selects frame 0, any other value frame 1.
-                                        InsertGameObject(viewListBits, 15, itemData2.data_[0][0], mapChip.GetDepth(mapChip.ScreenToLocalY(Y - drawYOffset)), 0, (num33 == 1) ? 0 : 1, X, Y, offsetNormalMode);
+                                        InsertGameObject(viewListBits, 15, nodeItem.data_[0][0], mapChip.GetDepth(mapChip.ScreenToLocalY(Y - drawYOffset)), 0, (arg1 == 1) ? 0 : 1, X, Y, offsetNormalMode);
                                     }
                                 }
                             }
@@ -495,17 +495,17 @@ namespace form
                             int X = px;
                             int Y = py;
                             if (task != null) {
-                                int num34;
+                                int frame;
                                 // The timer picks frame 1 only between 5 and 14. All other values
                                 // give frame 0.
                                 if (task[0] < 5) {
-                                    num34 = 0;
+                                    frame = 0;
                                 } else if (task[0] < 15) {
-                                    num34 = 1;
+                                    frame = 1;
                                 } else if (task[0] < 20) {
-                                    num34 = 0;
+                                    frame = 0;
                                 } else {
-                                    num34 = 0;
+                                    frame = 0;
                                 }
                                 if (task[2] == 0) {
                                     X = px - 10;
@@ -514,7 +514,7 @@ namespace form
                                     X = px + 4;
                                     Y = py + 2;
                                 }
-                                this.DrawLayout(mapChip, viewListBits, X, Y, 117, num34, offsetNormalMode);
+                                this.DrawLayout(mapChip, viewListBits, X, Y, 117, frame, offsetNormalMode);
                             } else {
                                 this.DrawLayout(mapChip, viewListBits, X, Y, 117, 0, offsetNormalMode);
                             }
@@ -523,31 +523,31 @@ namespace form
                             // The other layout always shows it, with the frame chosen by the
                             // argument.
                             if (GameForm.Jp()) {
-                                for (int num35 = 0; num35 < chipModel.nodeTable_[0].Length; num35++) {
-                                    if (building.nodeArgs_[num35].Length != 0) {
-                                        int num36 = building.nodeArgs_[num35][0];
-                                        int num37 = building.nodeArgs_[num35][1];
-                                        if (num36 != -1) {
-                                            ItemData itemData3 = apdat_.itemData_[num36];
-                                            X = px + chipModel.nodeTable_[0][num35][2] + 10 + 2;
-                                            Y = py + chipModel.nodeTable_[0][num35][3] - 5 + 1;
+                                for (int nodeIndex = 0; nodeIndex < chipModel.nodeTable_[0].Length; nodeIndex++) {
+                                    if (building.nodeArgs_[nodeIndex].Length != 0) {
+                                        int itemId = building.nodeArgs_[nodeIndex][0];
+                                        int arg1 = building.nodeArgs_[nodeIndex][1];
+                                        if (itemId != -1) {
+                                            ItemData nodeItem = apdat_.itemData_[itemId];
+                                            X = px + chipModel.nodeTable_[0][nodeIndex][2] + 10 + 2;
+                                            Y = py + chipModel.nodeTable_[0][nodeIndex][3] - 5 + 1;
                                             InsertGameObject(viewListBits, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(Y - drawYOffset) - 1), 118, 0, X, Y - 4, offsetNormalMode);
-                                            if (num37 == 1) {
-                                                InsertGameObject(viewListBits, 15, itemData3.data_[0][0], mapChip.GetDepth(mapChip.ScreenToLocalY(Y - drawYOffset)), 0, 0, X, Y - 4, offsetNormalMode);
+                                            if (arg1 == 1) {
+                                                InsertGameObject(viewListBits, 15, nodeItem.data_[0][0], mapChip.GetDepth(mapChip.ScreenToLocalY(Y - drawYOffset)), 0, 0, X, Y - 4, offsetNormalMode);
                                             }
                                         }
                                     }
                                 }
                             } else {
-                                for (int num35 = 0; num35 < chipModel.nodeTable_[0].Length; num35++) {
-                                    if (building.nodeArgs_[num35].Length != 0) {
-                                        int num36 = building.nodeArgs_[num35][0];
-                                        int num37 = building.nodeArgs_[num35][1];
-                                        if (num36 != -1) {
-                                            ItemData itemData4 = apdat_.itemData_[num36];
-                                            X = px + chipModel.nodeTable_[0][num35][2] + 10;
-                                            Y = py + chipModel.nodeTable_[0][num35][3] - 5;
-                                            InsertGameObject(viewListBits, 15, itemData4.data_[0][0], mapChip.GetDepth(mapChip.ScreenToLocalY(Y - drawYOffset)), 0, (num37 == 1) ? 0 : 1, X + 1, Y - 4, offsetNormalMode);
+                                for (int nodeIndex = 0; nodeIndex < chipModel.nodeTable_[0].Length; nodeIndex++) {
+                                    if (building.nodeArgs_[nodeIndex].Length != 0) {
+                                        int itemId = building.nodeArgs_[nodeIndex][0];
+                                        int arg1 = building.nodeArgs_[nodeIndex][1];
+                                        if (itemId != -1) {
+                                            ItemData nodeItem = apdat_.itemData_[itemId];
+                                            X = px + chipModel.nodeTable_[0][nodeIndex][2] + 10;
+                                            Y = py + chipModel.nodeTable_[0][nodeIndex][3] - 5;
+                                            InsertGameObject(viewListBits, 15, nodeItem.data_[0][0], mapChip.GetDepth(mapChip.ScreenToLocalY(Y - drawYOffset)), 0, (arg1 == 1) ? 0 : 1, X + 1, Y - 4, offsetNormalMode);
                                         }
                                     }
                                 }
@@ -555,37 +555,37 @@ namespace form
                         }
                     }
                     if (chipModel.id_ == 53 && viewListBits != 0) {
-                        for (int num38 = 0; num38 < chipModel.nodeTable_[0].Length; num38++) {
-                            if (building.nodeArgs_[num38].Length != 0) {
-                                int[] array6 = building.nodeArgs_[num38];
-                                int num39 = array6[0];
-                                int num40 = array6[1];
-                                int x = px + chipModel.nodeTable_[0][num38][2];
-                                int y = py + chipModel.nodeTable_[0][num38][3];
+                        for (int nodeIndex = 0; nodeIndex < chipModel.nodeTable_[0].Length; nodeIndex++) {
+                            if (building.nodeArgs_[nodeIndex].Length != 0) {
+                                int[] nodeArgs = building.nodeArgs_[nodeIndex];
+                                int lift = nodeArgs[0];
+                                int slide = nodeArgs[1];
+                                int x = px + chipModel.nodeTable_[0][nodeIndex][2];
+                                int y = py + chipModel.nodeTable_[0][nodeIndex][3];
                                 // The base offset moves 8 px right. Argument 1 is in thousandths
                                 // and moves along the slope at 2:1. For example, 3000 moves the
                                 // sprite 6 px right and 3 px up.
                                 x += 8;
                                 y += 0;
-                                x += num40 * 2 / 1000;
-                                y -= num40 * 1 / 1000;
+                                x += slide * 2 / 1000;
+                                y -= slide * 1 / 1000;
                                 InsertGameObject(viewListBits, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(y - drawYOffset - 2)), 115, 1, x, y, offsetNormalMode);
                                 // Argument 0, also in thousandths, lifts the upper part above its
                                 // base. The base is sorted 2 px lower on screen so it stays
                                 // behind.
-                                y -= num39 / 1000;
+                                y -= lift / 1000;
                                 InsertGameObject(viewListBits, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(y - drawYOffset)), 115, 0, x, y, offsetNormalMode);
                             }
                         }
                     }
                     if (chipModel.id_ == 31 && viewListBits != 0) {
-                        for (int num38 = 0; num38 < chipModel.nodeTable_[0].Length; num38++) {
-                            if (building.nodeArgs_[num38].Length != 0) {
-                                int[] array7 = building.nodeArgs_[num38];
-                                int num41 = array7[0];
-                                int num42 = array7[1];
-                                int num43 = array7[2];
-                                int num44 = array7[6];
+                        for (int nodeIndex = 0; nodeIndex < chipModel.nodeTable_[0].Length; nodeIndex++) {
+                            if (building.nodeArgs_[nodeIndex].Length != 0) {
+                                int[] nodeArgs = building.nodeArgs_[nodeIndex];
+                                int num41 = nodeArgs[0];
+                                int lift = nodeArgs[1];
+                                int num43 = nodeArgs[2];
+                                int num44 = nodeArgs[6];
                                 // Direction 1 mirrors both offsets. Element 6 is the node index
                                 // used for the position.
                                 if (num44 == 1) {
@@ -599,129 +599,129 @@ namespace form
                                 x = x + num41 * 2 / 1000 - num43 * 2 / 1000;
                                 y = y - num41 * 1 / 1000 - num43 * 1 / 1000;
                                 InsertGameObject(viewListBits, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(y - drawYOffset - 2)), 115, 1, x, y, offsetNormalMode);
-                                y -= num42 / 1000;
+                                y -= lift / 1000;
                                 InsertGameObject(viewListBits, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(y - drawYOffset)), 115, 0, x, y, offsetNormalMode);
                             }
                         }
                     }
                     if (chipModel.id_ == 16 && viewListBits != 0) {
                         this.DrawLayout(mapChip, viewListBits, px, py, 53, 0, offsetNormalMode);
-                        int num45 = px + 12;
-                        int num46 = py - 8;
+                        int x = px + 12;
+                        int y = py - 8;
                         if (task != null) {
-                            int num47 = 0;
-                            ItemData itemData5 = apdat_.itemData_[task[3]];
+                            int stage = 0;
+                            ItemData taskItem = apdat_.itemData_[task[3]];
                             // Category 4 items use data_[0][0] with three display stages. Other
                             // items use data_[0][1] with their own stage table.
-                            if (itemData5.category_ == 4) {
+                            if (taskItem.category_ == 4) {
                                 if (timer < 5) {
-                                    num47 = 0;
+                                    stage = 0;
                                 } else if (timer < 15) {
-                                    num47 = 1;
+                                    stage = 1;
                                 } else if (timer < 19) {
-                                    num47 = 2;
+                                    stage = 2;
                                 } else {
-                                    num47 = 3;
+                                    stage = 3;
                                 }
                                 if (task[2] == 0) {
-                                    num45 += 2;
-                                    num46 += -1;
+                                    x += 2;
+                                    y += -1;
                                 } else if (task[2] == 1) {
-                                    num45 += -8;
-                                    num46 += 5;
+                                    x += -8;
+                                    y += 5;
                                 }
                                 // Stage 0 shows the item only once the timer reaches 2.
-                                if (num47 == 0 && 2 <= timer) {
-                                    InsertGameObject(viewListBits, 15, itemData5.data_[0][0], mapChip.GetDepth(mapChip.ScreenToLocalY(num46 - drawYOffset)) + DLGID_TESTLIMIT, 0, 0, num45 - 9 + 1, num46 - 9, offsetNormalMode);
+                                if (stage == 0 && 2 <= timer) {
+                                    InsertGameObject(viewListBits, 15, taskItem.data_[0][0], mapChip.GetDepth(mapChip.ScreenToLocalY(y - drawYOffset)) + DLGID_TESTLIMIT, 0, 0, x - 9 + 1, y - 9, offsetNormalMode);
                                 }
-                                if (num47 == 1) {
-                                    InsertGameObject(viewListBits, 15, itemData5.data_[0][0], mapChip.GetDepth(mapChip.ScreenToLocalY(num46 - drawYOffset)) + DLGID_TESTLIMIT, 0, 0, num45 - 9 + 1, num46 - 10, offsetNormalMode);
+                                if (stage == 1) {
+                                    InsertGameObject(viewListBits, 15, taskItem.data_[0][0], mapChip.GetDepth(mapChip.ScreenToLocalY(y - drawYOffset)) + DLGID_TESTLIMIT, 0, 0, x - 9 + 1, y - 10, offsetNormalMode);
                                 }
-                                if (num47 == 2) {
-                                    int num48 = 0;
+                                if (stage == 2) {
+                                    int step = 0;
                                     if (timer == 16) {
-                                        num48 = 1;
+                                        step = 1;
                                     }
                                     if (timer == 17) {
-                                        num48 = 2;
+                                        step = 2;
                                     }
                                     if (timer >= 18) {
-                                        num48 = 3;
+                                        step = 3;
                                     }
                                     // Stage 2 slides the item 2 px right and 1 px down per tick:
                                     // timers 16, 17 and 18+ give steps 1 to 3.
-                                    int num49 = num45 + 2 * num48 + MINI_SIZE_W;
-                                    int num50 = num46 + 1 * num48 - 6;
-                                    int num51 = mapChip.GetDepth(mapChip.ScreenToLocalY(num50 - drawYOffset));
+                                    int slideX = x + 2 * step + MINI_SIZE_W;
+                                    int slideY = y + 1 * step - 6;
+                                    int itemDepth = mapChip.GetDepth(mapChip.ScreenToLocalY(slideY - drawYOffset));
                                     if (task[2] == 0) {
                                         // 16003 and 12002 are the same per-mille to depth
                                         // conversion used below: 2000 and 1500 times 40000/4999.
-                                        num51 += 16003;
+                                        itemDepth += 16003;
                                     } else {
-                                        num51 += 12002;
+                                        itemDepth += 12002;
                                     }
-                                    InsertGameObject(viewListBits, 4, 0, num51, 89, 0, num49, num50, offsetNormalMode);
-                                    InsertGameObject(viewListBits, 15, itemData5.data_[0][0], num51 + DLGID_TESTLIMIT, 0, 0, num49 + 1, num50, offsetNormalMode);
+                                    InsertGameObject(viewListBits, 4, 0, itemDepth, 89, 0, slideX, slideY, offsetNormalMode);
+                                    InsertGameObject(viewListBits, 15, taskItem.data_[0][0], itemDepth + DLGID_TESTLIMIT, 0, 0, slideX + 1, slideY, offsetNormalMode);
                                 }
                             } else {
                                 if (timer < 5) {
-                                    num47 = 0;
+                                    stage = 0;
                                 } else if (timer < 10) {
-                                    num47 = 1;
+                                    stage = 1;
                                 } else if (timer < 13) {
-                                    num47 = 3;
+                                    stage = 3;
                                 } else if (timer < 15) {
-                                    num47 = 4;
+                                    stage = 4;
                                 } else if (timer < BOTTOM_INFO_BAR) {
-                                    num47 = 5;
+                                    stage = 5;
                                 } else {
-                                    num47 = 3;
+                                    stage = 3;
                                 }
-                                num46 += 2;
+                                y += 2;
                                 if (task[2] == 0) {
-                                    num45 += 6;
-                                    num46 += -3;
+                                    x += 6;
+                                    y += -3;
                                 } else if (task[2] == 1) {
-                                    num45 += -5;
-                                    num46 += 6;
+                                    x += -5;
+                                    y += 6;
                                 }
                                 // The item floats 500 plus DLGID_TESTLIMIT in front of the row it
                                 // sits on, so it covers the sprite at the same position.
-                                int num51 = mapChip.GetDepth(mapChip.ScreenToLocalY(num46 - drawYOffset)) + 500 + DLGID_TESTLIMIT;
-                                if (num47 == 0 && 2 <= timer) {
-                                    InsertGameObject(viewListBits, 15, itemData5.data_[0][1], num51, 0, 0, num45 - 9 + 1, num46 - 9, offsetNormalMode);
+                                int itemDepth = mapChip.GetDepth(mapChip.ScreenToLocalY(y - drawYOffset)) + 500 + DLGID_TESTLIMIT;
+                                if (stage == 0 && 2 <= timer) {
+                                    InsertGameObject(viewListBits, 15, taskItem.data_[0][1], itemDepth, 0, 0, x - 9 + 1, y - 9, offsetNormalMode);
                                 }
-                                if (num47 == 1) {
-                                    InsertGameObject(viewListBits, 15, itemData5.data_[0][1], num51, 0, 0, num45 - 9 + 1, num46 - 10, offsetNormalMode);
+                                if (stage == 1) {
+                                    InsertGameObject(viewListBits, 15, taskItem.data_[0][1], itemDepth, 0, 0, x - 9 + 1, y - 10, offsetNormalMode);
                                 }
-                                if (num47 == 3) {
-                                    InsertGameObject(viewListBits, 15, itemData5.data_[0][1], num51, 0, 1, num45 + 8, num46 - 8, offsetNormalMode);
+                                if (stage == 3) {
+                                    InsertGameObject(viewListBits, 15, taskItem.data_[0][1], itemDepth, 0, 1, x + 8, y - 8, offsetNormalMode);
                                 }
-                                if (num47 == 4) {
-                                    InsertGameObject(viewListBits, 15, itemData5.data_[0][1], num51, 0, 2, num45 + 8, num46 - 9, offsetNormalMode);
+                                if (stage == 4) {
+                                    InsertGameObject(viewListBits, 15, taskItem.data_[0][1], itemDepth, 0, 2, x + 8, y - 9, offsetNormalMode);
                                 }
-                                if (num47 == 5) {
-                                    InsertGameObject(viewListBits, 15, itemData5.data_[0][1], num51, 0, 2, num45 + 8, num46 - 10, offsetNormalMode);
+                                if (stage == 5) {
+                                    InsertGameObject(viewListBits, 15, taskItem.data_[0][1], itemDepth, 0, 2, x + 8, y - 10, offsetNormalMode);
                                 }
                             }
-                            InsertGameObject(viewListBits, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(num46 - drawYOffset)), 88, num47, num45, num46, offsetNormalMode);
+                            InsertGameObject(viewListBits, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(y - drawYOffset)), 88, stage, x, y, offsetNormalMode);
                         } else {
-                            InsertGameObject(viewListBits, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(num46 - drawYOffset)), 88, 0, num45, num46, offsetNormalMode);
+                            InsertGameObject(viewListBits, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(y - drawYOffset)), 88, 0, x, y, offsetNormalMode);
                         }
-                        for (int num35 = 0; num35 < chipModel.nodeTable_[0].Length; num35++) {
-                            if (building.nodeArgs_[num35].Length != 0) {
-                                int num36 = building.nodeArgs_[num35][0];
-                                int num37 = building.nodeArgs_[num35][1];
-                                if (num36 != -1) {
-                                    ItemData itemData6 = apdat_.itemData_[num36];
-                                    num45 = px + chipModel.nodeTable_[0][num35][2] + chipModel.nodeTable_[0][num35][5];
-                                    num46 = py + chipModel.nodeTable_[0][num35][3] + chipModel.nodeTable_[0][num35][6];
+                        for (int nodeIndex = 0; nodeIndex < chipModel.nodeTable_[0].Length; nodeIndex++) {
+                            if (building.nodeArgs_[nodeIndex].Length != 0) {
+                                int itemId = building.nodeArgs_[nodeIndex][0];
+                                int arg1 = building.nodeArgs_[nodeIndex][1];
+                                if (itemId != -1) {
+                                    ItemData nodeItem = apdat_.itemData_[itemId];
+                                    x = px + chipModel.nodeTable_[0][nodeIndex][2] + chipModel.nodeTable_[0][nodeIndex][5];
+                                    y = py + chipModel.nodeTable_[0][nodeIndex][3] + chipModel.nodeTable_[0][nodeIndex][6];
                                     int spdepth = 0;
                                     if (chipModel.id_ == 16) {
                                         // Each row holds an x offset, a y offset and a depth in
                                         // thousandths. Category-5 items use rows 2 and 3, so node
                                         // indices must stay below 2.
-                                        int[][] array8 = new int[][]{new int[]{-10, -1, 2000}, new int[]
+                                        int[][] nodeOffsets = new int[][]{new int[]{-10, -1, 2000}, new int[]
 										{
 											10,
 											-1 - 9,
@@ -732,25 +732,25 @@ namespace form
 											-8,
 											1000
 										}};
-                                        int[] array9 = array8[num35];
-                                        if (itemData6.category_ == 5) {
-                                            array9 = array8[2 + num35];
+                                        int[] nodeOffset = nodeOffsets[nodeIndex];
+                                        if (nodeItem.category_ == 5) {
+                                            nodeOffset = nodeOffsets[2 + nodeIndex];
                                         }
-                                        num45 += array9[0];
-                                        num46 += array9[1];
+                                        x += nodeOffset[0];
+                                        y += nodeOffset[1];
                                         // The thousandths are scaled by 40000/4999. For example,
                                         // 2000 gives 16003 and 1000 gives 8001, which are
                                         // fractions of one 40000 row.
-                                        spdepth = mapChip.GetDepth(mapChip.ScreenToLocalY(num46 - drawYOffset)) + array9[2] * 40000 / 4999;
+                                        spdepth = mapChip.GetDepth(mapChip.ScreenToLocalY(y - drawYOffset)) + nodeOffset[2] * 40000 / 4999;
                                     } else if (chipModel.id_ == 77) {
-                                        spdepth = mapChip.GetDepth(mapChip.ScreenToLocalY(num46 - drawYOffset));
+                                        spdepth = mapChip.GetDepth(mapChip.ScreenToLocalY(y - drawYOffset));
                                     }
                                     // Category-4 items get a set-89 sprite one DLGID_TESTLIMIT
                                     // behind them.
-                                    if (itemData6.category_ == 4) {
-                                        InsertGameObject(viewListBits, 4, 0, spdepth - DLGID_TESTLIMIT, 89, 0, num45, num46, offsetNormalMode);
+                                    if (nodeItem.category_ == 4) {
+                                        InsertGameObject(viewListBits, 4, 0, spdepth - DLGID_TESTLIMIT, 89, 0, x, y, offsetNormalMode);
                                     }
-                                    InsertGameObject(viewListBits, 15, itemData6.data_[0][0], spdepth, 0, (num37 == 1) ? 0 : 1, num45 + 1, num46, offsetNormalMode);
+                                    InsertGameObject(viewListBits, 15, nodeItem.data_[0][0], spdepth, 0, (arg1 == 1) ? 0 : 1, x + 1, y, offsetNormalMode);
                                 }
                             }
                         }
