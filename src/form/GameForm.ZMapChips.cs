@@ -766,42 +766,42 @@ namespace form
                                 task = (int[])building.task_.FirstElement();
                                 timer = task[0];
                             }
-                            int num52 = px + 17;
-                            int num53 = py - 16;
+                            int x = px + 17;
+                            int y = py - 16;
                             if (task == null || timer < 2) {
-                                InsertGameObject(viewListBits, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(num53 - drawYOffset)), 83, 0, num52, num53, offsetNormalMode);
+                                InsertGameObject(viewListBits, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(y - drawYOffset)), 83, 0, x, y, offsetNormalMode);
                             } else if (timer < 10) {
-                                InsertGameObject(viewListBits, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(num53 - drawYOffset)), 83, 3, num52, num53, offsetNormalMode);
+                                InsertGameObject(viewListBits, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(y - drawYOffset)), 83, 3, x, y, offsetNormalMode);
                             } else if (timer < 15) {
-                                InsertGameObject(viewListBits, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(num53 - drawYOffset)), 83, 0, num52, num53, offsetNormalMode);
+                                InsertGameObject(viewListBits, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(y - drawYOffset)), 83, 0, x, y, offsetNormalMode);
                             } else if (timer < 30) {
                                 // Between timer values 15 and 29 the frame toggles between 1 and 2
                                 // every 3 ticks. For example, timer 21 gives 1 + 7%2 = 2.
-                                InsertGameObject(viewListBits, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(num53 - drawYOffset)), 83, 1 + timer / 3 % 2, num52, num53, offsetNormalMode);
+                                InsertGameObject(viewListBits, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(y - drawYOffset)), 83, 1 + timer / 3 % 2, x, y, offsetNormalMode);
                             } else if (timer < 35) {
-                                InsertGameObject(viewListBits, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(num53 - drawYOffset)), 83, 0, num52, num53, offsetNormalMode);
+                                InsertGameObject(viewListBits, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(y - drawYOffset)), 83, 0, x, y, offsetNormalMode);
                             } else if (timer < 42) {
-                                int num54 = mapChip.GetDepth(mapChip.ScreenToLocalY(num53 - drawYOffset));
-                                InsertGameObject(viewListBits, 4, 0, num54, 83, 3, num52, num53, offsetNormalMode);
+                                int baseDepth = mapChip.GetDepth(mapChip.ScreenToLocalY(y - drawYOffset));
+                                InsertGameObject(viewListBits, 4, 0, baseDepth, 83, 3, x, y, offsetNormalMode);
                                 // Set 84 is placed 500 in front of the base and offset by (7, -4).
-                                InsertGameObject(viewListBits, 4, 0, num54 + 500, 84, 0, num52 + 7, num53 - 4, offsetNormalMode);
+                                InsertGameObject(viewListBits, 4, 0, baseDepth + 500, 84, 0, x + 7, y - 4, offsetNormalMode);
                             } else if (timer < 47) {
-                                InsertGameObject(viewListBits, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(num53 - drawYOffset)), 83, 0, num52, num53, offsetNormalMode);
+                                InsertGameObject(viewListBits, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(y - drawYOffset)), 83, 0, x, y, offsetNormalMode);
                             } else {
-                                InsertGameObject(viewListBits, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(num53 - drawYOffset)), 83, 4, num52, num53, offsetNormalMode);
+                                InsertGameObject(viewListBits, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(y - drawYOffset)), 83, 4, x, y, offsetNormalMode);
                             }
                         }
                     }
                     if (chipModel.id_ == 133 && viewListBits != 0) {
-                        int num55 = 0;
+                        int frame = 0;
                         if (building.GetTaskSize() > 0) {
                             task = (int[])building.task_.FirstElement();
                             timer = task[0];
                             // Set 52 alternates frames 1 and 2 every 6 ticks. Without a task it
                             // stays at 0.
-                            num55 = 1 + timer / 6 % 2;
+                            frame = 1 + timer / 6 % 2;
                         }
-                        this.DrawLayout(mapChip, viewListBits, px, py, 52, num55, offsetNormalMode);
+                        this.DrawLayout(mapChip, viewListBits, px, py, 52, frame, offsetNormalMode);
                     }
                     if (chipModel.id_ == 58 && viewListBits != 0) {
                         int frame = 0;
@@ -822,14 +822,14 @@ namespace form
                             // every 3 ticks, holds at 0, toggles every 2 ticks, then holds at 1
                             // until the end. At or past the end it stays 0.
                             if (10 <= timer) {
-                                int num57 = task[1];
-                                if (timer < num57 - 21) {
+                                int endTime = task[1];
+                                if (timer < endTime - 21) {
                                     frame = ((timer - 10) / 3 + 1) % 2;
-                                } else if (timer < num57 - 18) {
+                                } else if (timer < endTime - 18) {
                                     frame = 0;
-                                } else if (timer < num57 - 9) {
-                                    frame = ((timer - (num57 - 18)) / 2 + 1) % 2;
-                                } else if (timer < num57) {
+                                } else if (timer < endTime - 9) {
+                                    frame = ((timer - (endTime - 18)) / 2 + 1) % 2;
+                                } else if (timer < endTime) {
                                     frame = 1;
                                 }
                             }
@@ -845,30 +845,30 @@ namespace form
                             int x = px;
                             int y = py;
                             if (task != null) {
-                                int num58;
+                                int frame;
                                 // Frames follow timer bands: 0-4 gives 1, 5-9 gives 2, 10-14 gives
                                 // 1, and 15 or more gives 0.
                                 if (task[0] < 5) {
-                                    num58 = 1;
+                                    frame = 1;
                                 } else if (task[0] < 10) {
-                                    num58 = 2;
+                                    frame = 2;
                                 } else if (task[0] < 15) {
-                                    num58 = 1;
+                                    frame = 1;
                                 } else {
-                                    num58 = 0;
+                                    frame = 0;
                                 }
-                                this.DrawLayout(mapChip, viewListBits, px, py, 112, num58, offsetNormalMode);
+                                this.DrawLayout(mapChip, viewListBits, px, py, 112, frame, offsetNormalMode);
                             } else {
                                 this.DrawLayout(mapChip, viewListBits, px, py, 112, 0, offsetNormalMode);
                             }
                             // A set-119 marker is drawn for every node holding an item, one row in
                             // front.
-                            for (int num59 = 0; num59 < chipModel.nodeTable_[0].Length; num59++) {
-                                if (building.nodeArgs_[num59].Length != 0) {
-                                    int num60 = building.nodeArgs_[num59][0];
-                                    if (num60 != -1) {
-                                        x = px + chipModel.nodeTable_[0][num59][2] + 14 - 4;
-                                        y = py + chipModel.nodeTable_[0][num59][3] - 7 - 2;
+                            for (int nodeIndex = 0; nodeIndex < chipModel.nodeTable_[0].Length; nodeIndex++) {
+                                if (building.nodeArgs_[nodeIndex].Length != 0) {
+                                    int itemId = building.nodeArgs_[nodeIndex][0];
+                                    if (itemId != -1) {
+                                        x = px + chipModel.nodeTable_[0][nodeIndex][2] + 14 - 4;
+                                        y = py + chipModel.nodeTable_[0][nodeIndex][3] - 7 - 2;
                                         InsertGameObject(viewListBits, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(y - drawYOffset) - 1), 119, 0, x, y - 4, offsetNormalMode);
                                     }
                                 }
@@ -879,60 +879,60 @@ namespace form
                         int x = px;
                         int y = py;
                         if (task != null) {
-                            int num61;
+                            int frame;
                             // Eleven timer bands map onto frames 1 to 10 of set 114. The
                             // thresholds must stay in ascending order for the else-if chain.
                             if (task[0] < 10) {
-                                num61 = 1;
+                                frame = 1;
                             } else if (task[0] < 20) {
-                                num61 = 2;
+                                frame = 2;
                             } else if (task[0] < BOTTOM_INFO_BAR) {
-                                num61 = 3;
+                                frame = 3;
                             } else if (task[0] < VIEW_Y) {
-                                num61 = 4;
+                                frame = 4;
                             } else if (task[0] < 26) {
-                                num61 = 5;
+                                frame = 5;
                             } else if (task[0] < 28) {
-                                num61 = 6;
+                                frame = 6;
                             } else if (task[0] < 30) {
-                                num61 = 7;
+                                frame = 7;
                             } else if (task[0] < 32) {
-                                num61 = 8;
+                                frame = 8;
                             } else if (task[0] < 34) {
-                                num61 = 9;
+                                frame = 9;
                             } else {
-                                num61 = 10;
+                                frame = 10;
                             }
-                            this.DrawLayout(mapChip, viewListBits, px, py, 114, num61, offsetNormalMode);
+                            this.DrawLayout(mapChip, viewListBits, px, py, 114, frame, offsetNormalMode);
                             // From timer 34 on, element 3 is used as an angle. It sweeps set 121
                             // around an ellipse 8 px wide and 3 px tall.
                             if (34 <= task[0]) {
-                                float num62 = FastMath.Sin(task[3]);
-                                float num63 = FastMath.Cos(task[3]);
-                                int x2 = px + 9 + apdat_.RoundFloat(num62 * 8f);
-                                int y2 = py - 5 - apdat_.RoundFloat(num63 * 3f);
-                                InsertGameObject(viewListBits, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(y2 - drawYOffset)), 121, 0, x2, y2 - 4, offsetNormalMode);
+                                float sin = FastMath.Sin(task[3]);
+                                float cos = FastMath.Cos(task[3]);
+                                int sweepX = px + 9 + apdat_.RoundFloat(sin * 8f);
+                                int sweepY = py - 5 - apdat_.RoundFloat(cos * 3f);
+                                InsertGameObject(viewListBits, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(sweepY - drawYOffset)), 121, 0, sweepX, sweepY - 4, offsetNormalMode);
                             }
-                            num61 = 0;
+                            frame = 0;
                             if (10 <= task[0]) {
                                 // From timer 10 on, set 113 alternates between frames 1 and 2,
                                 // depending on element 4 divided by DLGID_TESTLIMIT.
-                                num61 = 1 + task[4] / DLGID_TESTLIMIT % 2;
+                                frame = 1 + task[4] / DLGID_TESTLIMIT % 2;
                             }
-                            this.DrawLayout(mapChip, viewListBits, px, py, 113, num61, offsetNormalMode);
+                            this.DrawLayout(mapChip, viewListBits, px, py, 113, frame, offsetNormalMode);
                         } else {
                             this.DrawLayout(mapChip, viewListBits, px, py, 113, 0, offsetNormalMode);
                             this.DrawLayout(mapChip, viewListBits, px, py, 114, 0, offsetNormalMode);
                         }
-                        for (int num59 = 0; num59 < chipModel.nodeTable_[0].Length; num59++) {
-                            if (building.nodeArgs_[num59].Length != 0) {
-                                int num60 = building.nodeArgs_[num59][0];
-                                int num64 = building.nodeArgs_[num59][1];
+                        for (int nodeIndex = 0; nodeIndex < chipModel.nodeTable_[0].Length; nodeIndex++) {
+                            if (building.nodeArgs_[nodeIndex].Length != 0) {
+                                int itemId = building.nodeArgs_[nodeIndex][0];
+                                int arg1 = building.nodeArgs_[nodeIndex][1];
                                 // Set 120 is drawn only for nodes whose item is set and whose
                                 // second argument is not 0.
-                                if (num60 != -1 && num64 != 0) {
-                                    x = px + chipModel.nodeTable_[0][num59][2] - 16 + 8 - 3;
-                                    y = py + chipModel.nodeTable_[0][num59][3] - 8 - 3;
+                                if (itemId != -1 && arg1 != 0) {
+                                    x = px + chipModel.nodeTable_[0][nodeIndex][2] - 16 + 8 - 3;
+                                    y = py + chipModel.nodeTable_[0][nodeIndex][3] - 8 - 3;
                                     InsertGameObject(viewListBits, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(y - drawYOffset) - 1), 120, 0, x, y - 4, offsetNormalMode);
                                 }
                             }
@@ -949,8 +949,8 @@ namespace form
                             this.DrawLayout(mapChip, bodyListBits, px, py, 79, 0, offsetNormalMode);
                         }
                         if (viewListBits != 0) {
-                            int num65 = px;
-                            int num66 = py;
+                            int x = px;
+                            int y = py;
                             if (building.GetTaskSize() > 0) {
                                 task = (int[])building.task_.FirstElement();
                                 timer = task[0];
@@ -958,51 +958,51 @@ namespace form
                             // Without a task, or before timer 5, the idle pose is drawn at (+20,
                             // +10).
                             if (task == null || timer < 5) {
-                                num65 += 20;
-                                num66 += 10;
-                                InsertGameObject(viewListBits, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(num66 - drawYOffset)), 80, 0, num65, num66, offsetNormalMode);
+                                x += 20;
+                                y += 10;
+                                InsertGameObject(viewListBits, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(y - drawYOffset)), 80, 0, x, y, offsetNormalMode);
                             } else {
                                 // After timer 5 the pose changes every 5 ticks over a cycle of 8.
                                 // For example, timer 27 gives 22/5 = 4, so frame 3 is drawn at the
                                 // second position.
                                 timer = (timer - 5) / 5 % 8;
                                 if (timer < 4) {
-                                    num65 += 10;
-                                    num66 += -1;
-                                    InsertGameObject(viewListBits, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(num66 - drawYOffset)), 80, 1 + timer % 2, num65, num66, offsetNormalMode);
+                                    x += 10;
+                                    y += -1;
+                                    InsertGameObject(viewListBits, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(y - drawYOffset)), 80, 1 + timer % 2, x, y, offsetNormalMode);
                                 } else {
-                                    num65 += 6;
-                                    num66 += 8;
-                                    InsertGameObject(viewListBits, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(num66 - drawYOffset)), 80, 3 + timer % 2, num65, num66, offsetNormalMode);
+                                    x += 6;
+                                    y += 8;
+                                    InsertGameObject(viewListBits, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(y - drawYOffset)), 80, 3 + timer % 2, x, y, offsetNormalMode);
                                 }
                             }
                         }
                     }
                     if (chipModel.id_ == 65 && viewListBits != 0) {
                         Human nodeHuman = apdat_.GetNodeHuman(building, 0);
-                        int num67 = 0;
+                        int humanFrame = 0;
                         // The node human's state 3 picks frame 1. Characters 14 and 15 use frames
                         // 2 and 3 of set 20.
                         if (nodeHuman != null && nodeHuman.state_ == 3) {
-                            num67 = 1;
+                            humanFrame = 1;
                             if (nodeHuman.characterIndex_ == 14) {
-                                num67 = 2;
+                                humanFrame = 2;
                             }
                             if (nodeHuman.characterIndex_ == 15) {
-                                num67 = 3;
+                                humanFrame = 3;
                             }
                         }
-                        this.DrawLayout(mapChip, viewListBits, px, py, 20, num67, offsetNormalMode);
-                        int num65 = px;
-                        int num66 = py;
+                        this.DrawLayout(mapChip, viewListBits, px, py, 20, humanFrame, offsetNormalMode);
+                        int x = px;
+                        int y = py;
                         if (building.GetTaskSize() > 0) {
                             task = (int[])building.task_.FirstElement();
                             timer = task[0];
                         }
-                        int spno2 = 0;
+                        int frame = 0;
                         if (task == null || timer < 5) {
-                            num65 += 48;
-                            num66 = num66;
+                            x += 48;
+                            y = y;
                         } else {
                             // After timer 5 the step changes every 6 ticks. For example, timer 35
                             // gives 30/6 = 5, so frame 4 is drawn at (+21, +3). Step 12 and above
@@ -1010,57 +1010,57 @@ namespace form
                             timer -= 5;
                             timer /= 6;
                             if (timer < 4) {
-                                num65 += 48;
-                                num66 = num66;
-                                spno2 = 1 + timer % 2;
+                                x += 48;
+                                y = y;
+                                frame = 1 + timer % 2;
                             } else if (timer < 8) {
-                                num65 += 21;
-                                num66 += 3;
-                                spno2 = 3 + timer % 2;
+                                x += 21;
+                                y += 3;
+                                frame = 3 + timer % 2;
                             } else if (timer < 12) {
-                                num65 += 20;
-                                num66 += 13;
-                                spno2 = 5 + timer % 2;
+                                x += 20;
+                                y += 13;
+                                frame = 5 + timer % 2;
                             } else {
-                                num65 += 48;
-                                num66 = num66;
+                                x += 48;
+                                y = y;
                             }
                         }
-                        InsertGameObject(viewListBits, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(num66 - drawYOffset)), 21, spno2, num65, num66, offsetNormalMode);
+                        InsertGameObject(viewListBits, 4, 0, mapChip.GetDepth(mapChip.ScreenToLocalY(y - drawYOffset)), 21, frame, x, y, offsetNormalMode);
                     }
                     if (chipModel.type_ == 0 && viewListBits != 0) {
                         // Type-0 rooms draw their decoration from set 55 + data_[0] and their bed
                         // parts from set 59 + data_[0]. data_[0] must index BEDS and TRUNK_POS.
                         this.DrawLayout(mapChip, viewListBits, px, py, 55 + chipModel.data_[0], 0, offsetNormalMode, 1);
                         int[][] bed = ChipModel.BEDS[chipModel.data_[0]];
-                        int num68 = 59 + chipModel.data_[0];
-                        for (int num69 = 0; num69 < bed.Length; num69++) {
+                        int bedSet = 59 + chipModel.data_[0];
+                        for (int bedIndex = 0; bedIndex < bed.Length; bedIndex++) {
                             frameNo = 0;
                             if (building.humans_.Size() > 0) {
-                                Human human2 = (Human)building.humans_.FirstElement();
-                                if (human2.state_ == 5) {
+                                Human guest = (Human)building.humans_.FirstElement();
+                                if (guest.state_ == 5) {
                                     // While the first guest is in state 5, every bed part toggles
                                     // between frames 1 and 2 every 16 ticks of visitTime_.
-                                    frameNo = 1 + human2.visitTime_ / 16 % 2;
+                                    frameNo = 1 + guest.visitTime_ / 16 % 2;
                                 }
                             }
                             // The beds sit 1100 in front of the room, so they are drawn over the
                             // room's back layer.
-                            InsertGameObjectLayer(viewListBits, 4, yi * DLGID_TESTLIMIT + xi, mapChip.depth_ + 1100, num68, frameNo, px + bed[num69][0], py + bed[num69][1], offsetNormalMode, 1);
+                            InsertGameObjectLayer(viewListBits, 4, yi * DLGID_TESTLIMIT + xi, mapChip.depth_ + 1100, bedSet, frameNo, px + bed[bedIndex][0], py + bed[bedIndex][1], offsetNormalMode, 1);
                         }
-                        bool flag8 = false;
-                        Vector vector4 = building.humans_;
-                        for (int j = 0; j < vector4.Size(); j++) {
-                            Human human = (Human)vector4.ElementAt(j);
+                        bool showTrunk = false;
+                        Vector guests = building.humans_;
+                        for (int j = 0; j < guests.Size(); j++) {
+                            Human human = (Human)guests.ElementAt(j);
                             // If any guest lacks flag 256, set 71 is drawn at the room's trunk
                             // position.
                             if (!human.Check(256)) {
-                                flag8 = true;
+                                showTrunk = true;
                             }
                         }
-                        if (flag8) {
-                            int[] array10 = Human.TRUNK_POS[chipModel.data_[0]];
-                            InsertGameObjectLayer(viewListBits, 4, yi * DLGID_TESTLIMIT + xi, apdat_.GetSebDepth(mapChip, apdat_.resGame_.seb[71], 0, 0, array10[1]) - DLGID_TESTLIMIT, 71, 0, px + array10[0], py + array10[1], offsetNormalMode, 1);
+                        if (showTrunk) {
+                            int[] trunkPos = Human.TRUNK_POS[chipModel.data_[0]];
+                            InsertGameObjectLayer(viewListBits, 4, yi * DLGID_TESTLIMIT + xi, apdat_.GetSebDepth(mapChip, apdat_.resGame_.seb[71], 0, 0, trunkPos[1]) - DLGID_TESTLIMIT, 71, 0, px + trunkPos[0], py + trunkPos[1], offsetNormalMode, 1);
                         }
                         // In scene mode the guest indicators are skipped, and so is every later
                         // block for this chip.
@@ -1070,34 +1070,34 @@ namespace form
                         // int.MaxValue in checkInFrame_ means no check-in animation. Any smaller
                         // value is used as the frame of set 40.
                         if (building.checkInFrame_ < int.MaxValue) {
-                            int x3 = px;
-                            int y3 = py - MINI_SIZE_W;
+                            int markX = px;
+                            int markY = py - MINI_SIZE_W;
                             if (chipModel.id_ == 2) {
-                                x3 += BOTTOM_INFO_BAR;
-                                y3 += MINI_SIZE_W;
+                                markX += BOTTOM_INFO_BAR;
+                                markY += MINI_SIZE_W;
                             }
                             if (chipModel.id_ == 28) {
-                                x3 += 33;
-                                y3 += 5;
+                                markX += 33;
+                                markY += 5;
                             }
                             if (chipModel.id_ == 46) {
-                                x3 += BOTTOM_INFO_BAR;
-                                y3 = y3;
+                                markX += BOTTOM_INFO_BAR;
+                                markY = markY;
                             }
                             int checkInFrame = building.checkInFrame_;
                             // Over the first (max frame - 10) frames, the marker eases 15 px
                             // upward. The final argument 50 is passed on to Easing.
-                            y3 = Graph.Easing(y3, y3 - 15, apdat_.resGame_.seb[40].GetMaxFrame() - 10, checkInFrame, 50);
-                            InsertGameObject(viewListBits, 4, yi * DLGID_TESTLIMIT + xi, mapChip.depth_ + 40000, 40, checkInFrame, x3, y3);
+                            markY = Graph.Easing(markY, markY - 15, apdat_.resGame_.seb[40].GetMaxFrame() - 10, checkInFrame, 50);
+                            InsertGameObject(viewListBits, 4, yi * DLGID_TESTLIMIT + xi, mapChip.depth_ + 40000, 40, checkInFrame, markX, markY);
                         }
                         if (building.inviteInvestId_ != -1) {
-                            int spno3 = py - 25;
+                            int iconY = py - 25;
                             // The icon is raised 1 px for part of each 30-tick cycle, making it
                             // bob.
                             if (this.loopCounter_ % 30 < VIEW_Y) {
-                                spno3--;
+                                iconY--;
                             }
-                            InsertGameObject(viewListBits, 5, yi * DLGID_TESTLIMIT + xi, mapChip.depth_ + 40000 - 1000, 86, 0, px + BOTTOM_INFO_BAR, spno3);
+                            InsertGameObject(viewListBits, 5, yi * DLGID_TESTLIMIT + xi, mapChip.depth_ + 40000 - 1000, 86, 0, px + BOTTOM_INFO_BAR, iconY);
                         }
                     }
                     if (chipModel.id_ == 143 && bodyListBits != 0) {
@@ -1111,71 +1111,71 @@ namespace form
                         this.DrawLayout(mapChip, bodyListBits, px, py, 12, 0, offsetNormalMode);
                     }
                     if (chipModel.id_ == 138) {
-                        int specialSetting3 = building.specialSetting_;
+                        int specialSetting = building.specialSetting_;
                         if (bodyListBits != 0) {
                             this.DrawLayout(mapChip, bodyListBits, px, py, 74, 0, offsetNormalMode);
                         }
                         if (viewListBits != 0) {
-                            int[][] array11 = null;
-                            ItemData itemData7 = null;
-                            if (specialSetting3 != -1) {
-                                itemData7 = apdat_.itemData_[specialSetting3];
-                                array11 = ChipModel.THEATER_DANCERS_PARAM[itemData7.data_[0][0]];
+                            int[][] dancerParams = null;
+                            ItemData showItem = null;
+                            if (specialSetting != -1) {
+                                showItem = apdat_.itemData_[specialSetting];
+                                dancerParams = ChipModel.THEATER_DANCERS_PARAM[showItem.data_[0][0]];
                             }
-                            // x4 and y4 are the origin the dancer offsets are added to.
-                            int x4 = px + BOTTOM_INFO_BAR - 4 - GameForm.VIEW_Y;
-                            int y4 = py + MINI_SIZE_W - 42 + 2 + 8;
-                            int num69 = 72;
-                            int frame3 = 0;
+                            // originX and originY are the origin the dancer offsets are added to.
+                            int originX = px + BOTTOM_INFO_BAR - 4 - GameForm.VIEW_Y;
+                            int originY = py + MINI_SIZE_W - 42 + 2 + 8;
+                            int dancerSet = 72;
+                            int dancerFrame = 0;
                             // With no task or no show item, the curtains (set 75) are drawn closed
                             // at the chip origin.
-                            if (task == null || itemData7 == null) {
+                            if (task == null || showItem == null) {
                                 this.DrawLayout(mapChip, viewListBits, px, py, 76, 0, offsetNormalMode);
                                 InsertGameObject(viewListBits, 14, px, mapChip.depth_ + 8001, 75, 0, px, py, offsetNormalMode);
                                 InsertGameObject(viewListBits, 14, px, mapChip.depth_ + 8001, 75, 1, px, py, offsetNormalMode);
                             } else if (task[0] < 20) {
                                 this.DrawLayout(mapChip, viewListBits, px, py, 76, 0, offsetNormalMode);
-                                num69 = 73;
-                                frame3 = 1;
-                                int num70 = 0;
+                                dancerSet = 73;
+                                dancerFrame = 1;
+                                int gap = 0;
                                 if (5 < task[0]) {
                                     // From timer 6 on, the curtains open 3 units per tick along
                                     // the 2:1 slope. For example, timer 9 moves each half 24 px
                                     // sideways and 12 px vertically.
-                                    num70 = (task[0] - 5) * 3;
+                                    gap = (task[0] - 5) * 3;
                                 }
-                                InsertGameObject(viewListBits, 14, px, mapChip.depth_ + 8001, 75, 0, px - num70 * 2, py - num70, offsetNormalMode);
-                                InsertGameObject(viewListBits, 14, px, mapChip.depth_ + 8001, 75, 1, px + num70 * 2, py + num70, offsetNormalMode);
+                                InsertGameObject(viewListBits, 14, px, mapChip.depth_ + 8001, 75, 0, px - gap * 2, py - gap, offsetNormalMode);
+                                InsertGameObject(viewListBits, 14, px, mapChip.depth_ + 8001, 75, 1, px + gap * 2, py + gap, offsetNormalMode);
                             } else if (task[0] > chipModel.useTime_ - 30) {
                                 if (task[0] > chipModel.useTime_ - 10) {
                                     this.DrawLayout(mapChip, viewListBits, px, py, 76, 0, offsetNormalMode);
                                 } else {
                                     this.DrawLayout(mapChip, viewListBits, px, py, 76, 1, offsetNormalMode);
                                 }
-                                num69 = 73;
-                                frame3 = 1;
-                                int num71 = 18;
+                                dancerSet = 73;
+                                dancerFrame = 1;
+                                int gap = 18;
                                 if (task[0] > chipModel.useTime_ - 20) {
                                     // In the last 20 ticks the gap shrinks by 3 per tick from 18
                                     // down to 0, so the curtains close again.
-                                    num71 = AppData.ClampMin(18 - (task[0] - (chipModel.useTime_ - 20)) * 3, 0);
+                                    gap = AppData.ClampMin(18 - (task[0] - (chipModel.useTime_ - 20)) * 3, 0);
                                 }
-                                InsertGameObject(viewListBits, 14, px, mapChip.depth_ + 8001, 75, 0, px - num71 * 2, py - num71, offsetNormalMode);
-                                InsertGameObject(viewListBits, 14, px, mapChip.depth_ + 8001, 75, 1, px + num71 * 2, py + num71, offsetNormalMode);
+                                InsertGameObject(viewListBits, 14, px, mapChip.depth_ + 8001, 75, 0, px - gap * 2, py - gap, offsetNormalMode);
+                                InsertGameObject(viewListBits, 14, px, mapChip.depth_ + 8001, 75, 1, px + gap * 2, py + gap, offsetNormalMode);
                             } else {
                                 this.DrawLayout(mapChip, viewListBits, px, py, 76, 1, offsetNormalMode);
-                                num69 = 73;
-                                if (array11 != null && task[0] >= 25) {
-                                    // The dancer frame advances once every array11[0][0] ticks
+                                dancerSet = 73;
+                                if (dancerParams != null && task[0] >= 25) {
+                                    // The dancer frame advances once every dancerParams[0][0] ticks
                                     // from timer 25 and wraps at set 73's frame count. Row 0 of
                                     // the parameters is a header, so the dancers start at row 1.
-                                    frame3 = (task[0] - 25) / array11[0][0] % apdat_.resGame_.seb[num69].GetMaxFrame();
+                                    dancerFrame = (task[0] - 25) / dancerParams[0][0] % apdat_.resGame_.seb[dancerSet].GetMaxFrame();
                                 }
                             }
-                            if (array11 != null) {
-                                for (int num72 = 1; num72 < array11.Length; num72++) {
-                                    int[] array12 = array11[num72];
-                                    InsertGameObject(viewListBits, 13, array12[2], mapChip.depth_ + num72 * DLGID_TESTLIMIT, num69, frame3, x4 + array12[0], y4 + array12[1], offsetNormalMode);
+                            if (dancerParams != null) {
+                                for (int row = 1; row < dancerParams.Length; row++) {
+                                    int[] dancer = dancerParams[row];
+                                    InsertGameObject(viewListBits, 13, dancer[2], mapChip.depth_ + row * DLGID_TESTLIMIT, dancerSet, dancerFrame, originX + dancer[0], originY + dancer[1], offsetNormalMode);
                                 }
                             }
                         }
@@ -1186,18 +1186,18 @@ namespace form
                     if (chipModel.id_ == 128 && bodyListBits != 0) {
                         // Save int 41 picks the frame. The position comes from elements 6 and 7 of
                         // sprite 0's data, shifted 7 px left.
-                        InsertGameObject(bodyListBits, 12, yi * DLGID_TESTLIMIT + xi, apdat_.GetSebDepth(mapChip, chipSeb, 0, 0), 0, apdat_.save_.ints[41], px + (int)chipSeb.GetSprite(0, 0)[6] - 7, py + (int)chipSeb.GetSprite(0, 0)[7], offsetNormalMode);
+                        InsertGameObject(bodyListBits, 12, yi * DLGID_TESTLIMIT + xi, apdat_.GetSebDepth(mapChip, chipSeb, 0, 0), 0, apdat_.save_.ints[41], px + chipSeb.GetSprite(0, 0)[6] - 7, py + chipSeb.GetSprite(0, 0)[7], offsetNormalMode);
                     }
                     if (mapChip.groundModel_ == 126 && publicInDisp && apdat_.save_.ints[40] != -1) {
                         // Ground model 126 switches to frames 7 higher on alternating periods of
                         // save int 40 / DLGID_TESTLIMIT. Save int 40 == -1 turns this off.
-                        int frame4 = (int)mapChip.groundFrame_ + apdat_.save_.ints[40] / DLGID_TESTLIMIT % 2 * 7;
-                        rect = apdat_.GetBRectSeb(this.GetChipSeb(apdat_.chipModels_[(int)mapChip.groundModel_]), px, py, frame4);
+                        int groundFrame = (int)mapChip.groundFrame_ + apdat_.save_.ints[40] / DLGID_TESTLIMIT % 2 * 7;
+                        rect = apdat_.GetBRectSeb(this.GetChipSeb(apdat_.chipModels_[(int)mapChip.groundModel_]), px, py, groundFrame);
                         // Uses a direct rectangle overlap test instead of list bits. With null
                         // frontClips nothing is drawn. The result sits 400000 in front of the
                         // chip's depth.
                         if (frontClips != null && frontClips[0] <= rect[0] + rect[2] && frontClips[1] <= rect[1] + rect[3] && frontClips[0] + frontClips[2] >= rect[0] && frontClips[1] + frontClips[3] >= rect[1]) {
-                            apdat_.InsertGameObject(0, 3, -1, depth + 400000, apdat_.chipModels_[(int)mapChip.groundModel_].seb_, frame4, px, py, offsetNormalMode);
+                            apdat_.InsertGameObject(0, 3, -1, depth + 400000, apdat_.chipModels_[(int)mapChip.groundModel_].seb_, groundFrame, px, py, offsetNormalMode);
                         }
                     }
                 }
