@@ -26,21 +26,28 @@ namespace tests
 			Assert.Equal(3, (int)app.save_.ints[48]);
 		}
 
-		[Fact]
-		public void AnExamResultIsKeptAsTheSectionsBest()
+		/// <summary>An exam of section 1 by its judge with the two scores, run to the judge's result talk.</summary>
+		static void AwaitExamResult(GameRun game, int first, int second)
 		{
-			GameRun game = GameRun.NewGame();
 			dynamic app = game.AppData;
 			int judges = (int)game.Static("main.AppData", "CHARA_JUDGEMENTS");
 			app.InitExamData(app.characters_[judges + 1], 1);
-			app.examScore_[0] = 300;
-			app.examScore_[1] = 100;
+			app.examScore_[0] = first;
+			app.examScore_[1] = second;
 			// The result month is April; just before 05:10.
 			app.save_.ints[72] = 3;
 			app.save_.ints[1] = 3;
 			app.save_.ints[2] = 0;
 			app.save_.ints[3] = 74000;
 			game.Until("私が採点しました", 20);
+		}
+
+		[Fact]
+		public void AnExamResultIsKeptAsTheSectionsBest()
+		{
+			GameRun game = GameRun.NewGame();
+			dynamic app = game.AppData;
+			AwaitExamResult(game, 300, 100);
 			game.Run("wait 100\nkey ok");
 			game.Until("一つ星", 100);
 			// The total, then the judge's pages, one OK each.
@@ -57,17 +64,9 @@ namespace tests
 		{
 			GameRun game = GameRun.NewGame();
 			dynamic app = game.AppData;
-			int judges = (int)game.Static("main.AppData", "CHARA_JUDGEMENTS");
 			// The best is rank 2, whose bonus is one 飾り; 600 points reach rank 3, which has none.
 			app.greatestExamRank_[1] = 2;
-			app.InitExamData(app.characters_[judges + 1], 1);
-			app.examScore_[0] = 300;
-			app.examScore_[1] = 300;
-			app.save_.ints[72] = 3;
-			app.save_.ints[1] = 3;
-			app.save_.ints[2] = 0;
-			app.save_.ints[3] = 74000;
-			game.Until("私が採点しました", 20);
+			AwaitExamResult(game, 300, 300);
 			dynamic forms = game.Static("form.FormManager", "GetInstance");
 			for (int i = 0; i < 20 && !ReferenceEquals(forms.GetTopForm(), app.frmGame_); i++)
 			{
