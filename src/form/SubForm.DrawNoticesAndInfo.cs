@@ -512,11 +512,11 @@ namespace form
 					g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
 					g.DrawString(character.name_, 115f, (float)y, 2);
 					string kind = string.Empty;
-					if (this.human_.inviteInvest_ != -1 || character.Check(256))
+					if ((this.human_ != null && this.human_.inviteInvest_ != -1) || character.Check(256))
 					{
 						kind = "特別客";
 					}
-					else if (this.human_.customerType_ == 0)
+					else if (this.human_ == null || this.human_.customerType_ == 0)
 					{
 						kind = "旅行客";
 					}
@@ -617,7 +617,7 @@ namespace form
 					g.FillRect((float)drawX, (float)(y + 9), (float)(barWidth - 1), 3f);
 					g.SetColor(Graphics.GetColorOfRGB(0, 0, 0));
 					g.FillRect((float)(drawX + 1), (float)(y + 9 + 1), (float)(barWidth - 3), 1f);
-					int fillWidth = this.human_.exchangeDeciaml_ * (barWidth - 3) / this.human_.GetExchangeDeciamlMax();
+					int fillWidth = this.human_ == null ? 0 : this.human_.exchangeDeciaml_ * (barWidth - 3) / this.human_.GetExchangeDeciamlMax();
 					if (fillWidth > 0)
 					{
 						g.SetColor(Graphics.GetColorOfRGB(0, 255, 0));

@@ -309,9 +309,10 @@ namespace game
 					
 					int[][] beauty = null;
 					int item = specialSetting_;
-					// task[0] is the elapsed time and task[1] counts loops. Near the end the timer
-					// is wound back by the dancer count times the sprite length, so the show
-					// repeats. Once task[1] reaches 2, the rewind stops.
+					// task[0] is the elapsed time and task[1] the ticks since a watcher last zeroed
+					// it (Human.Visit, while the watcher has over 36 ticks left). Near the end the
+					// timer is wound back by the dancer count times the sprite length, so the show
+					// repeats while someone watches. Once task[1] reaches 2, the rewind stops.
 					if( task[0] >= model_.useTime_ - FUKIDASHI_HEIGHT  && item != -1 && task[1] < 2)
 					{
 						data.ItemData itemData = apdat_.itemData_[item];

@@ -717,7 +717,7 @@ namespace main
 
 	    /// <summary>
 	    /// Counts people heading to this cell or building, with followers included. It uses the
-	    /// queue position of those who have a target type.
+	    /// queue position of those who have no target.
 	    /// </summary>
 	    public int GetTargetNum(Map map, int deck, int xi, int yi, int type, Human exclude)
         {
@@ -737,7 +737,7 @@ namespace main
 			    if(human.followers_ != null) {
 				    q += human.followers_.Size();
 			    }
-			    if(human.targetType_ == -1) {
+			    if(human.targetType_ != -1) {
 				    if(human.deck_ != deck) {
 					    continue;
 				    }
